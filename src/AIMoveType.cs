@@ -1,0 +1,6 @@
+/// <summary>
+/// How an AI agent moves: standing still, walking or running.
+/// </summary>
+public enum AIMoveType {
+	stand, walk, run
+}

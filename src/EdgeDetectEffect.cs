@@ -1,0 +1,17 @@
+/*
+ * Renders the camera image through the effect material, passing the threshold squared each frame,
+ * so 0.2 is sent as 0.04.
+ */
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Edge Detection (Color)")]
+public class EdgeDetectEffect : ImageEffectBase {
+    public float threshold = 0.2f;
+    
+    // Called by camera to apply image effect
+    void OnRenderImage (RenderTexture source, RenderTexture destination) {
+    	material.SetFloat( "_Treshold", threshold * threshold );
+        Graphics.Blit (source, destination, material);
+    }
+}

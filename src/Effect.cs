@@ -1,0 +1,6 @@
+/// <summary>
+/// Animated effects for interface elements; only Pulse is defined.
+/// </summary>
+public enum Effect {
+	Pulse
+}

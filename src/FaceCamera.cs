@@ -1,0 +1,51 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Turns a sprite to face the camera horizontally, with tilt removed by flattening Y.
+/// </summary>
+public class FaceCamera : MonoBehaviour
+{
+    /// <summary>
+    /// Static, so one shared coroutine works out the rotation for all instances each frame.
+    /// </summary>
+    private static bool hasCameraUpdateRoutine = false;
+    private static Quaternion rotation;
+
+    private Transform trans;
+    private Transform cam;		
+
+    void Start()
+    {
+        trans = transform;
+        cam = Camera.main.transform;
+
+        if (!hasCameraUpdateRoutine)
+        {
+            // The shared routine belongs to the first instance; if that object is destroyed, the
+            // rotation stops updating for all of them.
+            hasCameraUpdateRoutine = true;
+            StartCoroutine("UpdateCamera");
+        }
+
+        StartCoroutine("RotateToCamera");
+    }
+
+    IEnumerator UpdateCamera()
+    {
+        while (true)
+        {
+            rotation = Quaternion.LookRotation(-cam.forward.FlattenY());
+            yield return null;
+        }
+    }
+
+    IEnumerator RotateToCamera()
+    {
+        while (true)
+        {
+            trans.rotation = rotation;
+            yield return null;
+        }
+    }
+}

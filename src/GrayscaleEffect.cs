@@ -1,0 +1,20 @@
+/*
+ * Renders the camera image through the effect material after setting its ramp texture and ramp
+ * offset from the public fields each frame.
+ */
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Grayscale")]
+public class GrayscaleEffect : ImageEffectBase {
+	
+	public Texture textureRamp;
+	public float rampOffset;
+	
+	// Called by camera to apply image effect
+	void OnRenderImage (RenderTexture source, RenderTexture destination) {
+		material.SetTexture ("_RampTex", textureRamp);
+		material.SetFloat ("_RampOffset", rampOffset);
+		Graphics.Blit (source, destination, material);
+	}
+}

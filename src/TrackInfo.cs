@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TrackInfo : MonoBehaviour {
+
+    public float preOffset;
+    public float postOffset;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TrainParenter : MonoBehaviour {
+    public Transform parentTo;
+
+    void Awake() {
+        transform.parent = parentTo;
+    }
+}

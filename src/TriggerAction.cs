@@ -1,0 +1,6 @@
+/// <summary>
+/// What a trigger does to its targets: activate or deactivate.
+/// </summary>
+public enum TriggerAction {
+	activate, deactivate
+}
