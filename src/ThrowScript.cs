@@ -154,8 +154,8 @@ public class ThrowScript : MonoBehaviour
         stopFlight = false;
         StartCoroutine("PlaySound");
 
-        foreach (WeaponTrailRenderer t in GetComponentsInChildren<WeaponTrailRenderer>()) {
-            t.StartAttack();
+        foreach (WeaponTrailRenderer trail in GetComponentsInChildren<WeaponTrailRenderer>()) {
+            trail.StartAttack();
         }
 
         var back = control.currentScript;

@@ -1,0 +1,341 @@
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIUtility): controls answer the
+// queued input, and every control drawn during Repaint is recorded (text or texture, screen rect)
+// so the host and tests can read the screen. Nothing is rasterized.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+
+    /// <summary>One control drawn in the last frame: its kind, text, texture name and screen rect.</summary>
+    public sealed class GUIRecord
+    {
+        public string kind, text, texture;
+        public Rect rect;
+        public override string ToString()
+        {
+            return string.Format("{0,-7} {1} [{2:0},{3:0} {4:0}x{5:0}]", kind,
+                !string.IsNullOrEmpty(text) ? "\"" + text + "\"" : "<" + texture + ">", rect.x, rect.y, rect.width, rect.height);
+        }
+    }
+
+    public static class GUI
+    {
+        public static Matrix4x4 matrix = Matrix4x4.identity;
+        public static Color color = Color.white, contentColor = Color.white, backgroundColor = Color.white;
+        public static bool enabled = true, changed;
+        public static int depth;
+        static GUISkin currentSkin;
+        internal static Vector2 offset;
+        static readonly Stack<Vector2> offsets = new Stack<Vector2>();
+        internal static readonly List<GUIRecord> records = new List<GUIRecord>();
+        static List<GUIRecord> drawing = new List<GUIRecord>();
+        static readonly Dictionary<MonoBehaviour, int> depths = new Dictionary<MonoBehaviour, int>();
+        static string nextControlName, focused;
+        static int controlCount;
+
+        public static GUISkin skin
+        {
+            get { return currentSkin ?? (currentSkin = GUISkin.Default); }
+            set { currentSkin = value; }
+        }
+
+        internal static void RunFrame()
+        {
+            List<MonoBehaviour> list = new List<MonoBehaviour>();
+            foreach (MonoBehaviour mb in Engine.Behaviours()) if (mb.started && HasGUI(mb)) list.Add(mb);
+            List<MonoBehaviour> ordered = new List<MonoBehaviour>(list);
+            ordered.Sort((a, b) => Depth(b).CompareTo(Depth(a)) != 0 ? Depth(b).CompareTo(Depth(a)) : list.IndexOf(a).CompareTo(list.IndexOf(b)));
+            List<Event> events = new List<Event>();
+            events.Add(new Event { type = EventType.Layout, screenPosition = Input.guiMouse });
+            events.AddRange(Input.events);
+            KeyCode lastKey = KeyCode.None;
+            foreach (Event e in Input.events) if (e.type == EventType.KeyDown) lastKey = e.keyCode;
+            events.Add(new Event { type = EventType.Repaint, keyCode = lastKey, screenPosition = Input.guiMouse });
+            drawing = new List<GUIRecord>();
+            foreach (Event e in events)
+            {
+                EventType original = e.type;
+                foreach (MonoBehaviour mb in ordered)
+                {
+                    if (mb.destroyed || !mb.enabled || !mb.gameObject.active) continue;
+                    if (e.type == EventType.Used && original != EventType.Repaint && original != EventType.Layout) break;
+                    Event.current = e;
+                    BeginScript(mb);
+                    Engine.Send(mb, "OnGUI");
+                    depths[mb] = depth;
+                }
+            }
+            Event.current = null;
+            records.Clear();
+            records.AddRange(drawing);
+        }
+
+        static int Depth(MonoBehaviour mb) { int d; return depths.TryGetValue(mb, out d) ? d : 0; }
+        static readonly Dictionary<Type, bool> guiTypes = new Dictionary<Type, bool>();
+        static bool HasGUI(MonoBehaviour mb)
+        {
+            bool has;
+            Type t = mb.GetType();
+            if (!guiTypes.TryGetValue(t, out has))
+            {
+                for (Type b = t; b != typeof(MonoBehaviour) && !has; b = b.BaseType)
+                    has = b.GetMethod("OnGUI", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null;
+                guiTypes[t] = has;
+            }
+            return has;
+        }
+
+        static void BeginScript(MonoBehaviour mb)
+        {
+            matrix = Matrix4x4.identity;
+            color = contentColor = backgroundColor = Color.white;
+            enabled = true;
+            currentSkin = null;
+            depth = Depth(mb);
+            offset = Vector2.zero;
+            offsets.Clear();
+            controlCount = 0;
+            GUILayout.Begin();
+        }
+
+        internal static void Reset()
+        {
+            matrix = Matrix4x4.identity; color = contentColor = backgroundColor = Color.white; enabled = true; depth = 0;
+            currentSkin = null; offset = Vector2.zero; nextControlName = focused = null; Event.current = null;
+        }
+
+        static bool Repainting { get { return Event.current != null && Event.current.type == EventType.Repaint; } }
+
+        internal static void Record(string kind, Rect r, GUIContent content)
+        {
+            if (!Repainting) return;
+            Rect local = new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height);
+            Vector3 a = matrix.MultiplyPoint3x4(new Vector3(local.xMin, local.yMin, 0f));
+            Vector3 b = matrix.MultiplyPoint3x4(new Vector3(local.xMax, local.yMax, 0f));
+            drawing.Add(new GUIRecord
+            {
+                kind = kind,
+                text = content == null ? null : content.text,
+                texture = content == null || content.image == null ? null : content.image.name,
+                rect = Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y))
+            });
+        }
+
+        static bool Hit(Rect r, EventType type)
+        {
+            Event e = Event.current;
+            return e != null && enabled && e.type == type && r.Contains(e.mousePosition);
+        }
+
+        static GUIStyle Style(string name) { return skin.GetStyle(name); }
+
+        public static void Label(Rect r, string text) { Label(r, new GUIContent(text), skin.label); }
+        public static void Label(Rect r, Texture image) { Label(r, new GUIContent(image), skin.label); }
+        public static void Label(Rect r, GUIContent content) { Label(r, content, skin.label); }
+        public static void Label(Rect r, string text, GUIStyle style) { Label(r, new GUIContent(text), style); }
+        public static void Label(Rect r, Texture image, GUIStyle style) { Label(r, new GUIContent(image), style); }
+        public static void Label(Rect r, string text, string style) { Label(r, new GUIContent(text), Style(style)); }
+        public static void Label(Rect r, GUIContent content, string style) { Label(r, content, Style(style)); }
+        public static void Label(Rect r, GUIContent content, GUIStyle style) { Record("label", r, content); }
+
+        public static void Box(Rect r, string text) { Box(r, new GUIContent(text), skin.box); }
+        public static void Box(Rect r, Texture image) { Box(r, new GUIContent(image), skin.box); }
+        public static void Box(Rect r, GUIContent content) { Box(r, content, skin.box); }
+        public static void Box(Rect r, string text, GUIStyle style) { Box(r, new GUIContent(text), style); }
+        public static void Box(Rect r, Texture image, GUIStyle style) { Box(r, new GUIContent(image), style); }
+        public static void Box(Rect r, string text, string style) { Box(r, new GUIContent(text), Style(style)); }
+        public static void Box(Rect r, GUIContent content, GUIStyle style) { Record("box", r, content); }
+
+        public static bool Button(Rect r, string text) { return Button(r, new GUIContent(text), skin.button); }
+        public static bool Button(Rect r, Texture image) { return Button(r, new GUIContent(image), skin.button); }
+        public static bool Button(Rect r, GUIContent content) { return Button(r, content, skin.button); }
+        public static bool Button(Rect r, string text, GUIStyle style) { return Button(r, new GUIContent(text), style); }
+        public static bool Button(Rect r, Texture image, GUIStyle style) { return Button(r, new GUIContent(image), style); }
+        public static bool Button(Rect r, string text, string style) { return Button(r, new GUIContent(text), Style(style)); }
+        public static bool Button(Rect r, GUIContent content, GUIStyle style)
+        {
+            Record("button", r, content);
+            if (!Hit(r, EventType.MouseUp)) return false;
+            Event.current.Use();
+            changed = true;
+            return true;
+        }
+
+        public static bool RepeatButton(Rect r, string text) { return RepeatButton(r, new GUIContent(text), skin.button); }
+        public static bool RepeatButton(Rect r, GUIContent content) { return RepeatButton(r, content, skin.button); }
+        public static bool RepeatButton(Rect r, Texture image, GUIStyle style) { return RepeatButton(r, new GUIContent(image), style); }
+        public static bool RepeatButton(Rect r, string text, GUIStyle style) { return RepeatButton(r, new GUIContent(text), style); }
+        public static bool RepeatButton(Rect r, GUIContent content, GUIStyle style)
+        {
+            Record("button", r, content);
+            return enabled && Input.GetMouseButton(0) && Event.current != null && r.Contains(Event.current.mousePosition)
+                && (Event.current.type == EventType.Repaint || Event.current.type == EventType.MouseDown);
+        }
+
+        public static bool Toggle(Rect r, bool value, string text) { return Toggle(r, value, new GUIContent(text), skin.toggle); }
+        public static bool Toggle(Rect r, bool value, Texture image) { return Toggle(r, value, new GUIContent(image), skin.toggle); }
+        public static bool Toggle(Rect r, bool value, GUIContent content) { return Toggle(r, value, content, skin.toggle); }
+        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, new GUIContent(text), style); }
+        public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) { return Toggle(r, value, new GUIContent(image), style); }
+        public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style)
+        {
+            Record("toggle", r, content);
+            if (!Hit(r, EventType.MouseUp)) return value;
+            Event.current.Use();
+            changed = true;
+            return !value;
+        }
+
+        public static string TextField(Rect r, string text) { return TextField(r, text, -1, skin.textField); }
+        public static string TextField(Rect r, string text, int maxLength) { return TextField(r, text, maxLength, skin.textField); }
+        public static string TextField(Rect r, string text, GUIStyle style) { return TextField(r, text, -1, style); }
+        public static string TextField(Rect r, string text, int maxLength, GUIStyle style)
+        {
+            string name = nextControlName ?? "field" + controlCount;
+            nextControlName = null;
+            controlCount++;
+            Record("field", r, new GUIContent(text ?? ""));
+            Event e = Event.current;
+            if (e == null || !enabled) return text;
+            if (e.type == EventType.MouseDown)
+            {
+                if (r.Contains(e.mousePosition)) { focused = name; e.Use(); }
+                else if (focused == name) focused = null;
+            }
+            else if (e.type == EventType.KeyDown && focused == name)
+            {
+                if (e.keyCode == KeyCode.Backspace) { if (!string.IsNullOrEmpty(text)) text = text.Substring(0, text.Length - 1); }
+                else if (e.character >= ' ' && (maxLength < 0 || (text ?? "").Length < maxLength)) text = (text ?? "") + e.character;
+                else return text;
+                changed = true;
+                e.Use();
+            }
+            return text;
+        }
+        public static string TextArea(Rect r, string text) { return TextField(r, text); }
+
+        public static void SetNextControlName(string name) { nextControlName = name; }
+        public static string GetNameOfFocusedControl() { return focused ?? ""; }
+        public static void FocusControl(string name) { focused = name; }
+
+        public static void DrawTexture(Rect r, Texture image) { DrawTexture(r, image, ScaleMode.StretchToFill, true, 0f); }
+        public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { DrawTexture(r, image, mode, true, 0f); }
+        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend) { DrawTexture(r, image, mode, alphaBlend, 0f); }
+        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float imageAspect)
+        {
+            if (image == null) { Debug.LogError("GUI.DrawTexture: texture is null"); return; }
+            Record("image", r, new GUIContent(image));
+        }
+        public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) { DrawTexture(r, image); }
+
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view)
+        {
+            offsets.Push(offset);
+            Event e = Event.current;
+            if (e != null && e.type == EventType.ScrollWheel && position.Contains(e.mousePosition))
+            {
+                scroll.y = Mathf.Clamp(scroll.y + e.delta.y * 20f, 0f, Math.Max(0f, view.height - position.height));
+                e.Use();
+            }
+            offset += new Vector2(position.x - scroll.x - view.x, position.y - scroll.y - view.y);
+            return scroll;
+        }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, bool alwaysHorizontal, bool alwaysVertical) { return BeginScrollView(position, scroll, view); }
+        public static void EndScrollView() { if (offsets.Count > 0) offset = offsets.Pop(); }
+        public static void BeginGroup(Rect position) { offsets.Push(offset); offset += new Vector2(position.x, position.y); }
+        public static void EndGroup() { if (offsets.Count > 0) offset = offsets.Pop(); }
+
+        public static float HorizontalSlider(Rect r, float value, float left, float right)
+        {
+            Record("slider", r, new GUIContent(value.ToString("0.##")));
+            Event e = Event.current;
+            if (e == null || !enabled || (e.type != EventType.MouseDown && e.type != EventType.MouseDrag) || !r.Contains(e.mousePosition)) return value;
+            e.Use();
+            changed = true;
+            return left + (right - left) * Mathf.Clamp01((e.mousePosition.x - r.x) / r.width);
+        }
+    }
+
+    public sealed class GUILayoutOption
+    {
+        internal float width = -1f, height = -1f;
+    }
+
+    public static class GUILayout
+    {
+        static Vector2 cursor;
+        static readonly Stack<bool> horizontal = new Stack<bool>();
+        static float rowHeight;
+
+        internal static void Begin() { cursor = Vector2.zero; horizontal.Clear(); rowHeight = 0f; }
+
+        static Rect Next(GUIContent content, GUIStyle style, GUILayoutOption[] options)
+        {
+            Vector2 size = (style ?? GUI.skin.label).CalcSize(content);
+            foreach (GUILayoutOption o in options)
+            {
+                if (o.width >= 0f) size.x = o.width;
+                if (o.height >= 0f) size.y = o.height;
+            }
+            Rect r = new Rect(cursor.x, cursor.y, size.x, size.y);
+            if (horizontal.Count > 0 && horizontal.Peek()) { cursor.x += size.x; rowHeight = Math.Max(rowHeight, size.y); }
+            else cursor.y += size.y;
+            return r;
+        }
+
+        public static GUILayoutOption Width(float w) { return new GUILayoutOption { width = w }; }
+        public static GUILayoutOption Height(float h) { return new GUILayoutOption { height = h }; }
+
+        public static void BeginHorizontal(params GUILayoutOption[] options) { horizontal.Push(true); rowHeight = 0f; }
+        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { BeginHorizontal(options); }
+        public static void EndHorizontal()
+        {
+            if (horizontal.Count > 0) horizontal.Pop();
+            cursor = new Vector2(0f, cursor.y + rowHeight);
+            rowHeight = 0f;
+        }
+        public static void BeginVertical(params GUILayoutOption[] options) { horizontal.Push(false); }
+        public static void EndVertical() { if (horizontal.Count > 0) horizontal.Pop(); }
+        public static void Space(float pixels) { if (horizontal.Count > 0 && horizontal.Peek()) cursor.x += pixels; else cursor.y += pixels; }
+        public static void FlexibleSpace() { }
+
+        public static void Label(string text, params GUILayoutOption[] options) { Label(new GUIContent(text), GUI.skin.label, options); }
+        public static void Label(Texture image, params GUILayoutOption[] options) { Label(new GUIContent(image), GUI.skin.label, options); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(text), style, options); }
+        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Next(content, style, options), content, style); }
+        public static void Box(string text, params GUILayoutOption[] options) { Box(new GUIContent(text), GUI.skin.box, options); }
+        public static void Box(Texture image, params GUILayoutOption[] options) { Box(new GUIContent(image), GUI.skin.box, options); }
+        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { Box(new GUIContent(text), style, options); }
+        public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Box(Next(content, style, options), content, style); }
+        public static bool Button(string text, params GUILayoutOption[] options) { return Button(new GUIContent(text), GUI.skin.button, options); }
+        public static bool Button(Texture image, params GUILayoutOption[] options) { return Button(new GUIContent(image), GUI.skin.button, options); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(new GUIContent(text), style, options); }
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Button(Next(content, style, options), content, style); }
+        public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options)
+        {
+            return GUI.HorizontalSlider(Next(new GUIContent("0000000000"), GUI.skin.label, options), value, left, right);
+        }
+    }
+
+    public static class GUIUtility
+    {
+        public static int hotControl, keyboardControl;
+
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
+        {
+            Vector3 p = new Vector3(pivot.x + GUI.offset.x, pivot.y + GUI.offset.y, 0f);
+            GUI.matrix = GUI.matrix * Matrix4x4.TRS(p, Quaternion.identity, Vector3.one)
+                * Matrix4x4.Scale(new Vector3(scale.x, scale.y, 1f)) * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one);
+        }
+        public static void RotateAroundPivot(float angle, Vector2 pivot)
+        {
+            Vector3 p = new Vector3(pivot.x + GUI.offset.x, pivot.y + GUI.offset.y, 0f);
+            GUI.matrix = GUI.matrix * Matrix4x4.TRS(p, Quaternion.AngleAxis(angle, Vector3.forward), Vector3.one)
+                * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one);
+        }
+        public static Vector2 GUIToScreenPoint(Vector2 p) { return GUI.matrix.MultiplyPoint3x4(p + GUI.offset); }
+        public static Vector2 ScreenToGUIPoint(Vector2 p) { return (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(p) - GUI.offset; }
+    }
+}
