@@ -218,7 +218,7 @@ public class AICombatNaginataSamurai : MonoBehaviour, AIStateScript
 	{
 		// No new attack starts while one is already running, while the enemy is knocked down or
 		// reacting to a hit, or while the attack state is disabled.
-		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.State.disabled)
+		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.AttackState.disabled)
 			return null;
 
 		gameObject.BroadcastMessage("StopAttack");

@@ -145,7 +145,7 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 					hitting = true;
 					ai.motion.moveType = AIMoveType.stand;
 					log.Write("while in melee range");
-					yield return ai.motion.WhileInMelee(ai.targetNavigator);
+					yield return ai.motion.WhileInMelee(ai.targetNavigator, 0f);
 					log.Write("out of melee range");
 					hitting = false;
 				}
@@ -256,8 +256,8 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 	Coroutine DoAttack()
 	{
 		// No attack starts while one is running, while knocked down or reacting to a hit, or while
-		// attackState is still normal.
-		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.State.normal)
+		// the attack state is disabled.
+		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.AttackState.disabled)
 			return null;
 		
 		gameObject.BroadcastMessage("StopAttack");

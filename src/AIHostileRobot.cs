@@ -227,7 +227,7 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 
 	private Coroutine DoAttack() {
 		// Returns null when a strike cannot start; yielding null just waits one frame.
-		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.State.idle)
+		if(attacking || knockedDown || takingHit || character.attackState.state == CharacterAttackState.AttackState.disabled)
 			return null;
 		
 		// Sent to the whole hierarchy before the new strike starts.

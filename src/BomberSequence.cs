@@ -29,7 +29,7 @@ public class BomberSequence : CutSequence {
         if (envObj != null) {
             Environment env = envObj.GetComponent<Environment>();
             // Interior environments drop the bombs but never show the planes.
-            if (env.environmentType == EnvironmentType.Interior) {
+            if (env.environmentType == Environment.EnvironmentType.inside) {
                 showBombers = false;
             }
         }

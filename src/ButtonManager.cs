@@ -211,6 +211,10 @@ public class ButtonManager : MonoBehaviour
 	{
 		return Button(identifier, content, false, ButtonType.regular, style, style.fontSize);
 	}
+	public static bool Button(string identifier, GUIContent content, bool isBackButton, ButtonType buttonType, GUIStyle style)
+	{
+		return Button(identifier, content, isBackButton, buttonType, style, style.fontSize);
+	}
 	public static bool Button(string identifier, GUIContent content, bool isBackButton, ButtonType buttonType, int fontSize)
 	{
 		return Button(identifier, content, isBackButton, buttonType, instance.buttonStyle, fontSize);

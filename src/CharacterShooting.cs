@@ -101,7 +101,7 @@ public class CharacterShooting : MonoBehaviour {
 		if(ctrl.specialMoveTarget!=null){
 			CharacterAttackStateCollider[] cols = ctrl.specialMoveTarget.GetComponentsInChildren<CharacterAttackStateCollider>();
 			foreach(CharacterAttackStateCollider c in cols){
-				if(c.type == CharacterAttackStateCollider.ColliderType.body){
+				if(c.type == CharacterAttackState.ColliderType.body){
 					c.DoHarm(character.attackState.attackType);
 					break;
 				}

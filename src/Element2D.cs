@@ -4,12 +4,6 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class Element2D : MonoBehaviour
 {
-	public enum StyleType
-	{
-		Image,
-		Content
-	}
-
 	public StyleType style;
 
 
@@ -416,11 +410,11 @@ public class Element2D : MonoBehaviour
 
 		switch(this.style)
 		{
-		case StyleType.Content:
+		default:
 			GUI.Label(this.rect, this.content, Master2D.StyleEditor(this));
 			break;
 
-		case StyleType.Image:
+		case StyleType.image:
 			if(this.content.image != null)
 			{
 				GUI.DrawTexture(this.rect, this.content.image);

@@ -93,7 +93,7 @@ public class Fireball : MonoBehaviour
 
         if (currDistance < prevDistance && currDistance < sqrPlayDistance)
         {
-            ManagedAudio.GetClip(Utils.PickRandom(flySoundIDs)).PlayOnce(gameObject);
+            ManagedAudio.GetClip((string)Utils.PickRandom(flySoundIDs)).PlayOnce(gameObject);
             played = true;
         }
 

@@ -29,7 +29,8 @@ public class Scoring : MonoBehaviour
 		special,
 		explosion,
 		crash,
-		toss
+		toss,
+		specialMelee
 	};
 	public enum EnemyType {
 		player,
@@ -137,6 +138,7 @@ public class Scoring : MonoBehaviour
 			case MoveType.bullet: score = 0.0f; break;
 			case MoveType.explosion: score = 5.0f; break;
 			case MoveType.crash: score = 4.0f; break;
+			case MoveType.specialMelee:
 			case MoveType.special: score = 5.0f; break;
 		}
 		if (t.modifier == ModifierType.half)

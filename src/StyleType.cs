@@ -9,5 +9,6 @@ public enum StyleType {
 	textArea,
 	box,
 	label,
-	identifier
+	identifier,
+	none
 }

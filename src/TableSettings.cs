@@ -125,7 +125,7 @@ public class TableSettings
     /// </summary>
     private int Wrap(int pos, int max, StyleWrap wrap)
     {
-        if (wrap == StyleWrap.stop)
+        if (wrap == StyleWrap.clamp)
         {
             return Mathf.Clamp(pos, 0, max - 1);
         }

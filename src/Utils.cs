@@ -4,7 +4,7 @@ using System.Collections;
 using System.Reflection;
 using System.Collections.Generic;
 
-public class Utils {
+public static class Utils {
     public struct Frustum {
         public float top;
         public float bottom;
@@ -114,7 +114,7 @@ public class Utils {
             && Mathf.Abs(a.z - b.z) < threshhold;
     }
     
-    public static Vector3 FlattenY(Vector3 v)
+    public static Vector3 FlattenY(this Vector3 v)
     {
         v.y = 0.0f;
         return v;
@@ -183,7 +183,7 @@ public class Utils {
 
     #region Arrays utils
 
-    public static object PickRandom(Array a) {
+    public static object PickRandom(this Array a) {
         if (a == null || a.Length == 0) return null;
         int i = UnityEngine.Random.Range(0, a.Length);
         return a.GetValue(i);
@@ -204,7 +204,7 @@ public class Utils {
         return null;
     }
     
-    public static object PickRandom(IList al) {
+    public static object PickRandom(this IList al) {
         if (al == null || al.Count == 0) return null;
         int c = UnityEngine.Random.Range(0, al.Count);
         return al[c];
@@ -214,7 +214,7 @@ public class Utils {
     /// Unlike the non-generic overloads, this one throws on an empty or null list, because a value
     /// type has no null to hand back.
     /// </summary>
-    public static T PickRandom<T>(List<T> al)
+    public static T PickRandom<T>(this List<T> al)
     {
         if (al == null || al.Count == 0) throw new Exception("list is empty");
         int c = UnityEngine.Random.Range(0, al.Count);
@@ -784,13 +784,13 @@ public class Utils {
     /// Shaders may expose their tint as _Color or _TintColor. Clear is returned when neither
     /// exists, which would make a fade start from transparent black.
     /// </summary>
-    public static Color GetColor(Material m) {
+    public static Color GetColor(this Material m) {
         if (m.HasProperty("_Color")) return m.GetColor("_Color");
         if (m.HasProperty("_TintColor")) return m.GetColor("_TintColor");
         return Color.clear;
     }
 
-    public static void SetColor(Material m, Color c) {
+    public static void SetColor(this Material m, Color c) {
         if (m.HasProperty("_Color")) m.SetColor("_Color", c);
         else if (m.HasProperty("_TintColor")) m.SetColor("_TintColor", c);
     }
@@ -886,7 +886,7 @@ public class Utils {
         return null;
     }
 
-    public static T GetComponentInParents<T>(Transform t) where T : Component {
+    public static T GetComponentInParents<T>(this Transform t) where T : Component {
         if (t == null) return null;
         T res = t.GetComponent<T>();
         if (res != null) return res;
@@ -923,7 +923,7 @@ public class Utils {
         return !nullNormal && !nanNormal;
     }
 
-    public static Vector3 SafeNormalize(Vector3 vector) {
+    public static Vector3 SafeNormalize(this Vector3 vector) {
         return Utils.SafeNormalize(vector, Vector3.zero);
     }
 
@@ -1035,7 +1035,7 @@ public class Utils {
         if (clip != null) clip.PlayOnce();
     }
     
-    public static Vector2 Center(Rect r) {
+    public static Vector2 Center(this Rect r) {
         return new Vector2(r.x + r.width * 0.5f, r.y + r.height * 0.5f);
     }
     

@@ -43,7 +43,7 @@ public class WaveEvents :  MonoBehaviour {
     {
         foreach (WaveEvent evt in events)
         {
-            if (evt.startMode == WaveEvent.StartEvent.waveCompleted && evt.waveNumber == wave.number)
+            if (evt.startMode == WaveEvent.StartEvent.waveEnds && evt.waveNumber == wave.number)
                 evt.Activate();
         }
     }

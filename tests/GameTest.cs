@@ -8,7 +8,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected GameTest() { Engine.Reset(); }
-    public void Dispose() { Engine.Reset(); }
+    public virtual void Dispose() { Engine.Reset(); }
 
     /// <summary>Registers a one-off scene and loads it, as the player loads a level.</summary>
     protected static void Load(string name, Action build)

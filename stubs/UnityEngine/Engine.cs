@@ -226,6 +226,51 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        // ---- input, fed by the host; it takes effect at the start of the next frame ----
+
+        /// <summary>A mouse click at a point of the screen (GUI coordinates: y grows downwards).</summary>
+        public static void Click(float x, float y)
+        {
+            Input.Queue(() =>
+            {
+                Input.MoveMouse(new Vector2(x, y));
+                Input.Press("m:0");
+                Input.AddEvent(EventType.MouseDown, KeyCode.None, '\0');
+                Input.AddEvent(EventType.MouseUp, KeyCode.None, '\0');
+                Input.ReleaseNextFrame("m:0");
+            });
+        }
+        public static void MoveMouse(float x, float y) { Input.Queue(() => Input.MoveMouse(new Vector2(x, y))); }
+        /// <summary>A key pressed and released (held for one frame).</summary>
+        public static void Key(KeyCode key) { Key(key, '\0'); }
+        public static void Key(string key) { Key(Input.Key(key)); }
+        static void Key(KeyCode key, char character)
+        {
+            Input.Queue(() =>
+            {
+                Input.Press("k:" + key);
+                Input.AddEvent(EventType.KeyDown, key, character);
+                Input.ReleaseNextFrame("k:" + key);
+            });
+        }
+        /// <summary>Typed text: one key event a character.</summary>
+        public static void Type(string text)
+        {
+            foreach (char c in text)
+            {
+                KeyCode k = char.IsLetter(c) ? (KeyCode)((int)KeyCode.A + char.ToLowerInvariant(c) - 'a')
+                    : char.IsDigit(c) ? (KeyCode)((int)KeyCode.Alpha0 + c - '0') : c == ' ' ? KeyCode.Space : KeyCode.None;
+                Key(k, c);
+            }
+        }
+        /// <summary>A named button (Jump, Attack, Fire1...) held down until released.</summary>
+        public static void PressButton(string name) { Input.Queue(() => Input.Press("b:" + name)); }
+        public static void ReleaseButton(string name) { Input.Queue(() => Input.Release("b:" + name)); }
+        public static void SetAxis(string name, float value) { Input.Queue(() => Input.SetAxis(name, value)); }
+
+        /// <summary>What the last frame's GUI drew: labels, buttons, boxes, fields and images with their screen rects.</summary>
+        public static List<GUIRecord> screen { get { return new List<GUIRecord>(GUI.records); } }
+
         // ---- messages ----
 
         static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
@@ -334,7 +379,7 @@ namespace UnityEngine
             log.Clear(); onLog = null; frameTime = 1f / 60f; levelLoadTime = 0f;
             Time.time = 0f; Time.deltaTime = 0f; Time.realtimeSinceStartup = 0f; Time.frameCount = 0; Time.timeScale = 1f;
             Random.seed = 0;
-            Input.Reset(); GUI.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.DeleteAll(); Physics.Reset(); Camera.Reset();
+            Input.Reset(); GUI.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.DeleteAll(); PlayerPrefs.file = null; Resources.folder = null; Physics.Reset(); Camera.Reset();
         }
 
         static Engine() { Time.timeScale = 1f; }

@@ -242,7 +242,7 @@ namespace UnityEngine
             offset += new Vector2(position.x - scroll.x - view.x, position.y - scroll.y - view.y);
             return scroll;
         }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, bool alwaysHorizontal, bool alwaysVertical) { return BeginScrollView(position, scroll, view); }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) { return BeginScrollView(position, scroll, view); }
         public static void EndScrollView() { if (offsets.Count > 0) offset = offsets.Pop(); }
         public static void BeginGroup(Rect position) { offsets.Push(offset); offset += new Vector2(position.x, position.y); }
         public static void EndGroup() { if (offsets.Count > 0) offset = offsets.Pop(); }
