@@ -19,8 +19,6 @@ public class GeneralGapsTests : GameTest
                 new[] { new AudioElement { name = "btn_next", clip = click, baseVolume = 0.6f } };
             new GameObject("Buttons").AddComponent<ButtonManager>().backClickSound = "no_such_sound";
         });
-        // The lock is static game state: a button sound of an earlier run must not hold this one.
-        typeof(ButtonManager).GetField("t", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Engine.Step(1);
 
         ButtonManager.PlaySound(ButtonSound.clickback);

@@ -7,26 +7,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game's requests against the web server stand-in on loopback.</summary>
-public class WebServerTests : GameTest, IDisposable
+public class WebServerTests : ScreenTest
 {
-    // One port for the class: the game keeps each person's first picture address for good.
-    static int port;
-    readonly GameServer server = new GameServer(null, null, "127.0.0.1", port);
-
     public WebServerTests()
     {
-        port = new Uri(server.address).Port;
         Application.absoluteURL = server.address + "index.html?facebook=1&language=us";
-        // Person copies its default picture from the resources: a 512x256 placeholder stands in.
-        Resources.folder = Path.Combine(Path.GetTempPath(), "h5-resources");
-        Directory.CreateDirectory(Resources.folder);
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "web/lang/us/mainmenu/logo_main.png"), Path.Combine(Resources.folder, "default_user_pic.png"), true);
-    }
-
-    void IDisposable.Dispose()
-    {
-        server.Dispose();
-        Dispose();
+        // Person copies its default picture from the host's resources.
+        Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
     }
 
     static void StepUntil(Func<bool> done)
