@@ -99,7 +99,7 @@ public static class Build
         foreach (string name in new[] { "screen_title", "cent_white_16", "new_button_WB", "cent_white_22", "cent_white_12",
             "score_title", "right_drab_22", "loadingscreen", "left_yellow_22", "left_white_16", "left_drab_22",
             "helpscreen_title", "helpscreen_quit", "helpscreen_body", "cent_yellow_30", "cent_yellow_20", "cent_white_11",
-            "cent_grey_22", "cent_drab_14", "button_blank", "achievement_title" })
+            "cent_grey_22", "cent_drab_14", "button_blank", "achievement_title", "menu_entry", "stats_table", "border_1px" })
         {
             int size;
             if (!int.TryParse(name.Substring(name.LastIndexOf('_') + 1), out size)) size = 14;

@@ -13,14 +13,16 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        // Page parameters: --facebook=1 --language=us --mode=redirect ... ; --address=URL uses a running server.
-        string address = null;
+        // Page parameters: --facebook=1 --language=us --mode=redirect ... ; --address=URL uses a running server;
+        // --prefs=FILE keeps the player's saved settings in that file between runs.
+        string address = null, prefs = null;
         List<string> query = new List<string>();
         foreach (string a in args)
         {
             if (!a.StartsWith("--") || !a.Contains("=")) { Console.Error.WriteLine("usage: Host [--address=URL] [--PARAMETER=VALUE ...]"); return 2; }
             string key = a.Substring(2, a.IndexOf('=') - 2), value = a.Substring(a.IndexOf('=') + 1);
             if (key == "address") address = value;
+            else if (key == "prefs") prefs = value;
             else query.Add(Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(value));
         }
         GameServer server = null;
@@ -29,7 +31,7 @@ public static class Program
             server = GameServer.Start();
             address = server.address;
         }
-        Start(address, string.Join("&", query));
+        Start(address, string.Join("&", query), prefs);
         Console.WriteLine("page " + Application.absoluteURL + "  scene " + Application.loadedLevelName);
         Console.WriteLine(Usage);
 
@@ -46,10 +48,14 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Sets the page the game runs in and loads the boot scene.</summary>
-    public static void Start(string serverAddress, string query)
+    public static void Start(string serverAddress, string query) { Start(serverAddress, query, null); }
+
+    /// <summary>Sets the page the game runs in (and where its saved settings are kept) and loads the boot scene.</summary>
+    public static void Start(string serverAddress, string query, string prefsFile)
     {
         Engine.Reset();
+        PlayerPrefs.file = prefsFile;
+        PlayerPrefs.Load();
         Application.absoluteURL = serverAddress.TrimEnd('/') + "/index.html" + (query.Length > 0 ? "?" + query : "");
         Application.srcValue = "game.unity3d";
         Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");

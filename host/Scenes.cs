@@ -56,14 +56,7 @@ public static partial class Scenes
     {
         Build.NewLayout();
         MainCamera();
-        GameObject gui = Build.Object("GUI", "Master2D");
-        gui.AddComponent<Master2D>();
-        Build.Styles(gui);
-        ButtonManager buttons = gui.AddComponent<ButtonManager>();
-        buttons.buttonStyle = new GUIStyle { name = "button", font = Build.Font };
-        buttons.longButtonStyle = new GUIStyle { name = "longbutton", font = Build.Font };
-        buttons.arrowStyle = new GUIStyle { name = "arrow", font = Build.Font };
-        gui.AddComponent<Languages>().defaultFont = Build.Font;
+        GameObject gui = Gui();
         Sounds(gui);
 
         GameObject init = Build.Object("LevelInitialization");
@@ -73,6 +66,20 @@ public static partial class Scenes
         init.AddComponent<LevelInitialization>().initializers = new List<Initializer> { images };
 
         Build.Elements(elements);
+        return gui;
+    }
+
+    /// <summary>The 2D layout master with the styles, the button manager and the translations.</summary>
+    static GameObject Gui()
+    {
+        GameObject gui = Build.Object("GUI", "Master2D");
+        gui.AddComponent<Master2D>();
+        Build.Styles(gui);
+        ButtonManager buttons = gui.AddComponent<ButtonManager>();
+        buttons.buttonStyle = new GUIStyle { name = "button", font = Build.Font };
+        buttons.longButtonStyle = new GUIStyle { name = "longbutton", font = Build.Font };
+        buttons.arrowStyle = new GUIStyle { name = "arrow", font = Build.Font };
+        gui.AddComponent<Languages>().defaultFont = Build.Font;
         return gui;
     }
 

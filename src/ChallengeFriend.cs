@@ -212,6 +212,7 @@ public class ChallengeFriend : MonoBehaviour {
 		yield return msg.SetMessage(feedback);
 
 		working = false;
+		challenging = req.result;
 		if (req.result) {
 			SceneLoader.FadeAndLoadScene("_Menu_Main");
 		}

@@ -29,6 +29,8 @@ public class MainLoadingScreen : MonoBehaviour {
 		// Disabled so OnGUI does not draw with a null translator before localisation and level
 		// setup are ready.
 		enabled = false;
+		// The saved settings (audio mode) are read once, when the page loads the game.
+		GameSettings.Load();
 
 		FaderOnGUI.Maxxed();
 

@@ -22,6 +22,12 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Engine.Reset();
+        ResetStatics();
+    }
+
+    /// <summary>Sets the game's statics back to their first values.</summary>
+    protected static void ResetStatics()
+    {
         if (initial == null)
         {
             initial = new Dictionary<FieldInfo, object>();

@@ -20,6 +20,7 @@ public abstract class ScreenTest : GameTest
         return p;
     }
     protected readonly GameServer server;
+    readonly string prefs = System.IO.Path.GetTempFileName();
 
     protected ScreenTest() { server = new GameServer(null, null, "127.0.0.1", port); }
 
@@ -27,10 +28,18 @@ public abstract class ScreenTest : GameTest
     {
         base.Dispose();
         server.Stop();
+        System.IO.File.Delete(prefs);
     }
 
     /// <summary>Boots the game in a page with these parameters, e.g. "facebook=1&amp;language=us".</summary>
-    protected void Boot(string query) { Program.Start(server.address, query); }
+    protected void Boot(string query) { Program.Start(server.address, query, prefs); }
+
+    /// <summary>Loads the page again: the game starts afresh, the player's saved settings stay.</summary>
+    protected void Reload(string query)
+    {
+        ResetStatics();
+        Boot(query);
+    }
 
     /// <summary>Boots and runs frames until the scene is loaded and its screen settled.</summary>
     protected void BootInto(string query, string scene)

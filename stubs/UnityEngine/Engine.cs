@@ -228,7 +228,10 @@ namespace UnityEngine
 
         // ---- input, fed by the host; it takes effect at the start of the next frame ----
 
-        /// <summary>A mouse click at a point of the screen (GUI coordinates: y grows downwards).</summary>
+        /// <summary>
+        /// A mouse click at a point of the screen (GUI coordinates: y grows downwards): the button
+        /// goes down in the next frame and up in the frame after.
+        /// </summary>
         public static void Click(float x, float y)
         {
             Input.Queue(() =>
@@ -236,8 +239,11 @@ namespace UnityEngine
                 Input.MoveMouse(new Vector2(x, y));
                 Input.Press("m:0");
                 Input.AddEvent(EventType.MouseDown, KeyCode.None, '\0');
-                Input.AddEvent(EventType.MouseUp, KeyCode.None, '\0');
-                Input.ReleaseNextFrame("m:0");
+                Input.NextFrame(() =>
+                {
+                    Input.Release("m:0");
+                    Input.AddEvent(EventType.MouseUp, KeyCode.None, '\0');
+                });
             });
         }
         public static void MoveMouse(float x, float y) { Input.Queue(() => Input.MoveMouse(new Vector2(x, y))); }

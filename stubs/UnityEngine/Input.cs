@@ -59,7 +59,15 @@ namespace UnityEngine
         public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
-        public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+        /// <summary>A set axis value, else the arrow (and WASD) keys for Horizontal and Vertical, as the default input settings map them.</summary>
+        public static float GetAxis(string name)
+        {
+            float v;
+            if (axes.TryGetValue(name, out v) && v != 0f) return v;
+            if (name == "Horizontal") return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
+            if (name == "Vertical") return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
+            return 0f;
+        }
         public static float GetAxisRaw(string name) { return GetAxis(name); }
         public static bool GetButton(string name) { return held.Contains("b:" + name); }
         public static bool GetButtonDown(string name) { return down.Contains("b:" + name); }
@@ -89,6 +97,7 @@ namespace UnityEngine
         internal static void Press(string id) { down.Add(id); held.Add(id); }
         internal static void Release(string id) { if (held.Remove(id)) up.Add(id); }
         internal static void ReleaseNextFrame(string id) { releases.Add(() => Release(id)); }
+        internal static void NextFrame(Action a) { releases.Add(a); }
         internal static void SetAxis(string name, float value) { axes[name] = value; }
         internal static void MoveMouse(Vector2 guiPosition)
         {

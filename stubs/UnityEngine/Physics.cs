@@ -93,7 +93,7 @@ namespace UnityEngine
                 foreach (Collider c in Physics.Solids(this))
                 {
                     Bounds o = c.bounds;
-                    if (!me.Intersects(o)) continue;
+                    if (!Physics.Overlap(me, o)) continue;
                     p = transform.position;
                     if (motion[a] > 0f) p[a] -= me.max[a] - o.min[a]; else p[a] += o.max[a] - me.min[a];
                     transform.position = p;
@@ -229,6 +229,13 @@ namespace UnityEngine
         static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
         internal static void Reset() { gravity = new Vector3(0f, -9.81f, 0f); groundHeight = 0f; ignoredLayers.Clear(); ignoredPairs.Clear(); touching.Clear(); }
+
+        /// <summary>Boxes that share volume; boxes that only touch (a floor under a foot) do not.</summary>
+        internal static bool Overlap(Bounds a, Bounds b)
+        {
+            const float e = 1e-4f;
+            return a.min.x < b.max.x - e && a.max.x > b.min.x + e && a.min.y < b.max.y - e && a.max.y > b.min.y + e && a.min.z < b.max.z - e && a.max.z > b.min.z + e;
+        }
 
         internal static Bounds WorldBounds(Transform t, Bounds local)
         {

@@ -1,0 +1,334 @@
+// The default level, "_FeudalJapan Exterior": a courtyard walked by naginata samurai. The hero
+// spawns at the gate, the camera pans over the yard, and two waves come: the first on a timer, the
+// second when the first is beaten or the hero runs to the back of the yard; beating the second
+// wins. It holds what the level's code looks for: the camera system, the navigation mesh and the
+// AI systems, the waves with their spawns, scoring, the HUD, music, sounds, help and pause.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static partial void BuildFeudalJapan()
+    {
+        Prefabs.Layers();
+        Physics.groundHeight = 0f;
+        Build.NewLayout();
+
+        // The yard's stone floor, just under the ground plane the hero stands on; enemies keep to
+        // it (AINavigation grounds on "surface") and pickups land on it.
+        GameObject ground = Build.Object("Ground", "Floor_Stone");
+        ground.layer = Prefabs.Surface;
+        BoxCollider floor = ground.AddComponent<BoxCollider>();
+        floor.center = new Vector3(0f, -0.51f, 10f);
+        floor.size = new Vector3(60f, 1f, 70f);
+        Build.Object("Environment", "Environment").AddComponent<Environment>().environmentType = Environment.EnvironmentType.outside;
+
+        NavigationMesh(new Vector3(-20f, 0f, -15f), 2, 2, 20f, 25f);
+
+        Transform spawn = Build.Object("PlayerSpawn", new Vector3(0f, 0f, -8f)).transform;
+        GameObject init = Build.Object("LevelInitialization");
+        AdditiveSceneLoader loader = init.AddComponent<AdditiveSceneLoader>();
+        loader.scenes = new List<string> { "_Achievements" };
+        PlayerPosition position = init.AddComponent<PlayerPosition>();
+        position.fallbackPrefab = Prefabs.Characters()[0];
+        position.spawnAt = spawn;
+        init.AddComponent<LevelInitialization>().initializers = new List<Initializer> { loader, position };
+
+        CameraSystem(spawn.position);
+
+        GameObject systems = Build.Object("AISystems");
+        systems.AddComponent<VisibilitySystem>();
+        systems.AddComponent<RangeSystem>();
+        MetaAI meta = Build.Object("MetaAI", "MetaAI").AddComponent<MetaAI>();
+        meta.maxInMelee = 2;
+        meta.minFighters = 2;
+        Build.Object("FlockManager", "FlockManager").AddComponent<FlockManager>();
+        FlockCreator flock = Build.Object("FlockCreator", "FlockCreator").AddComponent<FlockCreator>();
+
+        Waves(flock);
+        Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
+
+        Prefabs.Pickup(PickupItem.Type.cherry, new Vector3(-12f, 0.5f, 0f));
+        Prefabs.Pickup(PickupItem.Type.shield, new Vector3(12f, 0.5f, 0f));
+
+        GameObject music = Build.Object("Music", "Music");
+        Music m = music.AddComponent<Music>();
+        m.clipName = "music_feudaljapan";
+        m.streams = new List<string> { "ambience", "battle" };
+        music.AddComponent<PlayMusicTrackOnStartLevel>().streamName = "ambience";
+
+        LevelGui();
+    }
+
+    /// <summary>
+    /// A mesh of columns x rows rectangles from a corner, with the corners shared between
+    /// neighbours, as children of the mesh object.
+    /// </summary>
+    static NavigationMesh NavigationMesh(Vector3 from, int columns, int rows, float width, float depth)
+    {
+        GameObject go = Build.Object("NavigationMesh");
+        Transform[,] corners = new Transform[columns + 1, rows + 1];
+        for (int x = 0; x <= columns; x++)
+            for (int z = 0; z <= rows; z++)
+                corners[x, z] = Build.Object("Corner " + x + "," + z, from + new Vector3(x * width, 0f, z * depth), null, go.transform).transform;
+        List<NavigationPolygon> polygons = new List<NavigationPolygon>();
+        for (int x = 0; x < columns; x++)
+            for (int z = 0; z < rows; z++)
+                polygons.Add(new NavigationPolygon { corners = new[] { corners[x, z], corners[x + 1, z], corners[x + 1, z + 1], corners[x, z + 1] } });
+        NavigationMesh mesh = go.AddComponent<NavigationMesh>();
+        mesh.polygons = polygons.ToArray();
+        return mesh;
+    }
+
+    /// <summary>A camera node looking from a point at another.</summary>
+    static Transform Node(string name, Transform parent, Vector3 at, Vector3 lookAt)
+    {
+        Transform t = Build.Object(name, at, null, parent).transform;
+        t.forward = lookAt - at;
+        return t;
+    }
+
+    static CameraPanToTarget Pan(string name, Transform parent, Vector3 from, Vector3 to, Vector3 lookAt, float time)
+    {
+        GameObject go = Build.Object(name, null, parent);
+        CameraPanToTarget pan = go.AddComponent<CameraPanToTarget>();
+        pan.startNode = Node("StartNode", go.transform, from, lookAt);
+        pan.targetNode = Node("TargetNode", go.transform, to, lookAt);
+        pan.tweenTime = time;
+        return pan;
+    }
+
+    /// <summary>
+    /// The camera rig: control, shake, hit-stop, the intro director with two pans over the yard,
+    /// the follow camera behind the hero, the special-move shot, occluder fading and the camera.
+    /// </summary>
+    static void CameraSystem(Vector3 spawn)
+    {
+        GameObject rig = Build.Object("CameraSystem", "CameraSystem");
+        CameraControl control = rig.AddComponent<CameraControl>();
+        rig.AddComponent<CameraShaker>();
+        rig.AddComponent<CameraFreezer>();
+        rig.AddComponent<ObjectFading>().transparentMaterial = new Material(Shader.Find("Transparent/Diffuse")) { name = "occluder_fade" };
+        CameraSingleAngle follow = rig.AddComponent<CameraSingleAngle>();
+        follow.offsetClose = new Vector3(0f, 4f, -7f);
+        follow.offsetFar = new Vector3(0f, 6f, -11f);
+        follow.lookOffset = new Vector3(0f, 0.5f, 0f);
+        control.startScript = follow;
+        CameraCharacterAnimated special = rig.AddComponent<CameraCharacterAnimated>();
+
+        // The camera starts behind the gate looking into the yard (the hero's axes follow it).
+        GameObject cam = Build.Object("Main Camera", spawn + new Vector3(0f, 4f, -7f), "MainCamera", rig.transform);
+        cam.transform.forward = spawn + new Vector3(0f, 1f, 6f) - cam.transform.position;
+        Camera camera = cam.AddComponent<Camera>();
+        camera.fieldOfView = 50f;
+        cam.AddComponent<AudioListener>();
+        MonochromeEffect monochrome = cam.AddComponent<MonochromeEffect>();
+        monochrome.shader = Shader.Find("Hidden/Sepiatone Effect");
+
+        CameraDirector director = rig.AddComponent<CameraDirector>();
+        director.introPans = new List<CameraPanToTarget>
+        {
+            Pan("IntroPan1", rig.transform, new Vector3(-18f, 12f, 30f), new Vector3(18f, 12f, 30f), new Vector3(0f, 0f, 15f), 3f),
+            Pan("IntroPan2", rig.transform, new Vector3(0f, 8f, 25f), spawn + new Vector3(0f, 4f, -7f), spawn, 3f),
+        };
+        director.mainScript = follow;
+        director.specialMoveScript = special;
+        director.monochrome = monochrome;
+        director.sendStartEventAfterPans = true;
+
+        // Victory walks the hero out of the gate while the camera pans after.
+        Victory victory = Build.Object("Victory").AddComponent<Victory>();
+        victory.exitPositionA = Build.Object("ExitA", spawn + new Vector3(0f, 0f, 2f)).transform;
+        victory.exitPositionB = Build.Object("ExitB", spawn + new Vector3(0f, 0f, -6f)).transform;
+        victory.pan = Pan("VictoryPan", rig.transform, spawn + new Vector3(4f, 3f, 6f), spawn + new Vector3(0f, 8f, 12f), spawn, 5f);
+    }
+
+    /// <summary>
+    /// Two waves of naginata samurai. The first starts 4 seconds into the level; the second when
+    /// the first is beaten or the hero reaches the back of the yard. Each ends when all its
+    /// samurai are dead. Battle music comes in with the first.
+    /// </summary>
+    static void Waves(FlockCreator flock)
+    {
+        GameObject go = Build.Object("WaveManager", "WaveManager");
+        WaveManager manager = go.AddComponent<WaveManager>();
+        SpawnManager spawner = go.AddComponent<SpawnManager>();
+        spawner.flockCreator = flock;
+        manager.spawnManager = spawner;
+        manager.prefabs = new List<AIObject> { Prefabs.NaginataSamurai().GetComponent<AIObject>() };
+        manager.startSounds = new[] { "gong" };
+
+        SpawnGroup yard = SpawnGroup("SpawnGroup Yard", new Vector3(-8f, 0f, 20f), new Vector3(8f, 0f, 20f), new Vector3(0f, 0f, 26f));
+        SpawnGroup back = SpawnGroup("SpawnGroup Back", new Vector3(-14f, 0f, 30f), new Vector3(14f, 0f, 30f), new Vector3(0f, 0f, 32f));
+        spawner.groups = new List<SpawnGroup> { yard, back };
+        manager.defaultSpawnGroup = yard;
+
+        GameObject gate = Build.Object("WaveTrigger BackGate", new Vector3(0f, 1f, 31f));
+        gate.layer = Prefabs.Trigger;
+        BoxCollider box = gate.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(40f, 2f, 4f);
+        WaveTrigger trigger = gate.AddComponent<WaveTrigger>();
+
+        Wave first = Wave("Yard", yard, 2);
+        WaveCondition timer = new WaveCondition(WaveConditionType.Timer, first);
+        timer.timer.time = 4f;
+        first.startConditions.Add(timer);
+        first.completeConditions.Add(AllKilled(first));
+
+        Wave second = Wave("Back", back, 3);
+        WaveCondition afterFirst = new WaveCondition(WaveConditionType.WavesCompleted, second);
+        afterFirst.wavesCompleted.waves[0] = first;
+        second.startConditions.Add(afterFirst);
+        WaveCondition byGate = new WaveCondition(WaveConditionType.Triggers, second);
+        byGate.triggers.triggers.Add(trigger);
+        second.startConditions.Add(byGate);
+        second.completeConditions.Add(AllKilled(second));
+        manager.waves = new List<Wave> { first, second };
+
+        GameObject events = Build.Object("WaveEvents");
+        events.AddComponent<WaveEvents>();
+        WaveEvent battle = Build.Object("BattleMusic", null, events.transform).AddComponent<WaveEvent>();
+        battle.waveNumber = 1;
+        battle.startMode = WaveEvent.StartEvent.waveStarts;
+        battle.action = TriggerAction.activate;
+        TriggerStreamedMusicTrack track = battle.gameObject.AddComponent<TriggerStreamedMusicTrack>();
+        track.streamName = "battle";
+        battle.triggeredEvents = new TriggeredEvent[] { track };
+    }
+
+    static SpawnGroup SpawnGroup(string name, params Vector3[] points)
+    {
+        GameObject go = Build.Object(name);
+        SpawnGroup group = go.AddComponent<SpawnGroup>();
+        group.Init();
+        foreach (Vector3 p in points)
+        {
+            // Spawned samurai face the gate the hero comes in by.
+            Transform t = Build.Object("SpawnPoint", p, null, go.transform).transform;
+            t.forward = Vector3.back;
+            group.points.Add(t);
+        }
+        return group;
+    }
+
+    static Wave Wave(string label, SpawnGroup group, int samurai)
+    {
+        Wave wave = ScriptableObject.CreateInstance<Wave>();
+        wave.name = label;
+        wave.label = label;
+        wave.spawnGroup = group;
+        wave.spawnData = new List<WaveManager.WaveSpawnData> { new WaveManager.WaveSpawnData { prefabIndex = 0, number = samurai } };
+        return wave;
+    }
+
+    static WaveCondition AllKilled(Wave wave)
+    {
+        WaveCondition killed = new WaveCondition(WaveConditionType.PercentKilled, wave);
+        killed.percentKilled.progress = 1f;
+        return killed;
+    }
+
+    /// <summary>
+    /// The 2D layer of the level: layout, styles, translations, the sounds, the HUD with its
+    /// icons, the text generator, the help overlay with the pause, and the HUD's audio buttons.
+    /// </summary>
+    static void LevelGui()
+    {
+        GameObject gui = Gui();
+        LevelSounds(gui);
+
+        GameObject textGen = Build.Object("TextGenerator", "TextGenerator");
+        textGen.layer = Prefabs.TextGeneratorLayer;
+        Camera textCam = textGen.AddComponent<Camera>();
+        textCam.targetTexture = new RenderTexture(512, 128, 0) { name = "textgenerator" };
+        textCam.cullingMask = 1 << Prefabs.TextGeneratorLayer;
+        textGen.AddComponent<TextGenerator>().font = Build.Font;
+
+        GameObject go = Build.Object("HUD", "HUD");
+        HUD hud = go.AddComponent<HUD>();
+        hud.portrait = Icon(go, "PORTRAIT", null);
+        hud.nameTag = Icon(go, "NAMETAG", null);
+        hud.healthBar = Icon(go, "HEALTHBAR", "hud_health");
+        hud.rageBar = Icon(go, "RAGEBAR", "hud_rage");
+        hud.rageHighlightBar = Icon(go, "RAGEBAR_HIGHLIGHT", "hud_rage_highlight");
+        hud.rageHighlightBar.alpha = 0f;
+        hud.bloodOverlay = Icon(go, "BLOOD", "hud_blood");
+        hud.scoreText = Icon(go, "SCORE_TEXT", null);
+        hud.waveBG = Icon(go, "WAVE_BG", "hud_wave_bg");
+        hud.waveText = Icon(go, "WAVE_TEXT", null);
+        hud.readyText = Icon(go, "READY", null);
+        hud.notify = Icon(go, "NOTIFY", null);
+        hud.notify.alpha = 0f;
+        hud.flames = Icon(go, null, null);
+        hud.flames.alpha = 0f;
+        hud.flames.frames = new[] { Build.Texture("hud_flames_0"), Build.Texture("hud_flames_1"), Build.Texture("hud_flames_2"), Build.Texture("hud_flames_3") };
+        hud.flames.texture = hud.flames.frames[0];
+        hud.achievementBG = Icon(go, "ACHIEVEMENT_BG", "hud_achievement_bg");
+        hud.achievementIcon = Icon(go, "ACHIEVEMENT_ICON", "hud_achievement_icon");
+        hud.achievementTitle = Icon(go, "ACHIEVEMENT_TITLE", null);
+        hud.achievementName = Icon(go, "ACHIEVEMENT_NAME", null);
+        hud.scoreDigits = new HUDIcon[6];
+        for (int i = 0; i < hud.scoreDigits.Length; i++)
+        {
+            hud.scoreDigits[i] = Icon(go, "SCORE_DIGIT" + i, null);
+            hud.scoreDigits[i].frames = Prefabs.Digits();
+        }
+
+        AudioVideoButtonsHUD av = go.AddComponent<AudioVideoButtonsHUD>();
+        av.btn_fullScreen = Icon(go, "FULLSCREEN_ICON", null);
+        av.btn_help = Icon(go, "HELP_ICON", "icon_help");
+        av.btn_audio = Icon(go, "SOUND_ICON", "icon_audio_on");
+        av.icon_goFullScreen = Build.Texture("icon_fullscreen");
+        av.icon_goWindowed = Build.Texture("icon_windowed");
+        av.icon_audioOn = Build.Texture("icon_audio_on");
+        av.icon_audioOff = Build.Texture("icon_audio_off");
+        av.icon_audioSfx = Build.Texture("icon_audio_sfx");
+        av.icon_help = Build.Texture("icon_help");
+
+        Build.Elements("PORTRAIT", "NAMETAG", "HEALTHBAR", "RAGEBAR", "RAGEBAR_HIGHLIGHT", "FLAMES", "BLOOD", "SCORE_TEXT",
+            "SCORE_DIGIT5", "SCORE_DIGIT4", "SCORE_DIGIT3", "SCORE_DIGIT2", "SCORE_DIGIT1", "SCORE_DIGIT0",
+            "WAVE_BG", "WAVE_TEXT", "READY", "NOTIFY", "ACHIEVEMENT_BG", "ACHIEVEMENT_ICON", "ACHIEVEMENT_TITLE", "ACHIEVEMENT_NAME",
+            "FULLSCREEN_ICON", "HELP_ICON", "SOUND_ICON",
+            "FLOATER_TEXT", "FLOATER_TEXT_BIG", "FLOATER_DIGIT4", "FLOATER_DIGIT3", "FLOATER_DIGIT2", "FLOATER_DIGIT1", "FLOATER_DIGIT0",
+            "FLOATER_DIGIT4_BIG", "FLOATER_DIGIT3_BIG", "FLOATER_DIGIT2_BIG", "FLOATER_DIGIT1_BIG", "FLOATER_DIGIT0_BIG");
+
+        Help();
+        Build.Object("PauseMenu", "Pause").AddComponent<PauseMenu>();
+    }
+
+    /// <summary>One HUD image, drawn at its layout element (or where its owner puts it).</summary>
+    static HUDIcon Icon(GameObject hud, string identifier, string texture)
+    {
+        HUDIcon icon = Build.Object(identifier ?? "Icon", null, hud.transform).AddComponent<HUDIcon>();
+        icon.identifier = identifier ?? "";
+        if (texture != null) icon.texture = Build.Texture(texture);
+        return icon;
+    }
+
+    /// <summary>Every sound id the level's code plays, each on the channel its clip's name gives.</summary>
+    static void LevelSounds(GameObject go)
+    {
+        string[] ids =
+        {
+            // menus and help
+            "btn_over", "btn_next", "btn_back",
+            // the HUD, waves and pickups
+            "heartbeat", "popupgeneric", "gong", "pickuphealth", "pickupshield",
+            // the hero
+            "powerdroponfloor", "special_babydoll_fly", "propelhitimpact", "SwordFireStart", "SwordFireStart2", "firecrackle",
+            "footstep_stone1", "footstep_stone2", "footstep_wood1", "impact_flesh", "block_metal", "sword_swing",
+            // the samurai
+            "samurai_attack", "samurai_hurt1", "samurai_hurt2", "samurai_death",
+        };
+        List<string> all = new List<string>(ids);
+        foreach (string key in Prefabs.characterKeys)
+            all.AddRange(new[] { "attack_" + key, "hurt_" + key, "death_" + key, "jump_" + key });
+        ManagedAudio audio = go.AddComponent<ManagedAudio>();
+        List<AudioElement> list = new List<AudioElement>();
+        foreach (string id in all)
+            list.Add(new AudioElement { name = id, clip = Build.Clip("sfx_" + id, id == "heartbeat" ? 1f : 0.5f) });
+        list.Add(new AudioElement { name = "music_feudaljapan", clip = Build.Clip("music_feudaljapan", 60f) });
+        audio.elements = list.ToArray();
+    }
+}
