@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Prefabs
+public static partial class Prefabs
 {
     /// <summary>The characters in CharBlueprint's id order.</summary>
     public static readonly string[] characterKeys = { "babydoll", "sweetpea", "rocket", "amber", "blondie" };
