@@ -88,7 +88,8 @@ public static class Program
                 go.SendMessage(p[2], p.Length > 3 ? string.Join(" ", p, 3, p.Length - 3) : null, SendMessageOptions.DontRequireReceiver);
                 return "sent";
             case "screen":
-                return string.Join(System.Environment.NewLine, Engine.screen.ConvertAll(g => g.ToString()));
+                List<GUIRecord> shown = Engine.screen.FindAll(g => !string.IsNullOrEmpty(g.text) || !string.IsNullOrEmpty(g.texture));
+                return string.Join(System.Environment.NewLine, shown.ConvertAll(g => g.ToString()));
             case "scene": return Application.loadedLevelName;
             case "log":
                 int from = Math.Max(0, Engine.log.Count - (p.Length > 1 ? int.Parse(p[1]) : 20));

@@ -25,6 +25,8 @@ public static partial class Scenes
         Engine.RegisterScene("_Achievements", () => BuildAchievements());
         Engine.RegisterScene(FeudalJapan, () => BuildFeudalJapan());
         Engine.RegisterScene(Train, () => BuildTrain());
+        // The train level goes on in a scene of its own, which CutSceneTrainEnds loads by name.
+        Engine.RegisterScene(TrainInterior, BuildTrainInterior);
     }
 
     // Each of these is built in a file of its own (Scenes.<name>.cs).

@@ -168,6 +168,7 @@ public class LevelLoading : MonoBehaviour
         {
             SceneLoader.FadeAndLoadScene(this.sceneToLoad, 0.5f, 0.5f);
             Music.Destroy();
+            MenuMusic.FadeOut(0.5f);
             completed = true;
         }
     }

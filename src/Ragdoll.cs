@@ -87,7 +87,7 @@ public class Ragdoll {
             if (candidate == null) { continue; }
             candidate.position = node.position;
             candidate.rotation = node.rotation;
-            Rigidbody b = to.rigidbody;
+            Rigidbody b = candidate.rigidbody;
             if (b != null) {
                 // Velocity is movement over the frame minus the parent's movement, divided by dt.
                 // Example: a bone that moved 0.5 while the parent moved 0.2, with dt 0.02, gives

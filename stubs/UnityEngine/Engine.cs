@@ -192,6 +192,8 @@ namespace UnityEngine
             }
             CallAll("Update");
             foreach (Object a in Object.FindObjectsOfType(typeof(Animation))) if (((Animation)a).enabled) ((Animation)a).Tick();
+            foreach (Object e in Object.FindObjectsOfType(typeof(ParticleEmitter))) ((ParticleEmitter)e).Tick(Time.deltaTime);
+            foreach (Object p in Object.FindObjectsOfType(typeof(ParticleAnimator))) ((ParticleAnimator)p).Tick();
             foreach (Invocation inv in invokes.ToArray())
             {
                 if (inv.at > Time.time || !invokes.Contains(inv)) continue;

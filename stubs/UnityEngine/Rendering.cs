@@ -428,7 +428,8 @@ namespace UnityEngine
     public class GUIElement : Behaviour
     {
         public Rect GetScreenRect(Camera camera) { return GetScreenRect(); }
-        public Rect GetScreenRect() { return new Rect(transform.position.x * Screen.width, (1f - transform.position.y) * Screen.height, 0f, 0f); }
+        /// <summary>Where the element sits on the screen (its position in 0..1 viewport units), sized by its content.</summary>
+        public virtual Rect GetScreenRect() { return new Rect(transform.position.x * Screen.width, transform.position.y * Screen.height, 0f, 0f); }
         public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
     }
 
@@ -443,6 +444,17 @@ namespace UnityEngine
         public TextAlignment alignment;
         public Vector2 pixelOffset;
         public float lineSpacing = 1f;
+
+        /// <summary>An estimate, as GUIStyle.CalcSize makes: 0.6 of the font size a character, 1.2 a line.</summary>
+        public override Rect GetScreenRect()
+        {
+            Rect r = base.GetScreenRect();
+            string[] lines = (text ?? "").Split('\n');
+            int longest = 0;
+            foreach (string l in lines) longest = Math.Max(longest, l.Length);
+            float size = fontSize > 0 ? fontSize : font != null && font.fontSize > 0 ? font.fontSize : 13;
+            return new Rect(r.x + pixelOffset.x, r.y + pixelOffset.y, longest * size * 0.6f, lines.Length * size * 1.2f * lineSpacing);
+        }
     }
 
     public class GUITexture : GUIElement
@@ -468,7 +480,7 @@ namespace UnityEngine
         public Particle[] particles = new Particle[0];
 
         public int particleCount { get { return particles.Length; } }
-        public void Emit() { Emit((int)Random.Range(minEmission, maxEmission)); }
+        public void Emit() { Emit((int)((minEmission + maxEmission) * 0.5f)); }
         public void Emit(int count)
         {
             Particle[] more = new Particle[count];
@@ -488,10 +500,40 @@ namespace UnityEngine
             particles = all;
         }
         public void ClearParticles() { particles = new Particle[0]; }
+
+        [NonSerialized] float toEmit;
+        [NonSerialized] internal bool hadParticles;
+
+        /// <summary>Each frame: emits at its rate while emit is on, moves the particles and lets them run out of energy.</summary>
+        internal void Tick(float dt)
+        {
+            if (enabled && emit)
+            {
+                toEmit += (minEmission + maxEmission) * 0.5f * dt;
+                if (toEmit >= 1f) { Emit((int)toEmit); toEmit -= (int)toEmit; }
+            }
+            List<Particle> alive = new List<Particle>(particles.Length);
+            foreach (Particle p in particles)
+            {
+                Particle q = p;
+                q.energy -= dt;
+                q.position += q.velocity * dt;
+                if (q.energy > 0f) alive.Add(q);
+            }
+            hadParticles |= particles.Length > 0;
+            particles = alive.ToArray();
+        }
     }
 
     public class ParticleAnimator : Component
     {
+        /// <summary>Destroys the object once its emitter has stopped and its last particle is gone.</summary>
+        internal void Tick()
+        {
+            ParticleEmitter e = GetComponent<ParticleEmitter>();
+            if (autodestruct && e != null && e.hadParticles && !e.emit && e.particles.Length == 0) Destroy(gameObject);
+        }
+
         public bool autodestruct, doesAnimateColor = true;
         public Color[] colorAnimation = new Color[5];
         public Vector3 force, rndForce, worldRotationAxis, localRotationAxis;
