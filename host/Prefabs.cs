@@ -183,6 +183,7 @@ public static partial class Prefabs
             foreach (string attack in new[] { "attack1", "attack2" })
                 events.Add(attack, 0.05f, "PlayAttackSound").Add(attack, 0.2f, "StartTrailRender").Add(attack, 0.5f, "StopTrailRender");
             events.Add("special1", 0.5f, "ShakeCamera").Add("special2", 0.5f, "ShakeCamera");
+            PlayerWeapons(key, control, events);
             return go;
         });
     }
@@ -253,6 +254,7 @@ public static partial class Prefabs
             HitBox(go, "NaginataCollider", CharacterAttackState.ColliderType.weapon, new Vector3(0f, 1f, 1.75f), new Vector3(0.8f, 1f, 2.5f));
             Transform head = Bone(go, "Bip01 Head", new Vector3(0f, 1.8f, 0f));
             Transform foot = Bone(go, "Bip01 L Foot", new Vector3(0f, 0.1f, 0f));
+            go.AddComponent<HeadLink>().head = head;
 
             go.AddComponent<Character>();
             CharacterStats stats = go.AddComponent<CharacterStats>();

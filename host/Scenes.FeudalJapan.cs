@@ -1,8 +1,10 @@
-// The default level, "_FeudalJapan Exterior": a courtyard walked by naginata samurai. The hero
-// spawns at the gate, the camera pans over the yard, and two waves come: the first on a timer, the
-// second when the first is beaten or the hero runs to the back of the yard; beating the second
-// wins. It holds what the level's code looks for: the camera system, the navigation mesh and the
-// AI systems, the waves with their spawns, scoring, the HUD, music, sounds, help and pause.
+// The default level, "_FeudalJapan Exterior": a courtyard walked by samurai. The hero spawns at
+// the gate, the camera pans over the yard, and two waves come: the first on a timer, the second
+// (with an archer and a minigun samurai) when the first is beaten or the hero runs to the back of
+// the yard; beating the second wins. Powder barrels, a burning side alley with an arrow trap, a
+// catapult and a portcullis at the back gate stand about. It holds what the level's code looks
+// for: the camera system, the navigation mesh and the AI systems, the waves with their spawns,
+// scoring, the HUD, music, sounds, help and pause.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -45,7 +47,7 @@ public static partial class Scenes
         Build.Object("FlockManager", "FlockManager").AddComponent<FlockManager>();
         FlockCreator flock = Build.Object("FlockCreator", "FlockCreator").AddComponent<FlockCreator>();
 
-        Waves(flock);
+        WaveEvents events = Waves(flock);
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
 
         Prefabs.Pickup(PickupItem.Type.cherry, new Vector3(-12f, 0.5f, 0f));
@@ -58,6 +60,7 @@ public static partial class Scenes
         music.AddComponent<PlayMusicTrackOnStartLevel>().streamName = "ambience";
 
         LevelGui();
+        Hazards(events);
     }
 
     /// <summary>
@@ -144,18 +147,24 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// Two waves of naginata samurai. The first starts 4 seconds into the level; the second when
-    /// the first is beaten or the hero reaches the back of the yard. Each ends when all its
-    /// samurai are dead. Battle music comes in with the first.
+    /// Two waves: two naginata samurai, then a samurai, an archer and a minigun samurai. The
+    /// first starts 4 seconds into the level; the second when the first is beaten or the hero
+    /// reaches the back of the yard. Each ends when all its enemies are dead. Battle music comes
+    /// in with the first.
     /// </summary>
-    static void Waves(FlockCreator flock)
+    static WaveEvents Waves(FlockCreator flock)
     {
         GameObject go = Build.Object("WaveManager", "WaveManager");
         WaveManager manager = go.AddComponent<WaveManager>();
         SpawnManager spawner = go.AddComponent<SpawnManager>();
         spawner.flockCreator = flock;
         manager.spawnManager = spawner;
-        manager.prefabs = new List<AIObject> { Prefabs.NaginataSamurai().GetComponent<AIObject>() };
+        manager.prefabs = new List<AIObject>
+        {
+            Prefabs.NaginataSamurai().GetComponent<AIObject>(),
+            Prefabs.Archer().GetComponent<AIObject>(),
+            Prefabs.MinigunSamurai().GetComponent<AIObject>(),
+        };
         manager.startSounds = new[] { "gong" };
 
         SpawnGroup yard = SpawnGroup("SpawnGroup Yard", new Vector3(-8f, 0f, 20f), new Vector3(8f, 0f, 20f), new Vector3(0f, 0f, 26f));
@@ -176,7 +185,7 @@ public static partial class Scenes
         first.startConditions.Add(timer);
         first.completeConditions.Add(AllKilled(first));
 
-        Wave second = Wave("Back", back, 3);
+        Wave second = Wave("Back", back, 1, 1, 1);
         WaveCondition afterFirst = new WaveCondition(WaveConditionType.WavesCompleted, second);
         afterFirst.wavesCompleted.waves[0] = first;
         second.startConditions.Add(afterFirst);
@@ -187,7 +196,7 @@ public static partial class Scenes
         manager.waves = new List<Wave> { first, second };
 
         GameObject events = Build.Object("WaveEvents");
-        events.AddComponent<WaveEvents>();
+        WaveEvents waveEvents = events.AddComponent<WaveEvents>();
         WaveEvent battle = Build.Object("BattleMusic", null, events.transform).AddComponent<WaveEvent>();
         battle.waveNumber = 1;
         battle.startMode = WaveEvent.StartEvent.waveStarts;
@@ -195,6 +204,70 @@ public static partial class Scenes
         TriggerStreamedMusicTrack track = battle.gameObject.AddComponent<TriggerStreamedMusicTrack>();
         track.streamName = "battle";
         battle.triggeredEvents = new TriggeredEvent[] { track };
+        return waveEvents;
+    }
+
+    /// <summary>
+    /// What stands about the yard: two powder barrels by the left wall, the right side alley
+    /// behind a fire wall (burning from the start until the first wave is beaten) with an arrow
+    /// trap in it, a catapult that lobs a fireball at the back left corner when the hero is there,
+    /// and a portcullis that slams down across the back gate when the hero reaches it and rises
+    /// when the last wave is beaten.
+    /// </summary>
+    static void Hazards(WaveEvents events)
+    {
+        Prefabs.Barrel(new Vector3(-12f, 0f, 14f));
+        Prefabs.Barrel(new Vector3(-13.2f, 0f, 15.4f));
+
+        FireObstacle fire = Prefabs.FireWall(new Vector3(15f, 0f, 0f), 6, new Vector3(0f, 0f, 1.5f));
+        TriggerEventOnStartLevel lit = fire.gameObject.AddComponent<TriggerEventOnStartLevel>();
+        lit.triggerEvent = fire;
+        lit.action = TriggerAction.activate;
+        WaveEventFor(events, "PutOutFire", 1, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, fire);
+
+        ArrowVolley volley = Build.Object("ArrowTrap", new Vector3(19.5f, 5f, 4f)).AddComponent<ArrowVolley>();
+        foreach (float z in new[] { -3f, 0f, 3f })
+        {
+            ArrowSpawner spawner = Build.Object("ArrowSpawner", null, volley.transform).AddComponent<ArrowSpawner>();
+            spawner.transform.localPosition = new Vector3(0f, 0f, z);
+            spawner.transform.forward = new Vector3(-1f, -1.5f, 0f);
+            spawner.arrowPrefab = Prefabs.Arrow();
+        }
+        TriggerZone("ArrowTrapTrigger", new Vector3(17.5f, 1f, 4f), new Vector3(5f, 2f, 10f), volley, TriggerAction.activate, false);
+
+        LaunchFireball catapult = Build.Object("Catapult", new Vector3(-10f, 0.5f, 45f)).AddComponent<LaunchFireball>();
+        catapult.fireballPrefab = Prefabs.Fireball();
+        catapult.target = Build.Object("CatapultTarget", new Vector3(-17.5f, 0f, 29.5f)).transform;
+        TriggerZone("CatapultTrigger", catapult.target.position + Vector3.up, new Vector3(5f, 2f, 11f), catapult, TriggerAction.activate, false);
+
+        Portcullis gate = Prefabs.Portcullis(new Vector3(0f, 0f, 36f), 8f);
+        TriggerZone("PortcullisTrigger", new Vector3(0f, 1f, 33f), new Vector3(8f, 2f, 2f), gate, TriggerAction.activate, true);
+        WaveEventFor(events, "RaiseGate", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, gate);
+    }
+
+    /// <summary>A box the hero walks into to set off an event.</summary>
+    static TriggerEventOnTrigger TriggerZone(string name, Vector3 at, Vector3 size, TriggeredEvent triggered, TriggerAction action, bool once)
+    {
+        GameObject go = Build.Object(name, at);
+        go.layer = Prefabs.Trigger;
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = size;
+        TriggerEventOnTrigger trigger = go.AddComponent<TriggerEventOnTrigger>();
+        trigger.triggerEvent = triggered;
+        trigger.action = action;
+        trigger.triggerOnce = once;
+        return trigger;
+    }
+
+    static WaveEvent WaveEventFor(WaveEvents events, string name, int wave, WaveEvent.StartEvent mode, TriggerAction action, TriggeredEvent triggered)
+    {
+        WaveEvent e = Build.Object(name, null, events.transform).AddComponent<WaveEvent>();
+        e.waveNumber = wave;
+        e.startMode = mode;
+        e.action = action;
+        e.triggeredEvents = new[] { triggered };
+        return e;
     }
 
     static SpawnGroup SpawnGroup(string name, params Vector3[] points)
@@ -212,13 +285,16 @@ public static partial class Scenes
         return group;
     }
 
-    static Wave Wave(string label, SpawnGroup group, int samurai)
+    /// <summary>A wave of so many of each of the wave manager's prefabs, in its order.</summary>
+    static Wave Wave(string label, SpawnGroup group, params int[] numbers)
     {
         Wave wave = ScriptableObject.CreateInstance<Wave>();
         wave.name = label;
         wave.label = label;
         wave.spawnGroup = group;
-        wave.spawnData = new List<WaveManager.WaveSpawnData> { new WaveManager.WaveSpawnData { prefabIndex = 0, number = samurai } };
+        wave.spawnData = new List<WaveManager.WaveSpawnData>();
+        for (int i = 0; i < numbers.Length; i++)
+            if (numbers[i] > 0) wave.spawnData.Add(new WaveManager.WaveSpawnData { prefabIndex = i, number = numbers[i] });
         return wave;
     }
 
@@ -322,6 +398,7 @@ public static partial class Scenes
             "samurai_attack", "samurai_hurt1", "samurai_hurt2", "samurai_death",
         };
         List<string> all = new List<string>(ids);
+        all.AddRange(Prefabs.weaponSounds);
         foreach (string key in Prefabs.characterKeys)
             all.AddRange(new[] { "attack_" + key, "hurt_" + key, "death_" + key, "jump_" + key });
         ManagedAudio audio = go.AddComponent<ManagedAudio>();

@@ -127,7 +127,7 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 			if(!block && !tossing) {
 				ai.navigation.useCustomRotation = false;
 				ai.navigation.FocusOff();
-				yield return ai.motion.SetRangedTargetWhileScanning(ai.targetNavigator, shootingRange, stopRunningRange, AIMoveType.walk, ai.motion.isStuck);
+				yield return ai.motion.SetRangedTargetWhileScanning(ai.targetNavigator, shootingRange, stopRunningRange, AIMoveType.walk, !ai.motion.isStuck);
 			}
 			else
 				yield return null;

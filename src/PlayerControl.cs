@@ -506,7 +506,7 @@ public class PlayerControl : MonoBehaviour {
 		string nextAnim;
 		if (extendedAttack && anim[followUpAttackAnimation] != null && !interruptAttackImpl) {
 			anim.CrossFade(followUpAttackAnimation, 0f);
-			while (anim[followUpAttackAnimation].normalizedTime < 1f && !interruptAttackImpl) {
+			while (anim.IsPlaying(followUpAttackAnimation) && anim[followUpAttackAnimation].normalizedTime < 1f && !interruptAttackImpl) {
 				yield return null;
 			}
 			
@@ -517,7 +517,7 @@ public class PlayerControl : MonoBehaviour {
 		
 		anim.CrossFade(nextAnim, 0f);
 		character.attackState.StopAttack();
-		while (anim[nextAnim].normalizedTime < 1f && !interruptAttackImpl) {
+		while (anim.IsPlaying(nextAnim) && anim[nextAnim].normalizedTime < 1f && !interruptAttackImpl) {
 			yield return null;
 		}
 		

@@ -113,9 +113,8 @@ public class Portcullis : TriggeredEvent
 
 	void OpenGate ()
 	{
-		// This requires both flags, so an open during a close still starts; the two coroutines
-		// then move the gate together.
-		if (closing && opening) return;
+		// Either flag blocks, so an open is not started while the gate is still moving.
+		if (closing || opening) return;
 		
 		StartCoroutine ("DoOpenGate");
 	}

@@ -86,6 +86,9 @@ namespace UnityEngine
             {
                 int a = axis == 0 ? 1 : axis == 1 ? 0 : 2;   // vertical first, as a step onto the ground comes before sliding
                 if (motion[a] == 0f) continue;
+                // What already overlaps before the step (something that moved into the controller)
+                // does not push it: only what the step runs into does.
+                Bounds before = bounds;
                 Vector3 p = transform.position;
                 p[a] += motion[a];
                 transform.position = p;
@@ -93,7 +96,7 @@ namespace UnityEngine
                 foreach (Collider c in Physics.Solids(this))
                 {
                     Bounds o = c.bounds;
-                    if (!Physics.Overlap(me, o)) continue;
+                    if (!Physics.Overlap(me, o) || Physics.Overlap(before, o)) continue;
                     p = transform.position;
                     if (motion[a] > 0f) p[a] -= me.max[a] - o.min[a]; else p[a] += o.max[a] - me.min[a];
                     transform.position = p;

@@ -1,0 +1,231 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The default level as the host builds it, entered with a chosen hero, for the tests of what
+/// stands in it and what fights in it.
+/// </summary>
+public abstract class InLevelTest : ScreenTest
+{
+    protected GameObject player;
+    protected CharacterStats stats;
+
+    /// <summary>Boots, loads the level with this hero, skips the intro; the waves are stopped unless asked for.</summary>
+    protected void StartLevel(int character, bool waves = false)
+    {
+        BootInto("facebook=1&language=us", "_Menu_Main");
+        LevelLoading.levelInfo = Prefabs.Levels()[0];
+        LevelLoading.playerPrefab = Prefabs.Characters()[character];
+        Application.LoadLevel(Scenes.FeudalJapan);
+        Until(() => Application.loadedLevelName == Scenes.FeudalJapan);
+        Until(() => GameObject.FindWithTag("Player") != null);
+        player = GameObject.FindWithTag("Player");
+        stats = player.GetComponent<CharacterStats>();
+        PlayerControl control = player.GetComponent<PlayerControl>();
+        GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>().enabled = waves;
+        Until(() => !control.allowMovement);
+        Engine.Key("space");
+        Until(() => control.allowMovement);
+    }
+
+    /// <summary>Puts the hero somewhere, facing a direction.</summary>
+    protected void Place(Vector3 at, Vector3 facing)
+    {
+        player.transform.position = at;
+        player.transform.forward = facing;
+    }
+
+    protected static GameObject Spawn(GameObject prefab, Vector3 at, Vector3 facing)
+    {
+        return (GameObject)Object.Instantiate(prefab, at, Quaternion.LookRotation(facing));
+    }
+
+    protected static void Tap(string button)
+    {
+        Engine.PressButton(button);
+        Frames(1);
+        Engine.ReleaseButton(button);
+        Frames(1);
+    }
+
+    protected static T[] All<T>() where T : Object { return (T[])Object.FindObjectsOfType(typeof(T)); }
+}
+
+/// <summary>J21: what stands in the level, and the hero's own shockwave and thrown weapon.</summary>
+public class HazardTests : InLevelTest
+{
+    [Fact]
+    public void J21_ALethalBlowLightsABarrelWhoseBlastKillsASamuraiNearAndSetsOffTheOtherBarrel()
+    {
+        StartLevel(0);
+        ExplodingBarrel[] barrels = All<ExplodingBarrel>().OrderBy(b => b.transform.position.x).ToArray();
+        Assert.Equal(2, barrels.Length);
+        CharacterStats samurai = Spawn(Prefabs.NaginataSamurai(), new Vector3(-15f, 0f, 17f), Vector3.back).GetComponent<CharacterStats>();
+        ParticleEmitter spark = barrels[1].spark.GetComponent<ParticleEmitter>();
+        Frames(2);
+        Assert.False(spark.emit);
+
+        Place(new Vector3(-12f, 0f, 12f), Vector3.forward);
+        Frames(2);
+        Tap("Attack");
+        Until(() => spark.emit);
+        float lit = Time.time;
+        Until(() => !barrels[1]);
+        Assert.InRange(Time.time - lit, 3f, 3.3f);
+        Frames(30);
+        Assert.False(barrels[0]);
+        Assert.True(samurai.health <= 0);
+        Assert.Equal(100, stats.health);
+    }
+
+    [Fact]
+    public void TheFireWallBarsTheAlleyFromTheStartAndGoesOutWhenTheFirstWaveIsBeaten()
+    {
+        StartLevel(0, true);
+        FireObstacle fire = All<FireObstacle>().Single();
+        Frames(70);
+        Assert.All(fire.GetComponentsInChildren<ParticleEmitter>(), e => Assert.True(e.emit));
+        Assert.All(fire.GetComponentsInChildren<FireFlicker>(), f => Assert.Equal(1f, f.intensityFactor));
+        Place(new Vector3(12f, 0f, 4f), Vector3.right);
+        Engine.SetAxis("Horizontal", 1f);
+        Frames(60);
+        Assert.InRange(player.transform.position.x, 13f, 14.2f);
+        Engine.SetAxis("Horizontal", 0f);
+
+        WaveManager waves = GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>();
+        Until(() => All<AIObject>().Length == 2);
+        Frames(2);
+        foreach (AIObject samurai in All<AIObject>()) samurai.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
+        Until(() => waves[0].state == Wave.State.WaitingToRestart);
+        Frames(70);
+        Assert.All(fire.GetComponentsInChildren<ParticleEmitter>(), e => Assert.False(e.emit));
+        Assert.All(fire.GetComponentsInChildren<FireFlicker>(), f => Assert.Equal(0f, f.intensityFactor));
+        Engine.SetAxis("Horizontal", 1f);
+        Until(() => player.transform.position.x > 16f);
+        Engine.SetAxis("Horizontal", 0f);
+    }
+
+    [Fact]
+    public void TheArrowTrapLoosesAVolleyWhenTheHeroWalksIntoTheAlleyAndItsArrowsHarmHim()
+    {
+        StartLevel(0);
+        Place(new Vector3(17.5f, 0f, 4f), Vector3.right);
+        Until(() => All<Arrow>().Length > 0);
+        Until(() => stats.health < 100);
+        Assert.Equal(0, (100 - stats.health) % 10);
+        // Arrows that miss stick where they land and fade away.
+        Until(() => All<Arrow>().Length == 0);
+    }
+
+    [Fact]
+    public void ThePortcullisSlamsDownWhenTheHeroReachesTheBackGateAndIsHoistedWhenDeactivated()
+    {
+        StartLevel(0);
+        Portcullis gate = All<Portcullis>().Single();
+        Transform bars = gate.graphic.transform;
+        Frames(2);
+        Assert.Equal(14f, bars.position.y);
+        Assert.False(gate.graphic.GetComponent<Renderer>().enabled);
+        Assert.True(gate.collider.isTrigger);
+
+        Place(new Vector3(0f, 0f, 33f), Vector3.forward);
+        Until(() => gate.graphic.GetComponent<Renderer>().enabled);
+        Assert.False(gate.collider.isTrigger);
+        float bottom = 14f;
+        bool bounced = false;
+        for (int i = 0; i < 240; i++)
+        {
+            Frames(1);
+            bounced |= bars.position.y > bottom + 1e-4f;
+            bottom = Mathf.Min(bottom, bars.position.y);
+        }
+        Assert.True(bounced);
+        Assert.Equal(0f, bars.position.y);
+
+        // The last wave's end deactivates it: after a second it is hoisted, passable above 3 units.
+        gate.Deactivate();
+        Frames(90);
+        Assert.InRange(bars.position.y, 0.1f, 3f);
+        Assert.False(gate.collider.isTrigger);
+        Until(() => !gate.graphic.GetComponent<Renderer>().enabled);
+        Assert.Equal(14f, bars.position.y, 3);
+        Assert.True(gate.collider.isTrigger);
+    }
+
+    [Fact]
+    public void TheCatapultLobsAFireballOntoTheHeroInTheCornerThatHarmsHimAndBursts()
+    {
+        StartLevel(0);
+        Place(new Vector3(-17.5f, 0f, 29.5f), Vector3.forward);
+        Until(() => All<Fireball>().Length == 1);
+        Until(() => stats.health < 100);
+        Assert.Equal(70, stats.health);
+        Assert.Empty(All<Fireball>());
+    }
+
+    [Fact]
+    public void RocketsShockwaveStrikesTheEnemiesWithinEightPacesOfItAsACrash()
+    {
+        StartLevel(2);
+        Place(Vector3.zero, Vector3.forward);
+        Spawn(Prefabs.NaginataSamurai(), new Vector3(0f, 0f, 6f), Vector3.back);
+        HitLog side = Spawn(Prefabs.NaginataSamurai(), new Vector3(7f, 0f, 4f), Vector3.left).AddComponent<HitLog>();
+        HitLog far = Spawn(Prefabs.NaginataSamurai(), new Vector3(0f, 0f, 15f), Vector3.back).AddComponent<HitLog>();
+        stats.rage = 50;
+        Frames(2);
+        Tap("Special");
+        Until(() => All<ShockwaveAttack>().Length > 0);
+        Frames(2);
+        float damage = 20f * player.GetComponent<CharacterInformation>().attackFactor;
+        Assert.Contains(side.hits, h => h.type == Scoring.MoveType.crash && h.damage == damage);
+        Assert.Empty(far.hits);
+    }
+
+    [Fact]
+    public void BlondiesThrownWeaponFliesToTheTargetsHeadAndStrikesItForFiveHundred()
+    {
+        StartLevel(4);
+        Place(Vector3.zero, Vector3.forward);
+        CharacterStats samurai = Spawn(Prefabs.NaginataSamurai(), new Vector3(0f, 0f, 12f), Vector3.back).GetComponent<CharacterStats>();
+        samurai.maxHealth = 2000;
+        CameraControl cameras = GameObject.FindWithTag("CameraSystem").GetComponent<CameraControl>();
+        stats.rage = 100;
+        Frames(2);
+        Tap("Special");
+        Until(() => All<ThrowScript>().Length == 1);
+        ThrowScript thrown = All<ThrowScript>()[0];
+        Until(() => thrown.flying);
+        int before = samurai.health;
+        Assert.Same(thrown.switchTo, cameras.currentScript);
+        Until(() => samurai.health < before);
+        Assert.Equal(before - 500, samurai.health);
+        Assert.True((thrown.transform.position - samurai.GetComponent<HeadLink>().head.position).magnitude < 1f);
+        Until(() => !thrown);
+        Until(() => cameras.currentScript is CameraSingleAngle);
+    }
+
+    [Fact]
+    public void ABlowBreaksACrateIntoScatteringBoardsAndLeavesACherry()
+    {
+        StartLevel(0);
+        DestructableObject crate = Prefabs.Crate(new Vector3(0f, 0f, 2f));
+        int pickups = All<PickupItem>().Length;
+        Place(new Vector3(0f, 0f, 0f), Vector3.forward);
+        Frames(2);
+        Tap("Attack");
+        Until(() => !crate);
+        BreakStuff broken = All<BreakStuff>().Single();
+        Frames(2);
+        Assert.All(broken.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.velocity.sqrMagnitude > 0f));
+        Assert.Equal(pickups + 1, All<PickupItem>().Length);
+        Until(() => !broken);
+    }
+}
+
+/// <summary>Notes the blows its character takes.</summary>
+public class HitLog : MonoBehaviour
+{
+    public readonly System.Collections.Generic.List<CharacterAttackState.AttackType> hits = new System.Collections.Generic.List<CharacterAttackState.AttackType>();
+    void Hit(CharacterAttackState.AttackType blow) { hits.Add(blow); }
+}
