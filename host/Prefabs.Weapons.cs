@@ -21,7 +21,7 @@ public static partial class Prefabs
 
     // ---- the other enemies ----
 
-    static readonly string[] shooterLoops = { "idle", "walk", "run" };
+    static readonly string[] soldierLoops = { "idle", "walk", "run" };
     static readonly Dictionary<string, float> archerClips = new Dictionary<string, float>
     {
         { "idle", 2f }, { "walk", 1.2f }, { "run", 0.8f }, { "shoot", 1f }, { "attack1", 1f }, { "attack2", 1f },
@@ -175,14 +175,14 @@ public static partial class Prefabs
     }
 
     /// <summary>
-    /// What every foot soldier shares with the naginata samurai: model, body box, stats, animation,
+    /// What every foot soldier shares: model, body box, stats, animation,
     /// navigation, eyes, the asleep and idle states, the head link the weapon throw aims at.
     /// </summary>
     static GameObject Soldier(string name, Scoring.EnemyType type, int health, Dictionary<string, float> clips, out Transform head, out Transform foot)
     {
         GameObject go = Build.Object(name, "Enemy");
         go.layer = Enemy;
-        Clips(go, clips, shooterLoops);
+        Clips(go, clips, soldierLoops);
         string model = name.ToLowerInvariant();
         go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = model };
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
@@ -215,7 +215,7 @@ public static partial class Prefabs
         return go;
     }
 
-    static void Sounds(GameObject go, string attack, string hurt, string death)
+    static CharacterSounds Sounds(GameObject go, string attack, string hurt, string death)
     {
         CharacterSounds sounds = go.AddComponent<CharacterSounds>();
         sounds.attackSounds = new List<string> { attack };
@@ -223,6 +223,7 @@ public static partial class Prefabs
         sounds.deathSounds = new List<string> { death };
         sounds.impactSounds = new List<string> { "impact_flesh" };
         sounds.blockSounds = new List<string> { "block_metal" };
+        return sounds;
     }
 
     static GameObject RagdollOf(string name, string model)

@@ -227,7 +227,6 @@ public static partial class Prefabs
 
     // ---- the enemies ----
 
-    static readonly string[] samuraiLoops = { "idle", "walk", "run" };
     static readonly Dictionary<string, float> samuraiClips = new Dictionary<string, float>
     {
         { "idle", 2f }, { "walk", 1.2f }, { "run", 0.8f }, { "attack1", 1.2f }, { "attack2", 1.2f },
@@ -243,45 +242,11 @@ public static partial class Prefabs
     {
         return Cached("NaginataSamurai", () =>
         {
-            GameObject go = Build.Object("NaginataSamurai", "Enemy");
-            go.layer = Enemy;
-            Clips(go, samuraiClips, samuraiLoops);
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "samurai_naginata" };
-            MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-            renderer.sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "samurai_naginata" };
-
-            HitBox(go, "BodyCollider", CharacterAttackState.ColliderType.body, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
+            Transform head, foot;
+            GameObject go = Soldier("NaginataSamurai", Scoring.EnemyType.samuraiNaginata, 120, samuraiClips, out head, out foot);
             HitBox(go, "NaginataCollider", CharacterAttackState.ColliderType.weapon, new Vector3(0f, 1f, 1.75f), new Vector3(0.8f, 1f, 2.5f));
-            Transform head = Bone(go, "Bip01 Head", new Vector3(0f, 1.8f, 0f));
-            Transform foot = Bone(go, "Bip01 L Foot", new Vector3(0f, 0.1f, 0f));
-            go.AddComponent<HeadLink>().head = head;
-
-            go.AddComponent<Character>();
-            CharacterStats stats = go.AddComponent<CharacterStats>();
-            stats.type = Scoring.EnemyType.samuraiNaginata;
-            stats.maxHealth = 120;
-            stats.characterRenderer = renderer;
-            stats.flashColor = Color.white;
-            go.AddComponent<CharacterAttackState>().rageModifier = 2f;
-            CharacterMovementAnimation movement = go.AddComponent<CharacterMovementAnimation>();
-            movement.idleAnimation = "idle";
-            movement.walkAnimation = "walk";
-            movement.runAnimation = "run";
-            go.AddComponent<AnimationProperties>().defaultFadeInTime = 0.2f;
-            CharacterSounds sounds = go.AddComponent<CharacterSounds>();
-            sounds.attackSounds = new List<string> { "samurai_attack" };
-            sounds.hurtSounds = new List<string> { "samurai_hurt1", "samurai_hurt2" };
-            sounds.deathSounds = new List<string> { "samurai_death" };
-            sounds.impactSounds = new List<string> { "impact_flesh" };
-            sounds.blockSounds = new List<string> { "block_metal" };
-
-            AINavigation navigation = go.AddComponent<AINavigation>();
-            navigation.surfaceLayers = 1 << Surface;
-            navigation.baseSpeed = 6f;
-            go.AddComponent<AIMovement>();
-            go.AddComponent<AIEyes>().sightBlockers = 1 << Obstacle;
-            go.AddComponent<AIAsleep>();
-            go.AddComponent<AIIdle>();
+            Sounds(go, "samurai_attack", "samurai_hurt1", "samurai_death").hurtSounds.Add("samurai_hurt2");
+            go.GetComponent<AINavigation>().baseSpeed = 6f;
             AICombatNaginataSamurai combat = go.AddComponent<AICombatNaginataSamurai>();
             combat.meleeRange = 3f;
             combat.attackDamage = 10f;
@@ -289,8 +254,7 @@ public static partial class Prefabs
             combat.headBone = head;
             combat.footBone = foot;
             combat.tossMask = 1 << Obstacle;
-            AIDead dead = go.AddComponent<AIDead>();
-            dead.ragdoll = SamuraiRagdoll();
+            go.AddComponent<AIDead>().ragdoll = RagdollOf("NaginataSamuraiRagdoll", "naginatasamurai");
             go.AddComponent<AIObject>().state = AIState.asleep;
             go.AddComponent<AIGetSurfaceTag>();
 
@@ -298,20 +262,6 @@ public static partial class Prefabs
             foreach (string attack in new[] { "attack1", "attack2" })
                 events.Add(attack, 0.1f, "PlayAttackSound").Add(attack, 0.42f, "SetLethal").Add(attack, 0.6f, "RemoveLethal");
             events.Add("die", 0f, "PlayDeathSound");
-            return go;
-        });
-    }
-
-    static GameObject SamuraiRagdoll()
-    {
-        return Cached("SamuraiRagdoll", () =>
-        {
-            GameObject go = Build.Object("NaginataSamuraiRagdoll", "Ragdoll");
-            go.layer = Ragdoll;
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "samurai_naginata_ragdoll" };
-            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "samurai_naginata" };
-            Bone(go, "Bip01 Head", new Vector3(0f, 1.8f, 0f));
-            Bone(go, "Bip01 L Foot", new Vector3(0f, 0.1f, 0f));
             return go;
         });
     }

@@ -91,6 +91,18 @@ public static partial class Scenes
         return t;
     }
 
+    /// <summary>The main camera, looking from where it stands at a point, with the sepia effect of the special move.</summary>
+    static MonochromeEffect MainCamera(Transform rig, Vector3 position, Vector3 lookAt)
+    {
+        GameObject cam = Build.Object("Main Camera", position, "MainCamera", rig);
+        cam.transform.forward = lookAt - position;
+        cam.AddComponent<Camera>().fieldOfView = 50f;
+        cam.AddComponent<AudioListener>();
+        MonochromeEffect monochrome = cam.AddComponent<MonochromeEffect>();
+        monochrome.shader = Shader.Find("Hidden/Sepiatone Effect");
+        return monochrome;
+    }
+
     static CameraPanToTarget Pan(string name, Transform parent, Vector3 from, Vector3 to, Vector3 lookAt, float time)
     {
         GameObject go = Build.Object(name, null, parent);
@@ -120,13 +132,7 @@ public static partial class Scenes
         CameraCharacterAnimated special = rig.AddComponent<CameraCharacterAnimated>();
 
         // The camera starts behind the gate looking into the yard (the hero's axes follow it).
-        GameObject cam = Build.Object("Main Camera", spawn + new Vector3(0f, 4f, -7f), "MainCamera", rig.transform);
-        cam.transform.forward = spawn + new Vector3(0f, 1f, 6f) - cam.transform.position;
-        Camera camera = cam.AddComponent<Camera>();
-        camera.fieldOfView = 50f;
-        cam.AddComponent<AudioListener>();
-        MonochromeEffect monochrome = cam.AddComponent<MonochromeEffect>();
-        monochrome.shader = Shader.Find("Hidden/Sepiatone Effect");
+        MonochromeEffect monochrome = MainCamera(rig.transform, spawn + new Vector3(0f, 4f, -7f), spawn + new Vector3(0f, 1f, 6f));
 
         CameraDirector director = rig.AddComponent<CameraDirector>();
         director.introPans = new List<CameraPanToTarget>
@@ -223,7 +229,7 @@ public static partial class Scenes
         TriggerEventOnStartLevel lit = fire.gameObject.AddComponent<TriggerEventOnStartLevel>();
         lit.triggerEvent = fire;
         lit.action = TriggerAction.activate;
-        WaveEventFor(events, "PutOutFire", 1, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, fire);
+        WaveEventFor(events.transform, "PutOutFire", 1, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, fire);
 
         ArrowVolley volley = Build.Object("ArrowTrap", new Vector3(19.5f, 5f, 4f)).AddComponent<ArrowVolley>();
         foreach (float z in new[] { -3f, 0f, 3f })
@@ -242,7 +248,7 @@ public static partial class Scenes
 
         Portcullis gate = Prefabs.Portcullis(new Vector3(0f, 0f, 36f), 8f);
         TriggerZone("PortcullisTrigger", new Vector3(0f, 1f, 33f), new Vector3(8f, 2f, 2f), gate, TriggerAction.activate, true);
-        WaveEventFor(events, "RaiseGate", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, gate);
+        WaveEventFor(events.transform, "RaiseGate", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, gate);
     }
 
     /// <summary>A box the hero walks into to set off an event.</summary>
@@ -260,9 +266,9 @@ public static partial class Scenes
         return trigger;
     }
 
-    static WaveEvent WaveEventFor(WaveEvents events, string name, int wave, WaveEvent.StartEvent mode, TriggerAction action, TriggeredEvent triggered)
+    static WaveEvent WaveEventFor(Transform parent, string name, int wave, WaveEvent.StartEvent mode, TriggerAction action, TriggeredEvent triggered)
     {
-        WaveEvent e = Build.Object(name, null, events.transform).AddComponent<WaveEvent>();
+        WaveEvent e = Build.Object(name, null, parent).AddComponent<WaveEvent>();
         e.waveNumber = wave;
         e.startMode = mode;
         e.action = action;

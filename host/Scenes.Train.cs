@@ -143,9 +143,9 @@ public static partial class Scenes
         ends.nextLevel = TrainInterior;
 
         GameObject events = TrainBattleMusic();
-        TrainWaveEvent(events, "Board", 1, WaveEvent.StartEvent.waveEnds, 0f, start);
-        TrainWaveEvent(events, "BlowCrates", 2, WaveEvent.StartEvent.waveEnds, 0f, blast);
-        TrainWaveEvent(events, "OpenHatch", 2, WaveEvent.StartEvent.waveEnds, 4f, ends);
+        WaveEventFor(events.transform, "Board", 1, WaveEvent.StartEvent.waveEnds, TriggerAction.activate, start);
+        WaveEventFor(events.transform, "BlowCrates", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.activate, blast);
+        WaveEventFor(events.transform, "OpenHatch", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.activate, ends).delay = 4f;
 
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
         TrainMusic("ambience");
@@ -221,7 +221,7 @@ public static partial class Scenes
         manager.waves = new List<Wave> { first, second };
 
         GameObject events = TrainBattleMusic();
-        TrainWaveEvent(events, "OpenDoors", 2, WaveEvent.StartEvent.waveStarts, 0f, doors);
+        WaveEventFor(events.transform, "OpenDoors", 2, WaveEvent.StartEvent.waveStarts, TriggerAction.activate, doors);
 
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
         Prefabs.Pickup(PickupItem.Type.cherry, new Vector3(0f, 0.5f, 0f));
@@ -308,13 +308,7 @@ public static partial class Scenes
         CameraTrainMover sway = rig.AddComponent<CameraTrainMover>();
         sway.movement = 0.1f;
 
-        GameObject cam = Build.Object("Main Camera", spawn + offsetClose, "MainCamera", rig.transform);
-        cam.transform.forward = spawn + new Vector3(0f, 1f, 6f) - cam.transform.position;
-        Camera camera = cam.AddComponent<Camera>();
-        camera.fieldOfView = 50f;
-        cam.AddComponent<AudioListener>();
-        MonochromeEffect monochrome = cam.AddComponent<MonochromeEffect>();
-        monochrome.shader = Shader.Find("Hidden/Sepiatone Effect");
+        MonochromeEffect monochrome = MainCamera(rig.transform, spawn + offsetClose, spawn + new Vector3(0f, 1f, 6f));
 
         CameraDirector director = rig.AddComponent<CameraDirector>();
         director.mainScript = follow;
@@ -355,18 +349,8 @@ public static partial class Scenes
         events.AddComponent<WaveEvents>();
         TriggerStreamedMusicTrack track = Build.Object("BattleMusicTrack", null, events.transform).AddComponent<TriggerStreamedMusicTrack>();
         track.streamName = "battle";
-        TrainWaveEvent(events, "BattleMusic", 1, WaveEvent.StartEvent.waveStarts, 0f, track);
+        WaveEventFor(events.transform, "BattleMusic", 1, WaveEvent.StartEvent.waveStarts, TriggerAction.activate, track);
         return events;
-    }
-
-    static void TrainWaveEvent(GameObject events, string name, int wave, WaveEvent.StartEvent mode, float delay, TriggeredEvent triggered)
-    {
-        WaveEvent e = Build.Object(name, null, events.transform).AddComponent<WaveEvent>();
-        e.waveNumber = wave;
-        e.startMode = mode;
-        e.delay = delay;
-        e.action = TriggerAction.activate;
-        e.triggeredEvents = new[] { triggered };
     }
 
     static void TrainMusic(string stream)
