@@ -61,6 +61,10 @@ public class WebServerTests : ScreenTest
         FriendsRequest filtered = new FriendsRequest();
         filtered.SetFilter("car");
         Assert.Equal(new[] { "Carl Mendes", "Eli Carter" }, Run(filtered).ConvertAll(p => p.name));
+
+        FriendsRequest nobody = new FriendsRequest();
+        nobody.SetFilter("zed,carter");
+        Assert.Empty(Run(nobody));
     }
 
     [Fact]
