@@ -38,14 +38,7 @@ public static partial class Scenes
 
         CameraSystem(spawn.position);
 
-        GameObject systems = Build.Object("AISystems");
-        systems.AddComponent<VisibilitySystem>();
-        systems.AddComponent<RangeSystem>();
-        MetaAI meta = Build.Object("MetaAI", "MetaAI").AddComponent<MetaAI>();
-        meta.maxInMelee = 2;
-        meta.minFighters = 2;
-        Build.Object("FlockManager", "FlockManager").AddComponent<FlockManager>();
-        FlockCreator flock = Build.Object("FlockCreator", "FlockCreator").AddComponent<FlockCreator>();
+        FlockCreator flock = AISystems();
 
         WaveEvents events = Waves(flock);
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();

@@ -69,7 +69,7 @@ public static partial class Scenes
         };
         director.sendStartEventAfterPans = true;
 
-        WaveManager manager = TrainWaveManager(TrainAISystems());
+        WaveManager manager = TrainWaveManager(AISystems());
         SpawnGroup platform = SpawnGroup("SpawnGroup Platform", new Vector3(-6f, 0f, 20f), new Vector3(6f, 0f, 20f), new Vector3(0f, 0f, 24f));
         SpawnGroup roofGroup = SpawnGroup("SpawnGroup Roof", new Vector3(98f, 0f, 40f), new Vector3(102f, 0f, 40f), new Vector3(100f, 0f, 45f));
         manager.spawnManager.groups = new List<SpawnGroup> { platform, roofGroup };
@@ -203,7 +203,7 @@ public static partial class Scenes
         onStart.triggerEvent = drop;
         onStart.action = TriggerAction.activate;
 
-        WaveManager manager = TrainWaveManager(TrainAISystems());
+        WaveManager manager = TrainWaveManager(AISystems());
         SpawnGroup inside = SpawnGroup("SpawnGroup Carriage", new Vector3(-1.2f, 0f, 8f), new Vector3(1.2f, 0f, 10f));
         SpawnGroup ahead = SpawnGroup("SpawnGroup NextCarriage", new Vector3(-1f, 0f, 20f), new Vector3(1f, 0f, 21f), new Vector3(0f, 0f, 23f));
         manager.spawnManager.groups = new List<SpawnGroup> { inside, ahead };
@@ -317,7 +317,8 @@ public static partial class Scenes
         return director;
     }
 
-    static FlockCreator TrainAISystems()
+    /// <summary>Sight and range, MetaAI's turns and the flocks, as each level holds them.</summary>
+    static FlockCreator AISystems()
     {
         GameObject systems = Build.Object("AISystems");
         systems.AddComponent<VisibilitySystem>();
