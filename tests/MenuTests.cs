@@ -7,9 +7,12 @@ public class MenuTests : ScreenTest
     public void BootShowsTheTranslatedLoadingScreenThenTheMainMenu()
     {
         Boot("language=us");
-        Frames(30);
+        Frames(70);
         Assert.Contains("Loading...", Shown());
-        Assert.Contains("<loadingbar_fg>", Shown());
+        // The bar fills as the game loads.
+        float width = Engine.screen.Find(g => g.texture == "loadingbar_fg").rect.width;
+        Frames(40);
+        Assert.True(Engine.screen.Find(g => g.texture == "loadingbar_fg").rect.width > width);
         Until(() => Application.loadedLevelName == "_Menu_Main");
         // The boot scene's objects are gone; what the game keeps across loads stays.
         Assert.Null(Object.FindObjectOfType(typeof(MainLoadingScreen)));
@@ -83,6 +86,9 @@ public class MenuTests : ScreenTest
         Frames(5);
         Click("FULLSCREEN_ICON");
         Assert.False(Screen.fullScreen);
+        // Leaving full screen gives the page's size back.
+        Frames(5);
+        Assert.Equal(new Rect(642, 2, 156, 26), Engine.screen.Find(g => g.text == "Play").rect);
 
         Click("AV_LOGOFF");
         Frames(30);

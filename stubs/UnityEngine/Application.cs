@@ -61,7 +61,13 @@ namespace UnityEngine
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
-        public static bool fullScreen { get; set; }
+        static bool full;
+        /// <summary>Leaving full screen gives the page's size back, as the web player does.</summary>
+        public static bool fullScreen
+        {
+            get { return full; }
+            set { if (full && !value) { width = 800; height = 600; } full = value; }
+        }
         public static bool showCursor { get; set; }
         public static bool lockCursor { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }

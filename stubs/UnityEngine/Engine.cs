@@ -18,6 +18,8 @@ namespace UnityEngine
         internal static List<KeyValuePair<Object, float>> delayedDestroys = new List<KeyValuePair<Object, float>>();
         static List<Component> pendingAwake = new List<Component>();
         internal static int loading;
+        /// <summary>The thread that runs the frames; the engine's objects belong to it.</summary>
+        internal static int thread;
         internal static float levelLoadTime;
 
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
@@ -177,6 +179,7 @@ namespace UnityEngine
 
         static void Frame()
         {
+            thread = Environment.CurrentManagedThreadId;
             Time.frameCount++;
             Time.deltaTime = frameTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -377,6 +380,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, input and setting, so the next run starts clean.</summary>
         public static void Reset()
         {
+            thread = Environment.CurrentManagedThreadId;
             foreach (GameObject go in objects.ToArray())
             {
                 go.destroyed = true;

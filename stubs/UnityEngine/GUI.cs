@@ -28,7 +28,10 @@ namespace UnityEngine
         public static int depth;
         static GUISkin currentSkin;
         internal static Vector2 offset;
-        static readonly Stack<Vector2> offsets = new Stack<Vector2>();
+        // What a scroll view shows: its visible rect (before GUI.matrix); what lies outside is clipped.
+        static readonly Rect Everything = Rect.MinMaxRect(-1e9f, -1e9f, 1e9f, 1e9f);
+        static Rect clip = Everything;
+        static readonly Stack<KeyValuePair<Vector2, Rect>> views = new Stack<KeyValuePair<Vector2, Rect>>();
         internal static readonly List<GUIRecord> records = new List<GUIRecord>();
         static List<GUIRecord> drawing = new List<GUIRecord>();
         static readonly Dictionary<MonoBehaviour, int> depths = new Dictionary<MonoBehaviour, int>();
@@ -95,7 +98,8 @@ namespace UnityEngine
             currentSkin = null;
             depth = Depth(mb);
             offset = Vector2.zero;
-            offsets.Clear();
+            clip = Everything;
+            views.Clear();
             controlCount = 0;
             GUILayout.Begin();
         }
@@ -103,7 +107,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             matrix = Matrix4x4.identity; color = contentColor = backgroundColor = Color.white; enabled = true; depth = 0;
-            currentSkin = null; offset = Vector2.zero; nextControlName = focused = null; Event.current = null;
+            currentSkin = null; offset = Vector2.zero; clip = Everything; views.Clear(); nextControlName = focused = null; Event.current = null;
         }
 
         static bool Repainting { get { return Event.current != null && Event.current.type == EventType.Repaint; } }
@@ -111,7 +115,8 @@ namespace UnityEngine
         internal static void Record(string kind, Rect r, GUIContent content)
         {
             if (!Repainting) return;
-            Rect local = new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height);
+            Rect local = Visible(r);
+            if (local.width <= 0f || local.height <= 0f) return;
             Vector3 a = matrix.MultiplyPoint3x4(new Vector3(local.xMin, local.yMin, 0f));
             Vector3 b = matrix.MultiplyPoint3x4(new Vector3(local.xMax, local.yMax, 0f));
             drawing.Add(new GUIRecord
@@ -121,6 +126,13 @@ namespace UnityEngine
                 texture = content == null || content.image == null ? null : content.image.name,
                 rect = Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y))
             });
+        }
+
+        /// <summary>The part of a rect, placed at the current offset, that the current clip shows.</summary>
+        static Rect Visible(Rect r)
+        {
+            return Rect.MinMaxRect(Math.Max(r.xMin + offset.x, clip.xMin), Math.Max(r.yMin + offset.y, clip.yMin),
+                Math.Min(r.xMax + offset.x, clip.xMax), Math.Min(r.yMax + offset.y, clip.yMax));
         }
 
         static bool Hit(Rect r, EventType type)
@@ -232,20 +244,25 @@ namespace UnityEngine
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view)
         {
-            offsets.Push(offset);
+            views.Push(new KeyValuePair<Vector2, Rect>(offset, clip));
             Event e = Event.current;
             if (e != null && e.type == EventType.ScrollWheel && position.Contains(e.mousePosition))
             {
                 scroll.y = Mathf.Clamp(scroll.y + e.delta.y * 20f, 0f, Math.Max(0f, view.height - position.height));
                 e.Use();
             }
+            clip = Visible(position);
             offset += new Vector2(position.x - scroll.x - view.x, position.y - scroll.y - view.y);
             return scroll;
         }
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) { return BeginScrollView(position, scroll, view); }
-        public static void EndScrollView() { if (offsets.Count > 0) offset = offsets.Pop(); }
-        public static void BeginGroup(Rect position) { offsets.Push(offset); offset += new Vector2(position.x, position.y); }
-        public static void EndGroup() { if (offsets.Count > 0) offset = offsets.Pop(); }
+        public static void EndScrollView()
+        {
+            if (views.Count == 0) return;
+            KeyValuePair<Vector2, Rect> outer = views.Pop();
+            offset = outer.Key;
+            clip = outer.Value;
+        }
 
         public static float HorizontalSlider(Rect r, float value, float left, float right)
         {

@@ -43,7 +43,8 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
         {
-            if (IsNull(obj)) return;
+            // The engine refuses calls from any other thread (a finalizer's, say); they change nothing.
+            if (IsNull(obj) || Environment.CurrentManagedThreadId != Engine.thread) return;
             if (t > 0f) Engine.delayedDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
             else if (!Engine.pendingDestroys.Contains(obj)) Engine.pendingDestroys.Add(obj);
         }
