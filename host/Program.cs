@@ -88,9 +88,11 @@ public static class Program
                 go.SendMessage(p[2], p.Length > 3 ? string.Join(" ", p, 3, p.Length - 3) : null, SendMessageOptions.DontRequireReceiver);
                 return "sent";
             case "screen":
-                List<GUIRecord> shown = Engine.screen.FindAll(g => !string.IsNullOrEmpty(g.text) || !string.IsNullOrEmpty(g.texture));
+                List<GUIRecord> shown = Engine.screen.FindAll(g => !string.IsNullOrEmpty(g.text) || g.texture != null);
                 return string.Join(System.Environment.NewLine, shown.ConvertAll(g => g.ToString()));
-            case "scene": return Application.loadedLevelName;
+            case "scene":
+                Camera cam = Camera.main;
+                return Application.loadedLevelName + (cam == null ? "" : "  camera at " + cam.transform.position + " facing " + cam.transform.eulerAngles);
             case "log":
                 int from = Math.Max(0, Engine.log.Count - (p.Length > 1 ? int.Parse(p[1]) : 20));
                 return string.Join(System.Environment.NewLine, Engine.log.GetRange(from, Engine.log.Count - from));

@@ -121,7 +121,7 @@ public class ChallengeTests : ScreenTest
         Until(() => Shown().Contains("999"));
         Rect row = Master2D.Rectangle("Challenges_OpenChallenge");
         Engine.Click(row.center.x, row.center.y + row.height + 3);
-        Frames(2);
+        Frames(Engine.ClickFrames + 2);
         Assert.Contains("4321", Shown());
         Assert.Contains("Bea challenges you!", Shown());
         Assert.Contains("Feudal Japan", Shown());

@@ -30,6 +30,8 @@ public class MenuTests : ScreenTest
         BootInto("facebook=1&language=us", "_Menu_Main");
         Assert.Contains("Challenges", Shown());
         Click("BUTTON_PLAY");
+        // The pointer's roll-over sound has ended when the button goes down, so the click sounds.
+        Assert.Contains(Engine.log, l => l.StartsWith("Audio: sfx_btn_next plays"));
         Click("BUTTON_HIGHSCORES");
         Until(() => Application.loadedLevelName == "_Menu_LevelSelection");
     }

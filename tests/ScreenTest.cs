@@ -63,7 +63,7 @@ public abstract class ScreenTest : GameTest
     {
         Rect r = Master2D.Rectangle(element);
         Engine.Click(r.center.x, r.center.y);
-        Engine.Step(2);
+        Engine.Step(Engine.ClickFrames + 2);
     }
 
     /// <summary>The texts and texture names the last frame drew.</summary>

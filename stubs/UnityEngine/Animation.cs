@@ -233,10 +233,21 @@ namespace UnityEngine
             }
         }
         public void Play() { Play(0UL); }
-        public void Play(ulong delay) { playing = clip != null; startTime = Time.time; time = 0f; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public void Stop() { playing = false; time = 0f; }
+        public void Play(ulong delay)
+        {
+            playing = clip != null;
+            startTime = Time.time;
+            time = 0f;
+            if (playing) Report("plays");
+        }
+        public void Stop()
+        {
+            if (isPlaying) Report("stops");
+            playing = false;
+            time = 0f;
+        }
+        /// <summary>No sound is made: each start and end of a clip is written to the engine's log instead.</summary>
+        void Report(string what) { Engine.Log(string.Format("Audio: {0} {1} on {2}, volume {3:0.00}", clip.name, what, gameObject.name, volume)); }
         public void Pause() { playing = false; }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }

@@ -158,6 +158,7 @@ namespace UnityEngine
         static void DestroyComponent(Component c)
         {
             if (c.destroyed) return;
+            if (c is AudioSource) ((AudioSource)c).Stop();
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && mb.awoken)
             {
@@ -233,24 +234,32 @@ namespace UnityEngine
 
         // ---- input, fed by the host; it takes effect at the start of the next frame ----
 
+        /// <summary>Frames a user's pointer rests on what it clicks before the button goes down (half a second).</summary>
+        public const int ClickFrames = 30;
+
         /// <summary>
-        /// A mouse click at a point of the screen (GUI coordinates: y grows downwards): the button
-        /// goes down in the next frame and up in the frame after.
+        /// A mouse click at a point of the screen (GUI coordinates: y grows downwards): the pointer
+        /// moves there in the next frame and rests there, as a user's does, before the button goes
+        /// down ClickFrames frames later and up in the frame after.
         /// </summary>
         public static void Click(float x, float y)
         {
             Input.Queue(() =>
             {
                 Input.MoveMouse(new Vector2(x, y));
-                Input.Press("m:0");
-                Input.AddEvent(EventType.MouseDown, KeyCode.None, '\0');
-                Input.NextFrame(() =>
+                Later(ClickFrames, () =>
                 {
-                    Input.Release("m:0");
-                    Input.AddEvent(EventType.MouseUp, KeyCode.None, '\0');
+                    Input.Press("m:0");
+                    Input.AddEvent(EventType.MouseDown, KeyCode.None, '\0');
+                    Input.NextFrame(() =>
+                    {
+                        Input.Release("m:0");
+                        Input.AddEvent(EventType.MouseUp, KeyCode.None, '\0');
+                    });
                 });
             });
         }
+        static void Later(int frames, Action a) { Input.NextFrame(frames <= 1 ? a : () => Later(frames - 1, a)); }
         public static void MoveMouse(float x, float y) { Input.Queue(() => Input.MoveMouse(new Vector2(x, y))); }
         /// <summary>A key pressed and released (held for one frame).</summary>
         public static void Key(KeyCode key) { Key(key, '\0'); }
