@@ -1,4 +1,3 @@
-using System.IO;
 using System.Net.Http;
 using System.Text.Json;
 using UnityEngine;
@@ -66,35 +65,21 @@ public class ChallengeTests : ScreenTest
     [Fact]
     public void FriendsArePagedFifteenAPage()
     {
-        string file = Path.Combine(Path.GetTempPath(), "people-" + System.Guid.NewGuid().ToString("N") + ".json");
-        System.Text.StringBuilder people = new System.Text.StringBuilder("{\"user\":\"1\",\"people\":[{\"facebookId\":\"1\",\"name\":\"Me\",\"firstName\":\"Me\",\"picture\":\"pictures/100001.png\"}");
-        for (int i = 1; i <= 20; i++)
-            people.Append(",{\"facebookId\":\"" + (100 + i) + "\",\"name\":\"Friend " + i.ToString("00") + "\",\"firstName\":\"F\",\"picture\":\"pictures/100002.png\"}");
-        File.WriteAllText(file, people + "]}");
-        GameServer many = new GameServer(null, file, "127.0.0.1", 0);
-        try
-        {
-            Program.Start(many.address, Redirect(1));
-            Until(() => Application.loadedLevelName == "_Menu_Challenge");
-            Until(() => Shown().Contains("Friend 15"));
-            Assert.DoesNotContain("Friend 16", Shown());
+        // The server knows 18 friends of the user; by name, Priya is the 15th and Quinn the 16th.
+        BootInto(Redirect(1), "_Menu_Challenge");
+        Until(() => Shown().Contains("Priya Nair"));
+        Assert.DoesNotContain("Quinn Walsh", Shown());
 
-            Click("FriendSelector_Next");
-            Until(() => Shown().Contains("Friend 20"));
-            Assert.Contains("Friend 16", Shown());
-            Assert.DoesNotContain("Friend 15", Shown());
-        }
-        finally
-        {
-            many.Stop();
-            File.Delete(file);
-        }
+        Click("FriendSelector_Next");
+        Until(() => Shown().Contains("Sam Whitfield"));
+        Assert.Contains("Quinn Walsh", Shown());
+        Assert.DoesNotContain("Priya Nair", Shown());
     }
 
     [Fact]
     public void AFailedChallengeShowsFailure()
     {
-        // No game 1 is on the server, so the challenge is refused.
+        // Game 1 is Bea's, not the user's, so the challenge is refused.
         BootInto(Redirect(1), "_Menu_Challenge");
         Until(() => Shown().Contains("Eli Carter"));
         Click("FriendSelector_Tile");
@@ -112,7 +97,7 @@ public class ChallengeTests : ScreenTest
     [Fact]
     public void OpenChallengesAreListedSelectedAndAccepted()
     {
-        ChallengeFromBea(4321);
+        // The server holds Bea's challenge with 4321 from the start.
         ChallengeFromBea(999);
         BootInto("facebook=1&language=us", "_Menu_Main");
         Click("BUTTON_CHALLENGES");
@@ -135,7 +120,6 @@ public class ChallengeTests : ScreenTest
     [Fact]
     public void ADuelPageOpensTheNamedChallenge()
     {
-        ChallengeFromBea(4321);
         ChallengeFromBea(999);
         string older = JsonDocument.Parse(Call("scripts/connect.php", "action=collect&fields=challenges"))
             .RootElement.GetProperty("challenges")[1].GetProperty("hash").GetString();

@@ -115,7 +115,7 @@ public class EndMatchTests : ScreenTest
         FinishLevel(4321);
         GameSession.Save();
         Until(() => GameSession.saved && !GameSession.busy);
-        Assert.Equal(1, GameSession.gameId);
+        Assert.Equal(2, GameSession.gameId);   // game 1 is the seeded one of Bea's
         HighscoreEntry best = Run(new HighscoreRequest(1))[0];
         Assert.Equal("Alex Carter 4321", best.person.name + " " + best.score);
     }

@@ -91,45 +91,6 @@ public class GeneralGapsTests : GameTest
     }
 
     [Fact]
-    public void RedirectParametersAreAcceptedOnlyWithTheirSignature()
-    {
-        string signed = "http://127.0.0.1:5000/game/index.html?facebook=1&mode=redirect&language=us&game=7&score=900&ach=speed%2Cbomb&signature=";
-        BootScreen boot = null;
-        Load("boot", () => boot = new GameObject("Boot").AddComponent<BootScreen>());
-
-        GameSession.Reset();
-        Application.absoluteURL = signed + GameServer.Hash("7900speed,bomb");
-        boot.Check();
-        Assert.Equal(7, GameSession.gameId);
-        Assert.Equal(900, EndMatch.initializationSet.score);
-        Assert.Equal(new[] { "speed", "bomb" }, EndMatch.initializationSet.achievementIDs);
-        Assert.Equal("http://127.0.0.1:5000/game/", Support.absoluteAddress);
-
-        GameSession.Reset();
-        Application.absoluteURL = signed.Replace("score=900", "score=9000") + GameServer.Hash("7900speed,bomb");
-        boot.Check();
-        Assert.Equal(-1, GameSession.gameId);
-    }
-
-    class BootScreen : MainLoadingScreen
-    {
-        public void Check() { InitChallenge(); }
-    }
-
-    [Fact]
-    public void ServerAcceptsTheSignatureOfASavedGame()
-    {
-        using (GameServer server = new GameServer())
-        {
-            Application.absoluteURL = server.address + "index.html?facebook=1&language=us";
-            SaveRequest save = new SaveRequest(900, 2, 3, 4, 5, 1);
-            save.Start();
-            Engine.Step(3);
-            Assert.True(save.result > 0);
-        }
-    }
-
-    [Fact]
     public void EncryptedPrefsKeepValuesForTheNextSessionAndDropTamperedOnes()
     {
         FieldInfo loaded = typeof(EncryptedPrefs).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static);

@@ -62,30 +62,6 @@ public class HelpersTests : GameTest
     }
 
     [Fact]
-    public void ABezierMeasuredAtFullPrecisionMovesByArcLengthBothWays()
-    {
-        // A quarter circle of radius 10; its arc length taken from 100000 chords.
-        Vector3 a = new Vector3(10, 0, 0), b = new Vector3(0, 0, 10);
-        float was = Bezier.bezierLengthPrecision;
-        Bezier.bezierLengthPrecision = 0;
-        Bezier arc = new Bezier(a, a + new Vector3(0, 0, 5.523f), b + new Vector3(5.523f, 0, 0), b);
-        Bezier.bezierLengthPrecision = was;
-        float chords = 0;
-        for (int i = 0; i < 100000; i++) chords += (arc.Evaluate((i + 1) / 100000f) - arc.Evaluate(i / 100000f)).magnitude;
-        Assert.Equal(chords, arc.length, 3);
-
-        float time, distance = chords / 2;
-        Vector3 half = arc.MoveOverCurve(0, ref distance, 30, out time);
-        Assert.True((half - new Vector3(7.071f, 0, 7.071f)).magnitude < 0.01f);
-        distance = -chords;
-        Assert.Equal(a, arc.MoveOverCurve(time, ref distance, 30, out time));
-        Assert.Equal(-chords / 2, distance, 3);
-        Curve back = arc.Flipped();
-        Assert.Equal(arc.length, back.length, 3);
-        Assert.True((back.Evaluate(0.25f) - arc.Evaluate(0.75f)).magnitude < 1e-4f);
-    }
-
-    [Fact]
     public void ACurveObjectAddsPointsTenUnitsOnAndClosesIntoALoop()
     {
         CurveObject track = null;

@@ -18,8 +18,8 @@ public class HighscoresTests : ScreenTest
     public void HighscoresShowEachLevelsBestScoresInOrderAndBackReturnsToTheMenu()
     {
         BootInto("facebook=0&language=us", "_Menu_Main");
+        // Bea's 4321 in Feudal Japan is on the server from the start.
         Save("100001", 500, 0);
-        Save("100002", 900, 0);
         Save("100003", 700, 0);
         Save("100001", 650, 0);
         Save("100004", 300, 1);
@@ -30,7 +30,7 @@ public class HighscoresTests : ScreenTest
         // Each panel: the level's name, then per row the picture, rank, first name and score.
         List<string> panels = Shown().FindAll(s => s == "Feudal Japan" || s == "Train" || s.StartsWith("<1000") || char.IsDigit(s[0])
             || s == "Alex" || s == "Bea" || s == "Carl" || s == "Dana");
-        Assert.Equal(new[] { "Feudal Japan", "<100002>", "1st", "Bea", "900", "<100003>", "2nd", "Carl", "700", "<100001>", "3rd", "Alex", "650",
+        Assert.Equal(new[] { "Feudal Japan", "<100002>", "1st", "Bea", "4321", "<100003>", "2nd", "Carl", "700", "<100001>", "3rd", "Alex", "650",
             "Train", "<100004>", "1st", "Dana", "300" }, panels);
 
         Click("SCORE_BACKBUTTON");

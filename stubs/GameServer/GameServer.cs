@@ -1,7 +1,7 @@
 // Stands in for the game's web server: a plain HTTP server on a loopback address that serves the
 // files of web/ and answers the game's scripts (connect.php, save.php, highscores.php, login.php)
-// from state kept in memory. The people come from people.json (the signed-in user and friends);
-// games and challenges live only as long as the server.
+// from state kept in memory. people.json seeds it: the signed-in user and friends, the games they
+// saved and the challenges still open; what the game adds lives only as long as the server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +47,19 @@ public class GameServer : IDisposable
 				people.Add(m);
 			}
 			defaultUser = doc.RootElement.GetProperty("user").GetString();
+			foreach (JsonElement s in doc.RootElement.GetProperty("games").EnumerateArray())
+			{
+				Game g = new Game();
+				g.id = games.Count + 1;
+				g.owner = s.GetProperty("owner").GetString();
+				g.score = s.GetProperty("score").GetInt32();
+				g.character = s.GetProperty("character").GetInt32();
+				g.stats = s.GetProperty("stats").GetString();
+				g.level = s.GetProperty("level").GetInt32();
+				games.Add(g);
+			}
+			foreach (JsonElement s in doc.RootElement.GetProperty("challenges").EnumerateArray())
+				Open(FindGame(s.GetProperty("game").GetInt32().ToString()), Find(s.GetProperty("challenged").GetString()), s.GetProperty("date").GetString());
 		}
 		user = Find(defaultUser);
 		if (port == 0)
@@ -156,13 +169,7 @@ public class GameServer : IDisposable
 			Member friend = Find(Get(q, "challenged"));
 			if (g == null || g.owner != user.id) return Error("no such game");
 			if (friend == null || friend == user) return Error("no such friend");
-			Challenge ch = new Challenge();
-			ch.id = challenges.Count + 1;
-			ch.hash = Hash("challenge" + ch.id + g.id + friend.id);
-			ch.date = DateTime.UtcNow.ToString("yyyy-MM-dd");
-			ch.challenged = friend.id;
-			ch.game = g;
-			challenges.Add(ch);
+			Open(g, friend, DateTime.UtcNow.ToString("yyyy-MM-dd"));
 			return Success();
 		}
 		if (action == "compare")
@@ -175,6 +182,18 @@ public class GameServer : IDisposable
 			return Success();
 		}
 		return Error("unknown action");
+	}
+
+	/// <summary>The friend is challenged to beat the game.</summary>
+	void Open(Game g, Member friend, string date)
+	{
+		Challenge ch = new Challenge();
+		ch.id = challenges.Count + 1;
+		ch.hash = Hash("challenge" + ch.id + g.id + friend.id);
+		ch.date = date;
+		ch.challenged = friend.id;
+		ch.game = g;
+		challenges.Add(ch);
 	}
 
 	string Save(Dictionary<string, string> q)
