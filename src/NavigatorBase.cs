@@ -59,7 +59,7 @@ public abstract class NavigatorBase : MonoBehaviour, Navigator
     /// <summary>
     /// A navigator forced on the mesh keeps its last polygon while it stands off the mesh.
     /// </summary>
-    public virtual bool forceOnMesh
+    public bool forceOnMesh
     {
         get
         {

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A small debugging log of one object: the last lines written, each stamped with the game time,
-/// to read in the debugger (ToString) rather than flooding the console.
+/// to read in the debugger rather than flooding the console.
 /// </summary>
 public class PersonalLog {
-	public int maxLines = 20;
+	const int maxLines = 20;
 
 	private string owner;
 	private List<string> lines = new List<string>();
@@ -26,9 +26,5 @@ public class PersonalLog {
 		if (lines.Count > maxLines) {
 			lines.RemoveRange(0, lines.Count - maxLines);
 		}
-	}
-
-	public override string ToString() {
-		return owner + "\n" + string.Join("\n", lines.ToArray());
 	}
 }

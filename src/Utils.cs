@@ -951,7 +951,7 @@ public static class Utils {
     public static int ClampInt(int v, int min, int max) {
         if (min > max) {
             min += max;
-            max -= min;
+            max = min - max;
             min -= max;
         }
         return v < min ? min : (v > max ? max : v);

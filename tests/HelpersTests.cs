@@ -106,6 +106,7 @@ public class HelpersTests : GameTest
         Assert.Equal(-90f, Utils.SignedAngle(Vector3.forward, Vector3.left), 3);
         Assert.Equal(new[] { -1f, 1f, -1f }, new[] { Utils.SquareWave(0.25f), Utils.SquareWave(1.75f), Utils.SquareWave(2.25f) });
         Assert.Equal(5f, Utils.ClampMagnitude(new Vector3(0, 0, 10), 5, 2).magnitude, 4);
+        Assert.Equal(3, Utils.ClampInt(3, 5, 1));
         Assert.Equal(1 << 31, (int)Utils.GetLayer("no such layer"));
         Assert.Equal(new Rect(0, 0, 30, 20), Utils.Merge(new Rect(0, 0, 10, 20), new Rect(20, 5, 10, 10)));
         for (int i = 0; i < 20; i++) Assert.Contains(Utils.PickRandomNotSame(5, 2, 3), new[] { 2, 4 });
