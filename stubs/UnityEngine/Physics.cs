@@ -19,8 +19,9 @@ namespace UnityEngine
         public PhysicMaterial material, sharedMaterial;
 
         /// <summary>The world box this collider occupies.</summary>
-        public Bounds bounds { get { return Physics.WorldBounds(transform, LocalBounds()); } }
+        public Bounds bounds { get { return WorldBox(); } }
         internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.one); }
+        internal virtual Bounds WorldBox() { return Physics.WorldBounds(transform, LocalBounds()); }
         public Rigidbody attachedRigidbody
         {
             get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
@@ -69,6 +70,8 @@ namespace UnityEngine
         public Vector3 velocity { get; private set; }
 
         internal override Bounds LocalBounds() { return new Bounds(center, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f)); }
+        /// <summary>An upright capsule: turning about the vertical leaves its box as it is (a turned box could reach into a wall).</summary>
+        internal override Bounds WorldBox() { return new Bounds(transform.TransformPoint(center), Vector3.Scale(LocalBounds().size, transform.lossyScale)); }
 
         public bool SimpleMove(Vector3 speed)
         {
