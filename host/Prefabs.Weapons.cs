@@ -13,7 +13,7 @@ public static partial class Prefabs
         "archer_attack", "archer_hurt", "archer_death", "bow_shoot", "arrow_fly1", "arrow_fly2", "arrow_impact1", "arrow_impact2",
         "minigun_fire", "minigun_spinup", "minigun_spin", "minigun_spindown", "bullet_impact1", "bullet_impact2",
         "robot_attack", "robot_hurt", "rifle_shot", "laser_impact",
-        "airstrikeexplosion1", "airstrikeexplosion2", "airstrikeexplosion3", "barrel_ignite", "fuse_sizzle",
+        "airstrikeplane", "airstrikeexplosion1", "airstrikeexplosion2", "airstrikeexplosion3", "barrel_ignite", "fuse_sizzle",
         "batbotfirescatter", "cannonball_impact1", "cannonball_impact2", "fireball_fly", "orc_archershoot",
         "portcullis_close", "portcullis_open", "crate_break1", "crate_break2",
         "tomahawk-slowmotion-shoosh1", "tomahawk-slowmotion-shoosh2", "sword2",
@@ -401,7 +401,8 @@ public static partial class Prefabs
     /// <summary>
     /// The hero's weapons for the special moves that call for them: every hero can spawn the
     /// shockwave and throw the weapon; rocket's first special sends the shockwave out and blondie's
-    /// second throws her weapon at the target (their clips' events).
+    /// second throws her weapon at the target (their clips' events); amber's second goes on in a
+    /// follow-up clip whose event calls in the air strike.
     /// </summary>
     static void PlayerWeapons(string key, PlayerControl control, ClipEvents events)
     {
@@ -409,6 +410,16 @@ public static partial class Prefabs
         control.throwPrefab = WeaponThrow();
         if (key == "rocket") events.Add("special1", 0.4f, "SpawnShockWave");
         if (key == "blondie") events.Add("special2", 0.3f, "TossWeapons");
+        if (key == "amber")
+        {
+            const string followUp = "special2_followup";
+            Animation animation = control.GetComponent<Animation>();
+            animation.AddClip(new AnimationClip { name = followUp, length = 1f, wrapMode = WrapMode.ClampForever }, followUp);
+            animation[followUp].layer = 1;
+            control.specialMoves[1].followUp = followUp;
+            control.followUpPrefab = AirStrike();
+            events.Add(followUp, 0.2f, "StartFollowUpPrefab");
+        }
     }
 
     /// <summary>The ring a special move sends along the ground: it harms every enemy within eight paces.</summary>

@@ -1,10 +1,10 @@
-// The default level, "_FeudalJapan Exterior": a courtyard walked by samurai. The hero spawns at
-// the gate, the camera pans over the yard, and two waves come: the first on a timer, the second
-// (with an archer and a minigun samurai) when the first is beaten or the hero runs to the back of
-// the yard; beating the second wins. Powder barrels, a burning side alley with an arrow trap, a
-// catapult and a portcullis at the back gate stand about. It holds what the level's code looks
-// for: the camera system, the navigation mesh and the AI systems, the waves with their spawns,
-// scoring, the HUD, music, sounds, help and pause.
+// The default level, "_FeudalJapan Exterior": a walled courtyard walked by samurai. The hero
+// spawns at the gate, the camera pans over the yard, and two waves come: the first on a timer, the
+// second (with an archer, a minigun samurai and a robot) when the first is beaten or the hero runs
+// to the back of the yard; beating the second wins. Crates, powder barrels, a burning side alley
+// with an arrow trap, a catapult and a portcullis at the back gate stand about. It holds what the
+// level's code looks for: the camera system, the navigation mesh and the AI systems, the waves
+// with their spawns, scoring, the HUD, music, sounds, help and pause.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +26,12 @@ public static partial class Scenes
         Build.Object("Environment", "Environment").AddComponent<Environment>().environmentType = Environment.EnvironmentType.outside;
 
         NavigationMesh(new Vector3(-20f, 0f, -15f), 2, 2, 20f, 25f);
+        // The yard's walls stand where the mesh ends; the back one leaves the gateway open.
+        Wall("WallFront", -21f, -16f, 21f, -15f);
+        Wall("WallLeft", -21f, -15f, -20f, 36f);
+        Wall("WallRight", 20f, -15f, 21f, 36f);
+        Wall("WallBackLeft", -20f, 35f, -4f, 36f);
+        Wall("WallBackRight", 4f, 35f, 20f, 36f);
 
         Transform spawn = Build.Object("PlayerSpawn", new Vector3(0f, 0f, -8f)).transform;
         GameObject init = Build.Object("LevelInitialization");
@@ -74,6 +80,15 @@ public static partial class Scenes
         NavigationMesh mesh = go.AddComponent<NavigationMesh>();
         mesh.polygons = polygons.ToArray();
         return mesh;
+    }
+
+    /// <summary>A wall 3 high over a rectangle of the floor (x, z corners), that enemies walk round.</summary>
+    static void Wall(string name, float x0, float z0, float x1, float z1)
+    {
+        GameObject go = Build.Object(name, new Vector3((x0 + x1) / 2f, 1.5f, (z0 + z1) / 2f));
+        go.layer = Prefabs.Obstacle;
+        go.AddComponent<BoxCollider>().size = new Vector3(x1 - x0, 3f, z1 - z0);
+        go.AddComponent<Obstacle>();
     }
 
     /// <summary>A camera node looking from a point at another.</summary>
@@ -146,7 +161,7 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// Two waves: two naginata samurai, then a samurai, an archer and a minigun samurai. The
+    /// Two waves: two naginata samurai, then an archer, a minigun samurai and a robot. The
     /// first starts 4 seconds into the level; the second when the first is beaten or the hero
     /// reaches the back of the yard. Each ends when all its enemies are dead. Battle music comes
     /// in with the first.
@@ -163,6 +178,7 @@ public static partial class Scenes
             Prefabs.NaginataSamurai().GetComponent<AIObject>(),
             Prefabs.Archer().GetComponent<AIObject>(),
             Prefabs.MinigunSamurai().GetComponent<AIObject>(),
+            Prefabs.Robot().GetComponent<AIObject>(),
         };
         manager.startSounds = new[] { "gong" };
 
@@ -184,7 +200,7 @@ public static partial class Scenes
         first.startConditions.Add(timer);
         first.completeConditions.Add(AllKilled(first));
 
-        Wave second = Wave("Back", back, 1, 1, 1);
+        Wave second = Wave("Back", back, 0, 1, 1, 1);
         WaveCondition afterFirst = new WaveCondition(WaveConditionType.WavesCompleted, second);
         afterFirst.wavesCompleted.waves[0] = first;
         second.startConditions.Add(afterFirst);
@@ -207,14 +223,16 @@ public static partial class Scenes
     }
 
     /// <summary>
-    /// What stands about the yard: two powder barrels by the left wall, the right side alley
-    /// behind a fire wall (burning from the start until the first wave is beaten) with an arrow
-    /// trap in it, a catapult that lobs a fireball at the back left corner when the hero is there,
-    /// and a portcullis that slams down across the back gate when the hero reaches it and rises
-    /// when the last wave is beaten.
+    /// What stands about the yard: a crate either side of the gate, two powder barrels by the left
+    /// wall, the right side alley (walled off but for a fire wall that burns from the start until
+    /// the first wave is beaten) with an arrow trap in it, a catapult beyond the back wall that
+    /// lobs a fireball at the back left corner when the hero is there, and a portcullis that slams
+    /// down across the back gateway when the hero reaches it and rises when the last wave is beaten.
     /// </summary>
     static void Hazards(WaveEvents events)
     {
+        Prefabs.Crate(new Vector3(-6f, 0f, -8f));
+        Prefabs.Crate(new Vector3(6f, 0f, -8f));
         Prefabs.Barrel(new Vector3(-12f, 0f, 14f));
         Prefabs.Barrel(new Vector3(-13.2f, 0f, 15.4f));
 
@@ -223,6 +241,9 @@ public static partial class Scenes
         lit.triggerEvent = fire;
         lit.action = TriggerAction.activate;
         WaveEventFor(events.transform, "PutOutFire", 1, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, fire);
+        // The alley's walls meet the fire wall's ends.
+        Wall("AlleyWallFront", 14f, -2f, 20f, -1f);
+        Wall("AlleyWallBack", 14f, 9f, 20f, 10f);
 
         ArrowVolley volley = Build.Object("ArrowTrap", new Vector3(19.5f, 5f, 4f)).AddComponent<ArrowVolley>();
         foreach (float z in new[] { -3f, 0f, 3f })
@@ -239,7 +260,8 @@ public static partial class Scenes
         catapult.target = Build.Object("CatapultTarget", new Vector3(-17.5f, 0f, 29.5f)).transform;
         TriggerZone("CatapultTrigger", catapult.target.position + Vector3.up, new Vector3(5f, 2f, 11f), catapult, TriggerAction.activate, false);
 
-        Portcullis gate = Prefabs.Portcullis(new Vector3(0f, 0f, 36f), 8f);
+        // The bars come down flush with the back wall's face, where the mesh ends.
+        Portcullis gate = Prefabs.Portcullis(new Vector3(0f, 0f, 35.25f), 8f);
         TriggerZone("PortcullisTrigger", new Vector3(0f, 1f, 33f), new Vector3(8f, 2f, 2f), gate, TriggerAction.activate, true);
         WaveEventFor(events.transform, "RaiseGate", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.deactivate, gate);
     }

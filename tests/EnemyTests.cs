@@ -5,8 +5,11 @@ using Xunit;
 /// <summary>J18 at range: the archer, the minigun samurai and the robot, as the level fields them.</summary>
 public class EnemyTests : InLevelTest
 {
-    [Fact]
-    public void J18_TheSecondWaveBringsAnArcherWhoseArrowsHarmTheHeroFromAfarAndWhoDiesIntoARagdoll()
+    /// <summary>
+    /// Runs the level to its second wave (an archer, a minigun samurai and a robot) with the hero
+    /// waiting in the middle of the yard, and leaves only its enemy of this kind standing.
+    /// </summary>
+    AIObject SecondWaveLeaves<T>() where T : Component
     {
         StartLevel(0, true);
         WaveManager waves = GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>();
@@ -16,11 +19,19 @@ public class EnemyTests : InLevelTest
         foreach (AIObject samurai in All<AIObject>()) samurai.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
         Until(() => waves[1].state == Wave.State.Running && All<AIHostileArcher>().Length == 1);
         Assert.Single(All<AIHostileMinigun>());
+        Assert.Single(All<AIHostileRobot>());
         Frames(2);
-        AIObject archer = All<AIHostileArcher>()[0].GetComponent<AIObject>();
-        foreach (AIObject other in All<AIObject>().Where(a => a != archer)) other.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
+        AIObject kept = All<T>()[0].GetComponent<AIObject>();
+        foreach (AIObject other in All<AIObject>().Where(a => a != kept)) other.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
+        return kept;
+    }
 
-        // The hero waits in the middle of the yard; the archer comes to its shooting range.
+    [Fact]
+    public void J18_TheSecondWaveBringsAnArcherWhoseArrowsHarmTheHeroFromAfarAndWhoDiesIntoARagdoll()
+    {
+        AIObject archer = SecondWaveLeaves<AIHostileArcher>();
+
+        // The archer comes to its shooting range.
         HitLog hits = player.AddComponent<HitLog>();
         Until(() => hits.hits.Count > 0);
         Assert.All(hits.hits, h => Assert.Equal(Scoring.MoveType.arrow, h.type));
@@ -52,11 +63,9 @@ public class EnemyTests : InLevelTest
     }
 
     [Fact]
-    public void TheRobotsRifleShotsHarmTheHeroAndItBurstsIntoPartsWhenItDies()
+    public void TheSecondWavesRobotShootsTheHeroWithItsRifleAndBurstsIntoPartsWhenItDies()
     {
-        StartLevel(0);
-        Place(new Vector3(0f, 0f, 0f), Vector3.forward);
-        GameObject robot = Spawn(Prefabs.Robot(), new Vector3(0f, 0f, 14f), Vector3.back);
+        GameObject robot = SecondWaveLeaves<AIHostileRobot>().gameObject;
         HitLog hits = player.AddComponent<HitLog>();
         Until(() => All<RifleShot>().Length > 0);
         Until(() => hits.hits.Count > 0);

@@ -52,7 +52,7 @@ public abstract class InLevelTest : ScreenTest
     protected static T[] All<T>() where T : Object { return (T[])Object.FindObjectsOfType(typeof(T)); }
 }
 
-/// <summary>J21: what stands in the level, and the hero's own shockwave and thrown weapon.</summary>
+/// <summary>J21: what stands in the level, and the hero's own shockwave, thrown weapon and air strike.</summary>
 public class HazardTests : InLevelTest
 {
     [Fact]
@@ -91,7 +91,16 @@ public class HazardTests : InLevelTest
         Engine.SetAxis("Horizontal", 1f);
         Frames(60);
         Assert.InRange(player.transform.position.x, 13f, 14.2f);
+        // Nor can he go round it: the alley's wall stops him short of the trap.
+        Place(new Vector3(12f, 0f, -4f), Vector3.right);
+        Frames(60);
+        Engine.SetAxis("Vertical", 1f);
+        Frames(60);
+        Assert.InRange(player.transform.position.x, 19f, 19.5f);
+        Assert.InRange(player.transform.position.z, -2.6f, -2.4f);
+        Engine.SetAxis("Vertical", 0f);
         Engine.SetAxis("Horizontal", 0f);
+        Place(new Vector3(12f, 0f, 4f), Vector3.right);
 
         WaveManager waves = GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>();
         Until(() => All<AIObject>().Length == 2);
@@ -142,6 +151,16 @@ public class HazardTests : InLevelTest
         }
         Assert.True(bounced);
         Assert.Equal(0f, bars.position.y);
+        // Down, it bars the gateway, and the walls beside it keep the hero on the yard's mesh.
+        Engine.SetAxis("Vertical", 1f);
+        Frames(30);
+        Assert.InRange(player.transform.position.z, 34.4f, 34.5f);
+        Engine.SetAxis("Horizontal", 1f);
+        Frames(240);
+        Engine.SetAxis("Vertical", 0f);
+        Engine.SetAxis("Horizontal", 0f);
+        Assert.True(player.GetComponent<Player>().isReachable);
+        Assert.True((player.transform.position - new Vector3(19.5f, 0f, 34.5f)).magnitude < 0.01f);
 
         // The last wave's end deactivates it: after a second it is hoisted, passable above 3 units.
         gate.Deactivate();
@@ -206,13 +225,57 @@ public class HazardTests : InLevelTest
     }
 
     [Fact]
+    public void AmbersSecondSpecialCallsInAnAirStrikeWhoseBombsFallRoundHerAndHarmEnemies()
+    {
+        StartLevel(3);
+        PlayerControl control = player.GetComponent<PlayerControl>();
+        Place(Vector3.zero, Vector3.forward);
+        // Behind her, the samurai is no target of the move's own blow.
+        HitLog samurai = Spawn(Prefabs.NaginataSamurai(), new Vector3(5f, 0f, -3f), Vector3.back).AddComponent<HitLog>();
+        stats.rage = 100;
+        Frames(2);
+        Tap("Special");
+        float called = Time.time;
+        Until(() => All<BomberSequence>().Length == 1);
+        BomberSequence strike = All<BomberSequence>()[0];
+        GameObject planes = GameObject.Find("Bombers(Clone)");
+        Assert.Equal(40f, (planes.transform.position - player.transform.position).magnitude, 1);
+        Frames(60);
+        Assert.True((planes.transform.position - player.transform.position).magnitude < 40f);
+
+        Until(() => All<Bomb>().Length > 0);
+        Assert.True(Time.time - called >= 2f);
+        Vector3 drop = All<Bomb>()[0].transform.position - strike.transform.position;
+        Assert.Equal(15f, drop.y, 1);
+        Assert.InRange(new Vector2(drop.x, drop.z).magnitude, 3f, 10f);
+        Until(() => samurai.hits.Count > 0);
+        Assert.Equal(300f, samurai.hits[0].damage);
+
+        // She waits for the strike to end before she moves again.
+        Assert.False(control.allowMovement);
+        Until(() => strike == null);
+        Assert.True(planes == null);
+        Assert.Empty(All<Bomb>());
+        Until(() => control.allowMovement);
+
+        // Indoors the bombs fall without the planes.
+        All<Environment>()[0].environmentType = Environment.EnvironmentType.inside;
+        stats.rage = 100;
+        Tap("Special");
+        Until(() => All<Bomb>().Length > 0);
+        Assert.Null(GameObject.Find("Bombers(Clone)"));
+    }
+
+    [Fact]
     public void ABlowBreaksACrateIntoScatteringBoardsAndLeavesACherry()
     {
         StartLevel(0);
-        DestructableObject crate = Prefabs.Crate(new Vector3(0f, 0f, 2f));
+        DestructableObject crate = All<DestructableObject>().OrderBy(c => c.transform.position.x).First();
         int pickups = All<PickupItem>().Length;
-        Place(new Vector3(0f, 0f, 0f), Vector3.forward);
-        Frames(2);
+        // From the gate the hero walks left up to the crate and strikes it.
+        Engine.SetAxis("Horizontal", -1f);
+        Frames(60);
+        Engine.SetAxis("Horizontal", 0f);
         Tap("Attack");
         Until(() => !crate);
         BreakStuff broken = All<BreakStuff>().Single();

@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// The train level as the host builds it, entered as LevelLoading enters it: the track laid round
 /// its loop, the train, the cut-scenes that carry the hero from the platform to the roof and into
-/// the carriage, the level's hazards (force field, crates, doors, air strike) and its cameras.
+/// the carriage, the level's hazards (force field, crates, doors) and its cameras.
 /// </summary>
 public class TrainTests : ScreenTest
 {
@@ -226,43 +226,6 @@ public class TrainTests : ScreenTest
         Assert.False(a.isTrigger || b.isTrigger);
         Near(shutA, doors.doorA.position, 0.1f);
         Near(shutB, doors.doorB.position, 0.1f);
-    }
-
-    [Fact]
-    public void TheAirStrikeFliesItsPlanesOverDropsBombsRoundTheHeroThatHarmEnemiesThenGoes()
-    {
-        StartLevel();
-        Waves.enabled = false;
-        GameObject samurai = (GameObject)Object.Instantiate(Prefabs.NaginataSamurai(), player.transform.position + new Vector3(5f, 0f, 3f), Quaternion.identity);
-        CharacterStats stats = samurai.GetComponent<CharacterStats>();
-
-        // What a special move's follow-up event does.
-        control.followUpPrefab = Prefabs.AirStrike();
-        float called = Time.time;
-        player.SendMessage("StartFollowUpPrefab");
-        BomberSequence strike = Find<BomberSequence>();
-        GameObject planes = GameObject.Find("Bombers(Clone)");
-        Vector3 from = planes.transform.position;
-        Assert.Equal(40f, (from - player.transform.position).magnitude, 1);
-        Frames(60);
-        Assert.True((planes.transform.position - player.transform.position).magnitude < 40f);
-
-        Until(() => Object.FindObjectsOfType(typeof(Bomb)).Length > 0);
-        Assert.True(Time.time - called >= 2f);
-        Vector3 drop = ((Bomb)Object.FindObjectsOfType(typeof(Bomb))[0]).transform.position - strike.transform.position;
-        Assert.Equal(15f, drop.y, 1);
-        Assert.InRange(new Vector2(drop.x, drop.z).magnitude, 3f, 10f);
-
-        Until(() => stats.health < stats.maxHealth);
-        Until(() => strike == null);
-        Assert.True(planes == null);
-        Assert.Empty(Object.FindObjectsOfType(typeof(Bomb)));
-
-        // Indoors the bombs fall without the planes.
-        Find<Environment>().environmentType = Environment.EnvironmentType.inside;
-        player.SendMessage("StartFollowUpPrefab");
-        Until(() => Object.FindObjectsOfType(typeof(Bomb)).Length > 0);
-        Assert.Null(GameObject.Find("Bombers(Clone)"));
     }
 
     // ---- the cameras ----
