@@ -169,7 +169,12 @@ public static partial class Prefabs
             PlayerHitFlash flash = go.AddComponent<PlayerHitFlash>();
             flash.pointA = target;
             flash.pointB = Bone(go, "HitPoint", new Vector3(0f, 1.4f, 0.2f));
+            // The sword's trail, a ribbon from hilt to tip that the swings' events start and stop.
             go.AddComponent<WeaponTrailRenderControl>();
+            WeaponTrailRenderer trail = weapon.gameObject.AddComponent<WeaponTrailRenderer>();
+            trail.pointA = weapon;
+            trail.pointB = tip;
+            trail.material = new Material(Shader.Find("Particles/Additive")) { name = "sword_trail" };
             WeaponSlashEffect slash = weapon.gameObject.AddComponent<WeaponSlashEffect>();
             slash.pointA = weapon;
             slash.pointB = tip;
