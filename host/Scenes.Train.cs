@@ -1,13 +1,15 @@
 // The train level, in two scenes as its code chains them. "_Train Exterior": the hero fights on a
 // station platform while the train waits on its loop of track (TrackGenerator lays the track along
 // the loop as the level starts). Beating the first wave starts the train (StartTrain): a shot
-// watches it pull out, and after a fade the hero stands on the carriage roofs, the station gone,
-// a force field closing the roof hatch and the camera shaking with the ride. Beating the second
-// wave on the roof blows the crates off the hatch (ExplodeObstacles), and CutSceneTrainEnds opens
-// the hatch and loads "_Train Interior": there the hero drops through the roof
-// (CutSceneTrainInterior), fights one wave in the carriage and one that comes through the doors
-// from the next (TrainDoors); beating it wins. Both hold the camera system, the navigation mesh,
-// the AI systems, waves, scoring, the HUD, music, sounds, help and pause as the first level does.
+// watches it pull out, and after a fade the hero stands on a carriage's roof, riding it round the
+// loop (he and the camera system are its children), the station gone, a force field closing the
+// roof hatch and the camera shaking with the ride. The second wave comes on the roof when the
+// train is back at the platform, and stops it there. Beating it blows the crates off the hatch
+// (ExplodeObstacles), and CutSceneTrainEnds opens the hatch and loads "_Train Interior": there
+// the hero drops through the roof (CutSceneTrainInterior), fights one wave in the carriage and
+// one that comes through the doors from the next (TrainDoors); beating it wins. Both hold the
+// camera system, the navigation mesh, the AI systems, waves, scoring, the HUD, music, sounds,
+// help and pause as the first level does.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,26 +27,47 @@ public static partial class Scenes
         // The station, left behind once the hero is on the train.
         GameObject station = Build.Object("Station");
         TrainFloor("Platform", "Floor_Stone", station.transform, new Vector3(0f, 0f, 5f), new Vector3(20f, 1f, 40f));
-        // The roofs of the carriages, a still set: the ride is the camera's shake and sway.
-        GameObject roof = Build.Object("Carriages");
-        TrainFloor("Roof", "Floor_Wood", roof.transform, new Vector3(100f, 0f, 30f), new Vector3(8f, 1f, 60f));
-        TrainNavigationMesh(new Rect(-10f, -15f, 20f, 40f), new Rect(96f, 0f, 8f, 50f));
 
-        // The loop of track by the platform: a circle of radius 30 from four points, each handle
-        // 0.55 of the radius long.
+        // The loop of track: a straight along the platform, a half circle of radius 25, the straight
+        // back and a half circle home. Each point's handles are 0.55 of the radius long, so the
+        // straights stay straight.
         CurveObject loop = Build.Object("TrackCurve").AddComponent<CurveObject>();
         loop.circle = true;
-        Vector3 centre = new Vector3(44f, 0f, 5f);
-        Vector3[] rim = { Vector3.left, Vector3.forward, Vector3.right, Vector3.back };
-        foreach (Vector3 r in rim)
+        Vector3[,] rim =
         {
-            CurveControlPoint p = new CurveControlPoint(centre + r * 30f, Vector3.Cross(Vector3.up, r));
-            p.ctrlIn = -16.5f;
-            p.ctrlOut = 16.5f;
+            { new Vector3(14f, 0f, -45f), Vector3.forward }, { new Vector3(14f, 0f, 25f), Vector3.forward },
+            { new Vector3(39f, 0f, 50f), Vector3.right }, { new Vector3(64f, 0f, 25f), Vector3.back },
+            { new Vector3(64f, 0f, -45f), Vector3.back }, { new Vector3(39f, 0f, -70f), Vector3.left },
+        };
+        for (int i = 0; i < rim.GetLength(0); i++)
+        {
+            CurveControlPoint p = new CurveControlPoint(rim[i, 0], rim[i, 1]);
+            p.ctrlIn = -13.75f;
+            p.ctrlOut = 13.75f;
             loop.points.Add(p);
         }
 
         Train train = TrainCars(loop);
+        // The carriage the hero boards and fights on: its roof, what stands on it and the shots of
+        // it ride with it (c is its front on the track, the roof 3 up, its rear 30 back).
+        Transform car = train.cars[1];
+        Vector3 c = car.position;
+        TrainFloor("Roof", "Floor_Wood", car, c + new Vector3(0f, 3f, -15f), new Vector3(5f, 1f, 30f));
+        // The hero stays on the roof: rails along its sides, and not past its rear end while he
+        // rides it.
+        foreach (float x in new[] { -2.6f, 2.6f })
+        {
+            GameObject rail = Build.Object("Rail", c + new Vector3(x, 3.6f, -15f), null, car);
+            rail.layer = Prefabs.Obstacle;
+            rail.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.2f, 30f);
+        }
+        Build.Object("RearLimit", c + new Vector3(0f, 3f, -29f), null, car).AddComponent<LockPlayerPosition>();
+        GameObject navigation = Build.Object("NavigationMesh");
+        navigation.AddComponent<NavigationMesh>().polygons = new[]
+        {
+            TrainPolygon(navigation.transform, new Rect(-10f, -15f, 20f, 40f), 0f),
+            TrainPolygon(car, new Rect(c.x - 2.5f, c.z - 30f, 5f, 30f), 3f),
+        };
 
         Transform spawn = Build.Object("PlayerSpawn", new Vector3(0f, 0f, -8f)).transform;
         GameObject init = Build.Object("LevelInitialization");
@@ -71,7 +94,8 @@ public static partial class Scenes
 
         WaveManager manager = TrainWaveManager(AISystems());
         SpawnGroup platform = SpawnGroup("SpawnGroup Platform", new Vector3(-6f, 0f, 20f), new Vector3(6f, 0f, 20f), new Vector3(0f, 0f, 24f));
-        SpawnGroup roofGroup = SpawnGroup("SpawnGroup Roof", new Vector3(98f, 0f, 40f), new Vector3(102f, 0f, 40f), new Vector3(100f, 0f, 45f));
+        SpawnGroup roofGroup = SpawnGroup("SpawnGroup Roof", c + new Vector3(-1.5f, 3f, -12f), c + new Vector3(1.5f, 3f, -12f), c + new Vector3(0f, 3f, -9f));
+        roofGroup.transform.parent = car;
         manager.spawnManager.groups = new List<SpawnGroup> { platform, roofGroup };
         manager.defaultSpawnGroup = platform;
         Wave first = Wave("Platform", platform, 2);
@@ -79,43 +103,50 @@ public static partial class Scenes
         timer.timer.time = 4f;
         first.startConditions.Add(timer);
         first.completeConditions.Add(AllKilled(first));
-        // The roof wave waits for the boarding to play out.
+        // The roof wave comes when the train has run one lap (the boarding takes the first 12
+        // seconds of it): 4 seconds for the lap's start at 6 / 3 of top speed, then the rest at
+        // top speed, less the 4.4 seconds the wave's popup holds it before its samurai come
+        // (HUD: 1 + 0.2 + 3 + 0.2). Spawned samurai stand where they are put and would not
+        // ride, so the train stops as they come, back beside the platform it left.
         Wave second = Wave("Roof", roofGroup, 3);
         WaveCondition boarded = new WaveCondition(WaveConditionType.Timer, second);
-        boarded.timer.time = 12f;
+        boarded.timer.time = 4f + LapLength / TrainSpeed - 4.4f;
         boarded.timer.relativeTo = first;
         boarded.timer.startCondition = TimerConditionLogic.ConditionType.completes;
         second.startConditions.Add(boarded);
         second.completeConditions.Add(AllKilled(second));
         manager.waves = new List<Wave> { first, second };
+        ObjectGroup halt = Build.Object("StopTrain").AddComponent<ObjectGroup>();
+        halt.objects.Add(train.gameObject);
+        second.disableOnStart.Add(halt);
 
         // What the roof holds: crates on the hatch, the force field before it, the hatch.
-        GameObject crates = Build.Object("Crates", null, roof.transform);
+        GameObject crates = Build.Object("Crates", null, car);
         List<GameObject> blocking = new List<GameObject>();
-        foreach (float x in new[] { 97.5f, 100f, 102.5f })
+        foreach (float x in new[] { -1.6f, 0f, 1.6f })
         {
-            GameObject crate = Build.Object("Crate", new Vector3(x, 1f, 50f), null, crates.transform);
+            GameObject crate = Build.Object("Crate", c + new Vector3(x, 4f, -6f), null, crates.transform);
             crate.layer = Prefabs.Obstacle;
-            crate.AddComponent<BoxCollider>().size = new Vector3(2.4f, 2f, 2f);
+            crate.AddComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 2f);
             crate.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "crate" };
             crate.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "crate" };
             blocking.Add(crate);
         }
-        ExplodeObstacles blast = Build.Object("ExplodeCrates", new Vector3(100f, 1f, 49f), null, roof.transform).AddComponent<ExplodeObstacles>();
+        ExplodeObstacles blast = Build.Object("ExplodeCrates", c + new Vector3(0f, 4f, -7f), null, car).AddComponent<ExplodeObstacles>();
         blast.explosion = Prefabs.AirStrikeExplosion();
         blast.objectsToRemove = blocking.ToArray();
         blast.explosionSounds = new List<string> { "airstrikeexplosion1", "airstrikeexplosion2" };
 
-        GameObject fieldGo = Build.Object("ForceField", new Vector3(100f, 1.5f, 53f), null, roof.transform);
+        GameObject fieldGo = Build.Object("ForceField", c + new Vector3(0f, 4.5f, -3.6f), null, car);
         fieldGo.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "forcefield" };
         fieldGo.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse")) { name = "forcefield", color = new Color(0.4f, 0.7f, 1f, 0.6f) };
         BoxCollider fieldBox = fieldGo.AddComponent<BoxCollider>();
-        fieldBox.size = new Vector3(8f, 3f, 0.4f);
+        fieldBox.size = new Vector3(5f, 3f, 0.4f);
         TriggerForceField field = fieldGo.AddComponent<TriggerForceField>();
         field.triggerColliders = new List<Collider> { fieldBox };
 
-        Transform hatchA = TrainPanel("HatchA", roof.transform, new Vector3(99.25f, 0.05f, 56f), new Vector3(1.5f, 0.1f, 2f));
-        Transform hatchB = TrainPanel("HatchB", roof.transform, new Vector3(100.75f, 0.05f, 56f), new Vector3(1.5f, 0.1f, 2f));
+        Transform hatchA = TrainPanel("HatchA", car, c + new Vector3(-0.75f, 3.05f, -1.2f), new Vector3(1.5f, 0.1f, 2f));
+        Transform hatchB = TrainPanel("HatchB", car, c + new Vector3(0.75f, 3.05f, -1.2f), new Vector3(1.5f, 0.1f, 2f));
 
         // Boarding: the train pulls out past the hero, then he is on the roof behind the crates.
         StartTrain start = Build.Object("StartTrain").AddComponent<StartTrain>();
@@ -124,18 +155,19 @@ public static partial class Scenes
         CameraPanToTarget driveBy = Pan("DriveByShot", shots, new Vector3(6f, 2f, -18f), new Vector3(6f, 2f, -18f), new Vector3(14f, 1f, -5f), 5f);
         driveBy.targetNode.forward = new Vector3(10f, -1f, 43f);
         start.camScript = driveBy;
-        start.positionB = Pan("RoofShot", shots, new Vector3(106f, 5f, -4f), new Vector3(104f, 4f, -2f), new Vector3(100f, 1f, 6f), 2f);
+        start.positionB = Pan("RoofShot", car, c + new Vector3(5f, 7f, -34f), c + new Vector3(3f, 6f, -32f), c + new Vector3(0f, 4f, -24f), 2f);
         start.newCameraSettings = field;
         start.playerPos = TrainSpot("WatchSpot", new Vector3(8f, 0f, -12f), Vector3.right);
-        start.newPlayerPos = TrainSpot("RoofSpot", new Vector3(100f, 0f, 4f), Vector3.forward);
+        // The boarding puts the hero at this spot and on what holds it: the moving carriage.
+        start.newPlayerPos = TrainSpot("RoofSpot", c + new Vector3(0f, 3f, -26f), Vector3.forward, car);
         start.disableAfterFade = station;
 
         // The end of the roof: the hero at the hatch, the field down, the hatch open, the interior.
         CutSceneTrainEnds ends = Build.Object("CutSceneTrainEnds").AddComponent<CutSceneTrainEnds>();
         ends.train = train;
-        ends.camScript = Pan("HatchShot", shots, new Vector3(104f, 3f, 49f), new Vector3(104f, 3f, 49f), new Vector3(100f, 0f, 56f), 0f);
-        ends.newCameraPosition = Pan("HatchCloseShot", shots, new Vector3(101f, 4f, 52f), new Vector3(101f, 4f, 52f), new Vector3(100f, 0f, 56f), 0f);
-        ends.playerPos = TrainSpot("HatchSpot", new Vector3(100f, 0f, 54.2f), Vector3.forward);
+        ends.camScript = Pan("HatchShot", car, c + new Vector3(4f, 6f, -8f), c + new Vector3(4f, 6f, -8f), c + new Vector3(0f, 3f, -1.2f), 0f);
+        ends.newCameraPosition = Pan("HatchCloseShot", car, c + new Vector3(1f, 7f, -5f), c + new Vector3(1f, 7f, -5f), c + new Vector3(0f, 3f, -1.2f), 0f);
+        ends.playerPos = TrainSpot("HatchSpot", c + new Vector3(0f, 3f, -2.8f), Vector3.forward, car);
         ends.forceField = field;
         ends.doorA = hatchA;
         ends.doorB = hatchB;
@@ -171,7 +203,8 @@ public static partial class Scenes
         GameObject roof = Build.Object("Roof", new Vector3(0f, 2.85f, 0f), null, carriage.transform);
         BoxCollider roofBox = roof.AddComponent<BoxCollider>();
         roofBox.size = new Vector3(5f, 0.3f, 30f);
-        TrainNavigationMesh(new Rect(-2.5f, -15f, 5f, 40f));
+        GameObject navigation = Build.Object("NavigationMesh");
+        navigation.AddComponent<NavigationMesh>().polygons = new[] { TrainPolygon(navigation.transform, new Rect(-2.5f, -15f, 5f, 40f), 0f) };
 
         // The doors to the carriage ahead slide apart along their forward axes.
         TrainDoors doors = Build.Object("CarriageDoors", new Vector3(0f, 1f, 15f), null, carriage.transform).AddComponent<TrainDoors>();
@@ -242,40 +275,42 @@ public static partial class Scenes
         box.size = size;
     }
 
-    /// <summary>One navigation mesh whose polygons are the given floor rectangles (x, z, width, depth).</summary>
-    static void TrainNavigationMesh(params Rect[] areas)
+    /// <summary>A navigation polygon over a floor rectangle (x, z, width, depth) at a height, its corners under the parent.</summary>
+    static NavigationPolygon TrainPolygon(Transform parent, Rect a, float y)
     {
-        GameObject go = Build.Object("NavigationMesh");
-        List<NavigationPolygon> polygons = new List<NavigationPolygon>();
-        foreach (Rect a in areas)
-        {
-            Vector3[] at = { new Vector3(a.xMin, 0f, a.yMin), new Vector3(a.xMax, 0f, a.yMin), new Vector3(a.xMax, 0f, a.yMax), new Vector3(a.xMin, 0f, a.yMax) };
-            Transform[] corners = new Transform[4];
-            for (int i = 0; i < 4; i++) corners[i] = Build.Object("Corner", at[i], null, go.transform).transform;
-            polygons.Add(new NavigationPolygon { corners = corners });
-        }
-        go.AddComponent<NavigationMesh>().polygons = polygons.ToArray();
+        Vector3[] at = { new Vector3(a.xMin, y, a.yMin), new Vector3(a.xMax, y, a.yMin), new Vector3(a.xMax, y, a.yMax), new Vector3(a.xMin, y, a.yMax) };
+        Transform[] corners = new Transform[4];
+        for (int i = 0; i < 4; i++) corners[i] = Build.Object("Corner", at[i], null, parent).transform;
+        return new NavigationPolygon { corners = corners };
     }
 
+    // The length of the exterior's loop (two straights of 70, two half circles of radius 25) and
+    // the train's top speed on it.
+    const float LapLength = 140f + 50f * Mathf.PI, TrainSpeed = 15f;
+
     /// <summary>
-    /// The train on the loop: an engine and two carriages, each 10 long with its rear marked, the
-    /// smoke riding on the engine, and the shake the ride gives the camera.
+    /// The train on the loop, waiting along the platform: an engine, the long carriage the hero
+    /// rides and a short one, each with its rear marked, the smoke riding on the engine, and the
+    /// shake the ride gives the camera.
     /// </summary>
     static Train TrainCars(CurveObject loop)
     {
         GameObject go = Build.Object("Train", new Vector3(14f, 0f, 5f));
         Train train = go.AddComponent<Train>();
         train.cv = loop;
-        train.maxSpeed = 30f;
+        train.maxSpeed = TrainSpeed;
         train.speedUpTime = 6f;
         train.cars = new List<Transform>();
         string[] names = { "Engine", "Carriage1", "Carriage2" };
+        float[] lengths = { 10f, 30f, 10f };
+        float front = 5f;
         for (int i = 0; i < names.Length; i++)
         {
-            GameObject car = Build.Object(names[i], new Vector3(14f, 0f, 5f - 10f * i), null, go.transform);
-            car.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "train_" + (i == 0 ? "engine" : "carriage"), bounds = new Bounds(new Vector3(0f, 1.5f, -5f), new Vector3(3f, 3f, 10f)) };
+            GameObject car = Build.Object(names[i], new Vector3(14f, 0f, front), null, go.transform);
+            car.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "train_" + (i == 0 ? "engine" : "carriage"), bounds = new Bounds(new Vector3(0f, 1.5f, -lengths[i] / 2f), new Vector3(5f, 3f, lengths[i])) };
             car.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "train" };
-            Build.Object("Rear", new Vector3(14f, 0f, -5f - 10f * i), "Rear", car.transform);
+            front -= lengths[i];
+            Build.Object("Rear", new Vector3(14f, 0f, front), "Rear", car.transform);
             train.cars.Add(car.transform);
         }
         TrainCameraShake shake = go.AddComponent<TrainCameraShake>();
@@ -303,6 +338,9 @@ public static partial class Scenes
         follow.offsetClose = offsetClose;
         follow.offsetFar = offsetFar;
         follow.lookOffset = new Vector3(0f, 0.5f, 0f);
+        // Quick enough to keep up with a carriage at the train's top speed.
+        follow.positionAdjustment = 10f;
+        follow.rotationSpeed = 5f;
         control.startScript = follow;
         CameraCharacterAnimated special = rig.AddComponent<CameraCharacterAnimated>();
         CameraTrainMover sway = rig.AddComponent<CameraTrainMover>();
@@ -375,9 +413,9 @@ public static partial class Scenes
     }
 
     /// <summary>A place a cut-scene puts the hero, facing a direction.</summary>
-    static Transform TrainSpot(string name, Vector3 at, Vector3 facing)
+    static Transform TrainSpot(string name, Vector3 at, Vector3 facing, Transform parent = null)
     {
-        Transform t = Build.Object(name, at).transform;
+        Transform t = Build.Object(name, at, null, parent).transform;
         t.forward = facing;
         return t;
     }

@@ -39,20 +39,21 @@ public class CameraSingleAngleTrain : CameraSingleAngle
         offset = Vector3.Lerp(offsetClose, offsetFar, dot);
         
         //transform to train coordinates
-        if(player.parent != null)
+        Transform carriage = player.GetComponentInParents<PlayerControl>().transform.parent;
+        if(carriage != null)
         {
         	
         	//move camera to true parent
-        	if(player.parent != transform.parent)
+        	if(carriage != transform.parent)
         	{
         		// Reparenting happens once per parent change, so the camera's transform is carried
         		// along with the carriage between frames.
-        		transform.parent = player.parent;
+        		transform.parent = carriage;
         	}
 
         	// Example: with the parent yawed 90 degrees, an offset of (0, 4, 8) lies 8 units along
         	// the parent's forward, which now points along world x.
-        	offset = player.parent.right * offset.x + player.parent.up * offset.y + player.parent.forward * offset.z;
+        	offset = carriage.right * offset.x + carriage.up * offset.y + carriage.forward * offset.z;
         }
         
         if (reset)

@@ -70,6 +70,7 @@ public class StartTrain : TriggeredEvent
 		ctrl.HardSwitchTo(positionB);
 		player.transform.position = newPlayerPos.position;
 		player.transform.forward = newPlayerPos.forward;
+		player.transform.parent = newPlayerPos.parent;
 		// Hidden while the screen is black, so the swap is not visible.
 		disableAfterFade.SetActiveRecursively(false);
 		newCameraSettings.Activate();

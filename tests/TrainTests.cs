@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -110,6 +112,28 @@ public class TrainTests : ScreenTest
         Assert.True(train.GetComponent<TrainCameraShake>().shakeEnabled);
         TriggerForceField field = Find<TriggerForceField>();
         Until(() => !field.collider.isTrigger);
+
+        // He rides the carriage the spot is on, the camera behind him on it, and a swing's trail
+        // is laid in the carriage's place.
+        Transform car = start.newPlayerPos.parent;
+        Assert.Same(car, player.transform.parent);
+        Assert.Same(car, GameObject.FindWithTag("CameraSystem").transform.parent);
+        Vector3 seat = car.InverseTransformPoint(player.transform.position), from = car.position;
+        WeaponTrailRenderer trail = player.GetComponentInChildren<WeaponTrailRenderer>();
+        ICollection ribbons = (ICollection)typeof(WeaponTrailRenderer).GetField("trail", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(trail);
+        Engine.PressButton("Attack");
+        Frames(2);
+        Engine.ReleaseButton("Attack");
+        Until(() => ribbons.Count == 1);
+        Assert.Same(car, trail.reference);
+        Until(() => ribbons.Count == 0);
+        Assert.True((car.position - from).magnitude > 10f);
+        Near(seat, car.InverseTransformPoint(player.transform.position));
+        Near(seat + new Vector3(0f, 5.2f, -7f), car.InverseTransformPoint(Camera.main.transform.position), 2f);
+
+        // The roof wave stops the train where it left the platform, a lap on.
+        Until(() => !train.gameObject.active);
+        Near(parked, train.cars[0].position, 1.5f);
     }
 
     [Fact]
@@ -301,14 +325,15 @@ public class TrainTests : ScreenTest
         }
         Assert.InRange(shaken, 0.01f, 2f * ride.shakePower);
 
-        // A hero carried by a carriage is followed in its axes: turned with it to face +x, he is
-        // seen from -x.
+        // A hero carried by a carriage is followed in its axes, whichever way he faces: turned to
+        // run along +x, it has him seen from -x.
         sway.enabled = false;
         ride.shakeEnabled = false;
         Transform car = Find<Train>().cars[1];
         car.forward = Vector3.forward;
         player.transform.parent = car;
         car.forward = Vector3.right;
+        player.transform.forward = Vector3.forward;
         Frames(240);
         Near(rig.GetComponent<CameraSingleAngleTrain>().player.position + new Vector3(-7f, 4f, 0f), Camera.main.transform.position, 0.1f);
     }
