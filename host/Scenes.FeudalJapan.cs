@@ -168,19 +168,8 @@ public static partial class Scenes
     /// </summary>
     static WaveEvents Waves(FlockCreator flock)
     {
-        GameObject go = Build.Object("WaveManager", "WaveManager");
-        WaveManager manager = go.AddComponent<WaveManager>();
-        SpawnManager spawner = go.AddComponent<SpawnManager>();
-        spawner.flockCreator = flock;
-        manager.spawnManager = spawner;
-        manager.prefabs = new List<AIObject>
-        {
-            Prefabs.NaginataSamurai().GetComponent<AIObject>(),
-            Prefabs.Archer().GetComponent<AIObject>(),
-            Prefabs.MinigunSamurai().GetComponent<AIObject>(),
-            Prefabs.Robot().GetComponent<AIObject>(),
-        };
-        manager.startSounds = new[] { "gong" };
+        WaveManager manager = WaveManager(flock, Prefabs.NaginataSamurai(), Prefabs.Archer(), Prefabs.MinigunSamurai(), Prefabs.Robot());
+        SpawnManager spawner = manager.spawnManager;
 
         SpawnGroup yard = SpawnGroup("SpawnGroup Yard", new Vector3(-8f, 0f, 20f), new Vector3(8f, 0f, 20f), new Vector3(0f, 0f, 26f));
         SpawnGroup back = SpawnGroup("SpawnGroup Back", new Vector3(-14f, 0f, 30f), new Vector3(14f, 0f, 30f), new Vector3(0f, 0f, 32f));
@@ -376,12 +365,7 @@ public static partial class Scenes
         av.btn_fullScreen = Icon(go, "FULLSCREEN_ICON", null);
         av.btn_help = Icon(go, "HELP_ICON", "icon_help");
         av.btn_audio = Icon(go, "SOUND_ICON", "icon_audio_on");
-        av.icon_goFullScreen = Build.Texture("icon_fullscreen");
-        av.icon_goWindowed = Build.Texture("icon_windowed");
-        av.icon_audioOn = Build.Texture("icon_audio_on");
-        av.icon_audioOff = Build.Texture("icon_audio_off");
-        av.icon_audioSfx = Build.Texture("icon_audio_sfx");
-        av.icon_help = Build.Texture("icon_help");
+        AudioVideoIcons(av);
 
         Build.Elements("PORTRAIT", "NAMETAG", "HEALTHBAR", "RAGEBAR", "RAGEBAR_HIGHLIGHT", "FLAMES", "BLOOD", "SCORE_TEXT",
             "SCORE_DIGIT5", "SCORE_DIGIT4", "SCORE_DIGIT3", "SCORE_DIGIT2", "SCORE_DIGIT1", "SCORE_DIGIT0",

@@ -92,7 +92,7 @@ public static partial class Scenes
         };
         director.sendStartEventAfterPans = true;
 
-        WaveManager manager = TrainWaveManager(AISystems());
+        WaveManager manager = WaveManager(AISystems(), Prefabs.NaginataSamurai());
         SpawnGroup platform = SpawnGroup("SpawnGroup Platform", new Vector3(-6f, 0f, 20f), new Vector3(6f, 0f, 20f), new Vector3(0f, 0f, 24f));
         SpawnGroup roofGroup = SpawnGroup("SpawnGroup Roof", c + new Vector3(-1.5f, 3f, -12f), c + new Vector3(1.5f, 3f, -12f), c + new Vector3(0f, 3f, -9f));
         roofGroup.transform.parent = car;
@@ -236,7 +236,7 @@ public static partial class Scenes
         onStart.triggerEvent = drop;
         onStart.action = TriggerAction.activate;
 
-        WaveManager manager = TrainWaveManager(AISystems());
+        WaveManager manager = WaveManager(AISystems(), Prefabs.NaginataSamurai());
         SpawnGroup inside = SpawnGroup("SpawnGroup Carriage", new Vector3(-1.2f, 0f, 8f), new Vector3(1.2f, 0f, 10f));
         SpawnGroup ahead = SpawnGroup("SpawnGroup NextCarriage", new Vector3(-1f, 0f, 20f), new Vector3(1f, 0f, 21f), new Vector3(0f, 0f, 23f));
         manager.spawnManager.groups = new List<SpawnGroup> { inside, ahead };
@@ -368,15 +368,15 @@ public static partial class Scenes
         return Build.Object("FlockCreator", "FlockCreator").AddComponent<FlockCreator>();
     }
 
-    /// <summary>The wave manager with its spawner, spawning naginata samurai; the caller adds groups and waves.</summary>
-    static WaveManager TrainWaveManager(FlockCreator flock)
+    /// <summary>The wave manager with its spawner, spawning these enemies by index; the caller adds groups and waves.</summary>
+    static WaveManager WaveManager(FlockCreator flock, params GameObject[] enemies)
     {
         GameObject go = Build.Object("WaveManager", "WaveManager");
         WaveManager manager = go.AddComponent<WaveManager>();
         SpawnManager spawner = go.AddComponent<SpawnManager>();
         spawner.flockCreator = flock;
         manager.spawnManager = spawner;
-        manager.prefabs = new List<AIObject> { Prefabs.NaginataSamurai().GetComponent<AIObject>() };
+        manager.prefabs = new List<AIObject>(System.Array.ConvertAll(enemies, e => e.GetComponent<AIObject>()));
         manager.startSounds = new[] { "gong" };
         return manager;
     }

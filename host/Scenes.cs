@@ -115,17 +115,20 @@ public static partial class Scenes
     static void AudioVideo()
     {
         AudioVideoButtons av = Build.Object("AudioVideoButtons").AddComponent<AudioVideoButtons>();
-        av.icon_goFullScreen = Build.Texture("icon_fullscreen");
-        av.icon_goWindowed = Build.Texture("icon_windowed");
-        av.icon_audioOn = Build.Texture("icon_audio_on");
-        av.icon_audioOff = Build.Texture("icon_audio_off");
-        av.icon_audioSfx = Build.Texture("icon_audio_sfx");
-        av.icon_help = Build.Texture("icon_help");
+        AudioVideoIcons(av);
         av.icon_fb_normal = Build.Texture("icon_logoff");
         av.icon_fb_hover = Build.Texture("icon_logoff_hover");
         av.backgroundStroke = Build.Texture("av_stroke");
         av.logOffStyle = new GUIStyle { name = "logoff", font = Build.Font };
         Build.Elements("AV_BG", "AV_LOGOFF", "AUDIO_ICON", "FULLSCREEN_ICON", "HELP_ICON", "LOGOFF_ICON");
+    }
+
+    /// <summary>The icons the menus' and the HUD's audio-video buttons both show, in fields of the same names.</summary>
+    static void AudioVideoIcons(MonoBehaviour buttons)
+    {
+        string[] fields = { "icon_goFullScreen", "icon_goWindowed", "icon_audioOn", "icon_audioOff", "icon_audioSfx", "icon_help" };
+        string[] textures = { "icon_fullscreen", "icon_windowed", "icon_audio_on", "icon_audio_off", "icon_audio_sfx", "icon_help" };
+        for (int i = 0; i < fields.Length; i++) Utils.TrySetField(fields[i], buttons, Build.Texture(textures[i]));
     }
 
     // ---- the scenes ----
