@@ -52,11 +52,7 @@ public static partial class Scenes
         Prefabs.Pickup(PickupItem.Type.cherry, new Vector3(-12f, 0.5f, 0f));
         Prefabs.Pickup(PickupItem.Type.shield, new Vector3(12f, 0.5f, 0f));
 
-        GameObject music = Build.Object("Music", "Music");
-        Music m = music.AddComponent<Music>();
-        m.clipName = "music_feudaljapan";
-        m.streams = new List<string> { "ambience", "battle" };
-        music.AddComponent<PlayMusicTrackOnStartLevel>().streamName = "ambience";
+        LevelMusic("music_feudaljapan", "ambience");
 
         LevelGui();
         Hazards(events);

@@ -180,7 +180,7 @@ public static partial class Scenes
         WaveEventFor(events.transform, "OpenHatch", 2, WaveEvent.StartEvent.waveEnds, TriggerAction.activate, ends).delay = 4f;
 
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
-        TrainMusic("ambience");
+        LevelMusic("music_train", "ambience");
         LevelGui();
         TrainSounds();
     }
@@ -258,7 +258,7 @@ public static partial class Scenes
 
         Build.Object("Scoring", "Scoring").AddComponent<Scoring>().floaterPrefab = Prefabs.Floater();
         Prefabs.Pickup(PickupItem.Type.cherry, new Vector3(0f, 0.5f, 0f));
-        TrainMusic("battle");
+        LevelMusic("music_train", "battle");
         LevelGui();
         TrainSounds();
     }
@@ -392,13 +392,21 @@ public static partial class Scenes
         return events;
     }
 
-    static void TrainMusic(string stream)
+    /// <summary>
+    /// The level's music: its tune as a track that fades in once the level is ready (and out at
+    /// victory), beside the ambience and battle streams, starting with the given one.
+    /// </summary>
+    static void LevelMusic(string track, string stream)
     {
         GameObject music = Build.Object("Music", "Music");
         Music m = music.AddComponent<Music>();
-        m.clipName = "music_train";
+        m.clipName = null;
+        m.trackIDs = new List<string> { track };
         m.streams = new List<string> { "ambience", "battle" };
         music.AddComponent<PlayMusicTrackOnStartLevel>().streamName = stream;
+        TriggerMusicTrack tune = music.AddComponent<TriggerMusicTrack>();
+        tune.trackName = track;
+        tune.playOnStart = true;
     }
 
     /// <summary>The sounds the train's own code plays, beside the level sounds the HUD's object holds.</summary>

@@ -78,9 +78,9 @@ public class LevelPauseAndMusicTests : ScreenTest
         StartLevel();
         AudioSource music = Source("music_feudaljapan"), ambience = Source("music_ambience"), battle = Source("music_battle");
         Assert.True(music.isPlaying && ambience.isPlaying && battle.isPlaying);
-        Assert.Equal(1f, music.volume);
         Assert.Equal(0f, battle.volume);
-        Until(() => ambience.volume > 0.95f);
+        // The level's tune is a track that fades in once the level is ready.
+        Until(() => ambience.volume > 0.95f && music.volume > 0.95f);
 
         WaveManager waves = GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>();
         Until(() => waves[0].state == Wave.State.Running);
@@ -89,7 +89,7 @@ public class LevelPauseAndMusicTests : ScreenTest
 
         Channels.SetVolumeForChannel("music", 0.5f);
         Channels.SetVolumeForChannel("sfx", 0.25f);
-        Assert.Equal(0.5f, music.volume);
+        Assert.InRange(music.volume, 0.475f, 0.5f);
         Assert.InRange(battle.volume, 0.475f, 0.5f);
         AudioSource gong = ManagedAudio.GetClip("gong").PlayOnce();
         Assert.Same(Camera.main.gameObject, gong.gameObject);

@@ -200,6 +200,8 @@ public class LevelTests : ScreenTest
         Assert.True(achievements.achievements.First(a => a.counterType == Achievements.Counter.finished).completed);
         Until(() => Application.loadedLevelName == "_Menu_EndMatch");
         Assert.True(GameSession.saved);
+        // The level's tune faded in as it began and out with the victory.
+        Assert.Contains(Engine.log, l => l.StartsWith("Audio: music_feudaljapan stops on Music, volume 0.0"));
     }
 
     [Fact]
