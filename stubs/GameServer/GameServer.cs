@@ -12,7 +12,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 
-public class GameServer : IDisposable
+public class GameServer
 {
 	class Member { public string id, name, firstName, picture; }
 	class Game { public int id, score, character, level; public string owner, stats; }
@@ -87,11 +87,6 @@ public class GameServer : IDisposable
 	public void Stop()
 	{
 		listener.Close();
-	}
-
-	public void Dispose()
-	{
-		Stop();
 	}
 
 	/// <summary>The same signature as the game's Support.GetHash: lowercase hex MD5 of the UTF-8 text.</summary>

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7
+        OSXEditor = 0, OSXPlayer = 1, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7
     }
 
     public static class Application
@@ -23,30 +23,18 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsWebPlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isWebPlayer { get { return true; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; }
-        public static bool isLoadingLevel { get { return false; } }
         public static int loadedLevel { get { return Engine.loadedLevel; } }
         public static string loadedLevelName { get { return Engine.loadedLevelName; } }
 
         public static void LoadLevel(string name) { Engine.RequestLoad(name, false); }
         public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index), false); }
         public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true); }
-        public static void LoadLevelAdditive(int index) { Engine.RequestLoad(Engine.SceneName(index), true); }
         public static bool CanStreamedLevelBeLoaded(string name) { return Engine.SceneIndex(name) >= 0; }
         public static bool CanStreamedLevelBeLoaded(int index) { return Engine.SceneName(index) != null; }
         public static float GetStreamProgressForLevel(string name) { return CanStreamedLevelBeLoaded(name) ? 1f : 0f; }
-        public static float GetStreamProgressForLevel(int index) { return CanStreamedLevelBeLoaded(index) ? 1f : 0f; }
 
         /// <summary>Recorded for the host to print; nothing answers it (the host plays the page).</summary>
         public static void ExternalEval(string script) { Engine.Log("ExternalEval: " + script); }
-        public static void ExternalCall(string functionName, params object[] args)
-        {
-            Engine.Log("ExternalCall: " + functionName + "(" + string.Join(", ", Array.ConvertAll(args, a => "" + a)) + ")");
-        }
-        public static void OpenURL(string url) { Engine.Log("OpenURL: " + url); }
-        public static void Quit() { Engine.Log("Quit"); }
 
         internal static void Reset() { absoluteURL = "http://localhost/index.html"; srcValue = "game.unity3d"; dataPath = "http://localhost"; }
         static Application() { Reset(); }
@@ -54,7 +42,7 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
@@ -68,19 +56,16 @@ namespace UnityEngine
             get { return full; }
             set { if (full && !value) { width = 800; height = 600; } full = value; }
         }
-        public static bool showCursor { get; set; }
-        public static bool lockCursor { get; set; }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions
         {
             get
             {
-                return new[] { new Resolution { width = 800, height = 600, refreshRate = 60 }, new Resolution { width = 1024, height = 768, refreshRate = 60 },
-                    new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+                return new[] { new Resolution { width = 800, height = 600 }, new Resolution { width = 1024, height = 768 },
+                    new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 } };
             }
         }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        internal static void Reset() { width = 800; height = 600; fullScreen = false; showCursor = true; lockCursor = false; }
+        internal static void Reset() { width = 800; height = 600; fullScreen = false; }
         static Screen() { Reset(); }
     }
 
@@ -91,17 +76,10 @@ namespace UnityEngine
         public static string file;
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { object v; return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; Save(); }
-        public static void SetInt(string key, int value) { values[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { values[key] = value; Save(); }
 
         public static void Save()
         {
@@ -147,7 +125,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public class ScriptableObject : Object
@@ -161,23 +138,18 @@ namespace UnityEngine
         readonly string content;
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
     }
 
     /// <summary>There are no asset bundles here; WWW.assetBundle is always null.</summary>
     public class AssetBundle : Object
     {
         public Object mainAsset { get { return null; } }
-        public Object Load(string name) { return null; }
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public static class SystemInfo
     {
         public static bool supportsImageEffects { get { return true; } }
-        public static bool supportsRenderTextures { get { return true; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string graphicsDeviceName { get { return "stand-in"; } }
     }
 
     public sealed class WWWForm
@@ -185,10 +157,9 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
         public void AddField(string fieldName, int value) { AddField(fieldName, value.ToString()); }
-        public byte[] data { get { return new FormUrlEncodedContent(fields).ReadAsByteArrayAsync().Result; } }
     }
 
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<KeyValuePair<string, byte[]>> task;
@@ -230,18 +201,14 @@ namespace UnityEngine
 
         /// <summary>Waits for the reply, so that runs do not depend on the network's speed.</summary>
         public bool isDone { get { task.Wait(TimeSpan.FromSeconds(40)); return task.IsCompleted; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string url { get { return address; } }
         public string error { get { return isDone ? task.Result.Key : null; } }
         public byte[] bytes { get { return isDone ? task.Result.Value : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { return Texture2D.FromBytes(FileName, bytes); } }
         public AudioClip audioClip { get { return GetAudioClip(false); } }
         public AudioClip GetAudioClip(bool threeD) { return new AudioClip { name = FileName, loaded = isDone && error == null }; }
-        public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD); }
         public AssetBundle assetBundle { get { return null; } }
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); if (string.IsNullOrEmpty(tex.name)) tex.name = FileName; }
-        public void Dispose() { }
 
         string FileName
         {

@@ -260,7 +260,6 @@ namespace UnityEngine
             });
         }
         static void Later(int frames, Action a) { Input.NextFrame(frames <= 1 ? a : () => Later(frames - 1, a)); }
-        public static void MoveMouse(float x, float y) { Input.Queue(() => Input.MoveMouse(new Vector2(x, y))); }
         /// <summary>A key pressed and released (held for one frame).</summary>
         public static void Key(KeyCode key) { Key(key, '\0'); }
         public static void Key(string key) { Key(Input.Key(key)); }
@@ -353,19 +352,6 @@ namespace UnityEngine
         }
 
         // ---- helpers ----
-
-        static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
-        internal static Type FindType(string name)
-        {
-            Type t;
-            if (typeCache.TryGetValue(name, out t)) return t;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-                if (t != null) break;
-            }
-            return typeCache[name] = t;
-        }
 
         internal static Component[] ToArray(List<Component> list, Type type)
         {

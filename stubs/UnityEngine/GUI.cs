@@ -23,8 +23,8 @@ namespace UnityEngine
     public static class GUI
     {
         public static Matrix4x4 matrix = Matrix4x4.identity;
-        public static Color color = Color.white, contentColor = Color.white, backgroundColor = Color.white;
-        public static bool enabled = true, changed;
+        public static Color color = Color.white, contentColor = Color.white;
+        public static bool enabled = true;
         public static int depth;
         static GUISkin currentSkin;
         internal static Vector2 offset;
@@ -93,7 +93,7 @@ namespace UnityEngine
         static void BeginScript(MonoBehaviour mb)
         {
             matrix = Matrix4x4.identity;
-            color = contentColor = backgroundColor = Color.white;
+            color = contentColor = Color.white;
             enabled = true;
             currentSkin = null;
             depth = Depth(mb);
@@ -106,7 +106,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            matrix = Matrix4x4.identity; color = contentColor = backgroundColor = Color.white; enabled = true; depth = 0;
+            matrix = Matrix4x4.identity; color = contentColor = Color.white; enabled = true; depth = 0;
             currentSkin = null; offset = Vector2.zero; clip = Everything; views.Clear(); nextControlName = focused = null; Event.current = null;
         }
 
@@ -141,43 +141,23 @@ namespace UnityEngine
             return e != null && enabled && e.type == type && r.Contains(e.mousePosition);
         }
 
-        static GUIStyle Style(string name) { return skin.GetStyle(name); }
-
-        public static void Label(Rect r, string text) { Label(r, new GUIContent(text), skin.label); }
-        public static void Label(Rect r, Texture image) { Label(r, new GUIContent(image), skin.label); }
-        public static void Label(Rect r, GUIContent content) { Label(r, content, skin.label); }
         public static void Label(Rect r, string text, GUIStyle style) { Label(r, new GUIContent(text), style); }
         public static void Label(Rect r, Texture image, GUIStyle style) { Label(r, new GUIContent(image), style); }
-        public static void Label(Rect r, string text, string style) { Label(r, new GUIContent(text), Style(style)); }
-        public static void Label(Rect r, GUIContent content, string style) { Label(r, content, Style(style)); }
         public static void Label(Rect r, GUIContent content, GUIStyle style) { Record("label", r, content); }
 
-        public static void Box(Rect r, string text) { Box(r, new GUIContent(text), skin.box); }
-        public static void Box(Rect r, Texture image) { Box(r, new GUIContent(image), skin.box); }
         public static void Box(Rect r, GUIContent content) { Box(r, content, skin.box); }
         public static void Box(Rect r, string text, GUIStyle style) { Box(r, new GUIContent(text), style); }
-        public static void Box(Rect r, Texture image, GUIStyle style) { Box(r, new GUIContent(image), style); }
-        public static void Box(Rect r, string text, string style) { Box(r, new GUIContent(text), Style(style)); }
         public static void Box(Rect r, GUIContent content, GUIStyle style) { Record("box", r, content); }
 
-        public static bool Button(Rect r, string text) { return Button(r, new GUIContent(text), skin.button); }
-        public static bool Button(Rect r, Texture image) { return Button(r, new GUIContent(image), skin.button); }
-        public static bool Button(Rect r, GUIContent content) { return Button(r, content, skin.button); }
         public static bool Button(Rect r, string text, GUIStyle style) { return Button(r, new GUIContent(text), style); }
-        public static bool Button(Rect r, Texture image, GUIStyle style) { return Button(r, new GUIContent(image), style); }
-        public static bool Button(Rect r, string text, string style) { return Button(r, new GUIContent(text), Style(style)); }
         public static bool Button(Rect r, GUIContent content, GUIStyle style)
         {
             Record("button", r, content);
             if (!Hit(r, EventType.MouseUp)) return false;
             Event.current.Use();
-            changed = true;
             return true;
         }
 
-        public static bool RepeatButton(Rect r, string text) { return RepeatButton(r, new GUIContent(text), skin.button); }
-        public static bool RepeatButton(Rect r, GUIContent content) { return RepeatButton(r, content, skin.button); }
-        public static bool RepeatButton(Rect r, Texture image, GUIStyle style) { return RepeatButton(r, new GUIContent(image), style); }
         public static bool RepeatButton(Rect r, string text, GUIStyle style) { return RepeatButton(r, new GUIContent(text), style); }
         public static bool RepeatButton(Rect r, GUIContent content, GUIStyle style)
         {
@@ -186,22 +166,6 @@ namespace UnityEngine
                 && (Event.current.type == EventType.Repaint || Event.current.type == EventType.MouseDown);
         }
 
-        public static bool Toggle(Rect r, bool value, string text) { return Toggle(r, value, new GUIContent(text), skin.toggle); }
-        public static bool Toggle(Rect r, bool value, Texture image) { return Toggle(r, value, new GUIContent(image), skin.toggle); }
-        public static bool Toggle(Rect r, bool value, GUIContent content) { return Toggle(r, value, content, skin.toggle); }
-        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, new GUIContent(text), style); }
-        public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) { return Toggle(r, value, new GUIContent(image), style); }
-        public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style)
-        {
-            Record("toggle", r, content);
-            if (!Hit(r, EventType.MouseUp)) return value;
-            Event.current.Use();
-            changed = true;
-            return !value;
-        }
-
-        public static string TextField(Rect r, string text) { return TextField(r, text, -1, skin.textField); }
-        public static string TextField(Rect r, string text, int maxLength) { return TextField(r, text, maxLength, skin.textField); }
         public static string TextField(Rect r, string text, GUIStyle style) { return TextField(r, text, -1, style); }
         public static string TextField(Rect r, string text, int maxLength, GUIStyle style)
         {
@@ -221,26 +185,21 @@ namespace UnityEngine
                 if (e.keyCode == KeyCode.Backspace) { if (!string.IsNullOrEmpty(text)) text = text.Substring(0, text.Length - 1); }
                 else if (e.character >= ' ' && (maxLength < 0 || (text ?? "").Length < maxLength)) text = (text ?? "") + e.character;
                 else return text;
-                changed = true;
                 e.Use();
             }
             return text;
         }
-        public static string TextArea(Rect r, string text) { return TextField(r, text); }
 
         public static void SetNextControlName(string name) { nextControlName = name; }
         public static string GetNameOfFocusedControl() { return focused ?? ""; }
-        public static void FocusControl(string name) { focused = name; }
 
         public static void DrawTexture(Rect r, Texture image) { DrawTexture(r, image, ScaleMode.StretchToFill, true, 0f); }
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { DrawTexture(r, image, mode, true, 0f); }
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend) { DrawTexture(r, image, mode, alphaBlend, 0f); }
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float imageAspect)
         {
             if (image == null) { Debug.LogError("GUI.DrawTexture: texture is null"); return; }
             Record("image", r, new GUIContent(image));
         }
-        public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) { DrawTexture(r, image); }
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view)
         {
@@ -270,7 +229,6 @@ namespace UnityEngine
             Event e = Event.current;
             if (e == null || !enabled || (e.type != EventType.MouseDown && e.type != EventType.MouseDrag) || !r.Contains(e.mousePosition)) return value;
             e.Use();
-            changed = true;
             return left + (right - left) * Mathf.Clamp01((e.mousePosition.x - r.x) / r.width);
         }
     }
@@ -303,32 +261,20 @@ namespace UnityEngine
         }
 
         public static GUILayoutOption Width(float w) { return new GUILayoutOption { width = w }; }
-        public static GUILayoutOption Height(float h) { return new GUILayoutOption { height = h }; }
 
         public static void BeginHorizontal(params GUILayoutOption[] options) { horizontal.Push(true); rowHeight = 0f; }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { BeginHorizontal(options); }
         public static void EndHorizontal()
         {
             if (horizontal.Count > 0) horizontal.Pop();
             cursor = new Vector2(0f, cursor.y + rowHeight);
             rowHeight = 0f;
         }
-        public static void BeginVertical(params GUILayoutOption[] options) { horizontal.Push(false); }
-        public static void EndVertical() { if (horizontal.Count > 0) horizontal.Pop(); }
-        public static void Space(float pixels) { if (horizontal.Count > 0 && horizontal.Peek()) cursor.x += pixels; else cursor.y += pixels; }
-        public static void FlexibleSpace() { }
 
         public static void Label(string text, params GUILayoutOption[] options) { Label(new GUIContent(text), GUI.skin.label, options); }
-        public static void Label(Texture image, params GUILayoutOption[] options) { Label(new GUIContent(image), GUI.skin.label, options); }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(text), style, options); }
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Next(content, style, options), content, style); }
         public static void Box(string text, params GUILayoutOption[] options) { Box(new GUIContent(text), GUI.skin.box, options); }
-        public static void Box(Texture image, params GUILayoutOption[] options) { Box(new GUIContent(image), GUI.skin.box, options); }
-        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { Box(new GUIContent(text), style, options); }
         public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Box(Next(content, style, options), content, style); }
         public static bool Button(string text, params GUILayoutOption[] options) { return Button(new GUIContent(text), GUI.skin.button, options); }
-        public static bool Button(Texture image, params GUILayoutOption[] options) { return Button(new GUIContent(image), GUI.skin.button, options); }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(new GUIContent(text), style, options); }
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Button(Next(content, style, options), content, style); }
         public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] options)
         {
@@ -338,8 +284,6 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static int hotControl, keyboardControl;
-
         public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
         {
             Vector3 p = new Vector3(pivot.x + GUI.offset.x, pivot.y + GUI.offset.y, 0f);
@@ -352,7 +296,5 @@ namespace UnityEngine
             GUI.matrix = GUI.matrix * Matrix4x4.TRS(p, Quaternion.AngleAxis(angle, Vector3.forward), Vector3.one)
                 * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one);
         }
-        public static Vector2 GUIToScreenPoint(Vector2 p) { return GUI.matrix.MultiplyPoint3x4(p + GUI.offset); }
-        public static Vector2 ScreenToGUIPoint(Vector2 p) { return (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(p) - GUI.offset; }
     }
 }

@@ -4,25 +4,21 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
-    public enum TextClipping { Overflow, Clip }
+    public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter, LowerRight }
+    public enum FontStyle { Normal }
+    public enum ImagePosition { ImageLeft }
+    public enum TextClipping { Overflow }
 
     [Serializable]
     public class GUIContent
     {
         public string text = "";
         public Texture image;
-        public string tooltip = "";
 
         public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public GUIContent(Texture image) { this.image = image; }
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-        public GUIContent(GUIContent src) { text = src.text; image = src.image; tooltip = src.tooltip; }
 
         public static GUIContent none { get { return new GUIContent(""); } }
     }
@@ -37,8 +33,6 @@ namespace UnityEngine
 
         public int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
-        public Rect Add(Rect r) { return new Rect(r.x - left, r.y - top, r.width + horizontal, r.height + vertical); }
-        public Rect Remove(Rect r) { return new Rect(r.x + left, r.y + top, r.width - horizontal, r.height - vertical); }
     }
 
     [Serializable]
@@ -102,22 +96,13 @@ namespace UnityEngine
             if (fixedHeight > 0f) size.y = fixedHeight;
             return size;
         }
-        public float CalcHeight(GUIContent content, float width)
-        {
-            Vector2 one = CalcSize(content);
-            if (!wordWrap || one.x <= width || width <= 0f) return one.y;
-            return Mathf.Ceil((one.x - padding.horizontal) / Math.Max(1f, width - padding.horizontal)) * lineHeight + padding.vertical;
-        }
-        public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth) { minWidth = maxWidth = CalcSize(content).x; }
         public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { GUI.Record("label", position, content); }
 
-        public static implicit operator GUIStyle(string name) { return GUI.skin.GetStyle(name); }
         public override string ToString() { return "GUIStyle '" + name + "'"; }
     }
 
     public class GUISkin : ScriptableObject
     {
-        public Font font;
         public GUIStyle box = new GUIStyle { name = "box" }, button = new GUIStyle { name = "button" }, label = new GUIStyle { name = "label" };
         public GUIStyle textField = new GUIStyle { name = "textfield" }, textArea = new GUIStyle { name = "textarea" }, toggle = new GUIStyle { name = "toggle" };
         public GUIStyle window = new GUIStyle { name = "window" }, horizontalSlider = new GUIStyle { name = "horizontalslider" }, verticalSlider = new GUIStyle { name = "verticalslider" };
@@ -136,19 +121,11 @@ namespace UnityEngine
                 if (s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)) return s;
             return null;
         }
-        public GUIStyle GetStyle(string styleName)
-        {
-            GUIStyle s = FindStyle(styleName);
-            if (s == null) { Debug.LogWarning("Unable to find style '" + styleName + "' in skin '" + name + "'"); return GUIStyle.none; }
-            return s;
-        }
     }
 
     public class Font : Object
     {
         /// <summary>The size the font was imported at (0: the default).</summary>
         public int fontSize;
-        public Material material;
-        public bool HasCharacter(char c) { return true; }
     }
 }

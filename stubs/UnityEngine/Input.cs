@@ -18,8 +18,8 @@ namespace UnityEngine
 
     public enum EventType
     {
-        MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12, Ignore = 11,
-        mouseDown = 0, mouseUp = 1, mouseMove = 2, mouseDrag = 3, keyDown = 4, keyUp = 5, repaint = 7, layout = 8, used = 12
+        MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12,
+        mouseDown = 0, repaint = 7
     }
 
     public sealed class Event
@@ -30,19 +30,16 @@ namespace UnityEngine
         public KeyCode keyCode;
         public char character;
         public int button;
-        public int clickCount = 1;
         public Vector2 delta;
-        public bool alt, shift, control, command;
+        public bool alt;
         internal Vector2 screenPosition;
 
         /// <summary>The mouse in the current GUI space (GUI.matrix and scroll views undone).</summary>
         public Vector2 mousePosition
         {
             get { return (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(screenPosition) - GUI.offset; }
-            set { screenPosition = GUI.matrix.MultiplyPoint3x4(value + GUI.offset); }
         }
         public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-        public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag || type == EventType.MouseMove; } }
         public void Use() { type = EventType.Used; }
     }
 
@@ -57,7 +54,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return new Vector3(mouse.x, Screen.height - mouse.y, 0f); } }
         public static string inputString { get; private set; }
         public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         /// <summary>A set axis value, else the arrow (and WASD) keys for Horizontal and Vertical, as the default input settings map them.</summary>
         public static float GetAxis(string name)
@@ -74,11 +70,7 @@ namespace UnityEngine
         public static bool GetButtonUp(string name) { return up.Contains("b:" + name); }
         public static bool GetKey(KeyCode k) { return held.Contains("k:" + k); }
         public static bool GetKeyDown(KeyCode k) { return down.Contains("k:" + k); }
-        public static bool GetKeyUp(KeyCode k) { return up.Contains("k:" + k); }
-        public static bool GetKey(string name) { return GetKey(Key(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
         public static bool GetMouseButton(int b) { return held.Contains("m:" + b); }
-        public static bool GetMouseButtonDown(int b) { return down.Contains("m:" + b); }
         public static bool GetMouseButtonUp(int b) { return up.Contains("m:" + b); }
 
         internal static KeyCode Key(string name)

@@ -7,16 +7,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedBelow = 4 }
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-
-    public class PhysicMaterial : Object { public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness; }
 
     public class Collider : Component
     {
         public bool enabled = true, isTrigger;
-        public PhysicMaterial material, sharedMaterial;
 
         /// <summary>The world box this collider occupies.</summary>
         public Bounds bounds { get { return Physics.WorldBounds(transform, LocalBounds()); } }
@@ -25,8 +21,6 @@ namespace UnityEngine
         {
             get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
         }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
-        public bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Physics.Cast(this, ray, distance, out hit); }
     }
 
     public class BoxCollider : Collider
@@ -55,32 +49,20 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex, smoothSphereCollisions;
         internal override Bounds LocalBounds() { return sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one); }
     }
 
     public class CharacterController : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f;
-        public bool detectCollisions = true;
-        public bool isGrounded { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
-        public Vector3 velocity { get; private set; }
+        public float radius = 0.5f, height = 2f;
 
         internal override Bounds LocalBounds() { return new Bounds(center, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f)); }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move((speed + Physics.gravity) * Time.deltaTime);
-            return isGrounded;
-        }
 
         /// <summary>Moves axis by axis, stopping at boxes and at the ground plane, and reports where it touched.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             CollisionFlags flags = CollisionFlags.None;
-            Vector3 start = transform.position;
             List<Collider> hits = new List<Collider>();
             for (int axis = 0; axis < 3; axis++)
             {
@@ -112,38 +94,27 @@ namespace UnityEngine
                     flags |= CollisionFlags.Below;
                 }
             }
-            isGrounded = (flags & CollisionFlags.Below) != 0;
-            collisionFlags = flags;
-            velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             foreach (Collider c in hits)
-                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { controller = this, collider = c, point = c.ClosestPointOnBounds(transform.position), moveDirection = motion.normalized, moveLength = motion.magnitude }, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = c }, SendMessageOptions.DontRequireReceiver);
             return flags;
         }
     }
 
     public class ControllerColliderHit
     {
-        public CharacterController controller;
         public Collider collider;
-        public Vector3 point, normal, moveDirection;
-        public float moveLength;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor;
-        public float mass = 1f, drag, angularDrag = 0.05f, sleepVelocity = 0.14f, maxAngularVelocity = 7f;
-        public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
-        public RigidbodyInterpolation interpolation;
+        public Vector3 velocity, angularVelocity, centerOfMass;
+        public float mass = 1f, drag;
+        public bool useGravity = true, isKinematic;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public Vector3 position { get { return transform.position; } }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
@@ -156,14 +127,8 @@ namespace UnityEngine
                 default: velocity += force; break;
             }
         }
-        public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode) { if (!isKinematic) angularVelocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? torque : torque * Time.deltaTime; }
-        public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.TransformDirection(torque)); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
-        public void AddExplosionForce(float force, Vector3 at, float radius) { AddExplosionForce(force, at, radius, 0f, ForceMode.Force); }
         public void AddExplosionForce(float force, Vector3 at, float radius, float upwards) { AddExplosionForce(force, at, radius, upwards, ForceMode.Force); }
         public void AddExplosionForce(float force, Vector3 at, float radius, float upwards, ForceMode mode)
         {
@@ -176,30 +141,14 @@ namespace UnityEngine
             AddForce((dist > 1e-5f ? d / dist : Vector3.up) * f, mode);
         }
         public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() { return velocity.sqrMagnitude < sleepVelocity * sleepVelocity; }
     }
 
-    public class Joint : Component
-    {
-        public Rigidbody connectedBody;
-        public Vector3 anchor, axis = Vector3.right;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
-    }
-    public class HingeJoint : Joint { }
-    public class FixedJoint : Joint { }
-    public class CharacterJoint : Joint { public Vector3 swingAxis; }
-    public class SpringJoint : Joint { public float spring, damper; }
-
-    public class Cloth : Component { public bool enabled = true; public Vector3 externalAcceleration, randomAcceleration; }
-    public class InteractiveCloth : Cloth { }
+    public class Joint : Component { }
+    public class CharacterJoint : Joint { }
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
+        public Vector3 normal;
     }
 
     public class Collision
@@ -207,9 +156,7 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts = new ContactPoint[0];
-        public Transform transform { get { return collider.transform; } }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit
@@ -218,7 +165,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     public static class Physics
@@ -226,7 +172,6 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         /// <summary>The ground plane CharacterControllers stand on (set by the host per level).</summary>
         public static float groundHeight;
-        public const int kDefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
         static readonly HashSet<long> ignoredLayers = new HashSet<long>();
         static readonly List<KeyValuePair<Collider, Collider>> ignoredPairs = new List<KeyValuePair<Collider, Collider>>();
         static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
@@ -250,7 +195,6 @@ namespace UnityEngine
             return b;
         }
 
-        public static void IgnoreLayerCollision(int a, int b) { IgnoreLayerCollision(a, b, true); }
         public static void IgnoreLayerCollision(int a, int b, bool ignore)
         {
             long key = Math.Min(a, b) * 64L + Math.Max(a, b);
@@ -327,8 +271,8 @@ namespace UnityEngine
             }
             Vector3 rel = (a.attachedRigidbody != null ? a.attachedRigidbody.velocity : Vector3.zero) - (b.attachedRigidbody != null ? b.attachedRigidbody.velocity : Vector3.zero);
             Vector3 point = a.bounds.ClosestPoint(b.bounds.center);
-            Notify(a, "OnCollision" + phase, new Collision { collider = b, relativeVelocity = rel, contacts = new[] { new ContactPoint { point = point, normal = (a.bounds.center - point).normalized, thisCollider = a, otherCollider = b } } });
-            if (a && b) Notify(b, "OnCollision" + phase, new Collision { collider = a, relativeVelocity = -rel, contacts = new[] { new ContactPoint { point = point, normal = (b.bounds.center - point).normalized, thisCollider = b, otherCollider = a } } });
+            Notify(a, "OnCollision" + phase, new Collision { collider = b, relativeVelocity = rel, contacts = new[] { new ContactPoint { normal = (a.bounds.center - point).normalized } } });
+            if (a && b) Notify(b, "OnCollision" + phase, new Collision { collider = a, relativeVelocity = -rel, contacts = new[] { new ContactPoint { normal = (b.bounds.center - point).normalized } } });
         }
 
         static void Notify(Collider self, string message, object arg)
@@ -357,9 +301,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity, kDefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, kDefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return RaycastAll(ray.origin, ray.direction, distance, layerMask); }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -371,15 +312,6 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, Mathf.Infinity, kDefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(origin, direction, out h, distance, kDefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, Mathf.Infinity, kDefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(origin, direction, out hit, distance, kDefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, Mathf.Infinity, kDefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance, kDefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hit, distance, layerMask); }
-        public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, distance, layerMask); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
         {
             RaycastHit[] all = RaycastAll(origin, direction, distance, layerMask);
@@ -387,20 +319,10 @@ namespace UnityEngine
             return all.Length > 0;
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end) { RaycastHit h; return Linecast(start, end, out h, kDefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Linecast(start, end, out hit, kDefaultRaycastLayers); }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask)
         {
             return Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);
         }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
-        {
-            return All().FindAll(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(position) <= radius * radius).ToArray();
-        }
-        public static bool CheckSphere(Vector3 position, float radius) { return OverlapSphere(position, radius).Length > 0; }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
     }
 }

@@ -6,34 +6,25 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA = 4, ARGB = 5 }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
-    public enum LightType { Spot, Directional, Point }
-    public enum LightShadows { None, Hard, Soft }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Nothing = 4 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode;
-        public int anisoLevel = 1;
-        public float mipMapBias;
     }
 
     public class Texture2D : Texture
     {
         Color[] pixels;
-        public TextureFormat format = TextureFormat.ARGB32;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            this.width = width; this.height = height; this.format = format;
+            this.width = width; this.height = height;
             pixels = new Color[Math.Max(0, width * height)];
         }
 
@@ -79,46 +70,23 @@ namespace UnityEngine
             return c;
         }
         public int mipmapCount { get { return 1; } }
-        public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
-        public byte[] EncodeToPNG() { return new byte[0]; }
     }
 
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
-        public RenderTextureFormat format;
-        public bool isPowerOfTwo, useMipMap;
 
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
-
-        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-        public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
-        public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth, format); }
-        public static void ReleaseTemporary(RenderTexture t) { }
-        public bool Create() { return true; }
-        public void Release() { }
-        public bool IsCreated() { return true; }
-        public void DiscardContents() { }
-        public void SetGlobalShaderProperty(string name) { }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
         public bool isSupported { get { return true; } }
-        public int renderQueue;
-        public static void SetGlobalFloat(string name, float value) { globals[name] = value; }
-        public static void SetGlobalColor(string name, Color value) { globals[name] = value; }
-        public static void SetGlobalTexture(string name, Texture value) { globals[name] = value; }
-        public static void SetGlobalVector(string name, Vector4 value) { globals[name] = value; }
-        internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
     }
 
     public class Material : Object
@@ -136,7 +104,6 @@ namespace UnityEngine
         public Material(string contents) { shader = new Shader { name = contents }; }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
         public int passCount { get { return 1; } }
@@ -165,9 +132,7 @@ namespace UnityEngine
         public bool enabled = true;
         public Material[] sharedMaterialsArray = new Material[0];
         [NonSerialized] bool instanced;
-        public bool castShadows = true, receiveShadows = true;
         public int lightmapIndex = -1;
-        public bool isVisible { get { return enabled && gameObject.active; } }
 
         public Material sharedMaterial
         {
@@ -202,43 +167,20 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh;
-        public Transform[] bones = new Transform[0];
-        public bool updateWhenOffscreen;
-    }
-    public class ParticleRenderer : Renderer
-    {
-        public float lengthScale, velocityScale, maxParticleSize;
-        public int uvAnimationXTile = 1, uvAnimationYTile = 1;
-        public float uvAnimationCycles = 1f;
-    }
-    public class TrailRenderer : Renderer { public float time, startWidth, endWidth; public bool autodestruct; }
+    public class ParticleRenderer : Renderer { }
     public class LineRenderer : Renderer
     {
         internal Vector3[] positions = new Vector3[0];
-        public bool useWorldSpace = true;
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public void SetWidth(float start, float end) { }
-        public void SetColors(Color start, Color end) { }
     }
 
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector4[] tangents = new Vector4[0];
-        public Vector2[] uv = new Vector2[0], uv2 = new Vector2[0];
-        public Color[] colors = new Color[0];
         public int[] triangles = new int[0];
-        public BoneWeight[] boneWeights = new BoneWeight[0];
-        public Matrix4x4[] bindposes = new Matrix4x4[0];
         Bounds? explicitBounds;
-        public int subMeshCount = 1;
 
-        public int vertexCount { get { return vertices.Length; } }
         public Bounds bounds
         {
             get
@@ -251,14 +193,7 @@ namespace UnityEngine
             }
             set { explicitBounds = value; }
         }
-        public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; explicitBounds = null; }
-        public void RecalculateBounds() { explicitBounds = null; }
-        public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
-        public void Optimize() { }
-        public int[] GetTriangles(int submesh) { return triangles; }
-        public void SetTriangles(int[] t, int submesh) { triangles = t; }
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             List<Vector3> v = new List<Vector3>();
@@ -276,12 +211,9 @@ namespace UnityEngine
         }
     }
 
-    public struct BoneWeight { public int boneIndex0, boneIndex1, boneIndex2, boneIndex3; public float weight0, weight1, weight2, weight3; }
-
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 
@@ -309,8 +241,6 @@ namespace UnityEngine
         public Color backgroundColor = Color.black;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
-        public DepthTextureMode depthTextureMode;
-        public float[] layerCullDistances = new float[32];
 
         public static Camera main
         {
@@ -325,7 +255,6 @@ namespace UnityEngine
             }
         }
         public static Camera current { get; internal set; }
-        public static Camera[] allCameras { get { return (Camera[])FindObjectsOfType(typeof(Camera)); } }
 
         public float pixelWidth { get { return Screen.width * rect.width; } }
         public float pixelHeight { get { return Screen.height * rect.height; } }
@@ -347,7 +276,6 @@ namespace UnityEngine
                 return orthographic ? Matrix4x4.Ortho(-orthographicSize * a, orthographicSize * a, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane)
                     : Matrix4x4.Perspective(fieldOfView, a, nearClipPlane, farClipPlane);
             }
-            set { }
         }
 
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -372,13 +300,6 @@ namespace UnityEngine
         }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
         public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3((p.x - pixelRect.x) / pixelWidth, (p.y - pixelRect.y) / pixelHeight, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(pixelRect.x + v.x * pixelWidth, pixelRect.y + v.y * pixelHeight, v.z); }
-        public Ray ViewportPointToRay(Vector3 v)
-        {
-            Vector3 a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)), b = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
-            return new Ray(a, b - a);
-        }
-        public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
 
         /// <summary>Calls the render callbacks of the scripts on this camera's object (nothing is drawn).</summary>
         public void Render()
@@ -410,27 +331,16 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public LightType type = LightType.Point;
-        public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f;
-        public LightShadows shadows;
-        public int cullingMask = -1;
+        public float intensity = 1f;
     }
 
-    public class Projector : Behaviour
-    {
-        public Material material;
-        public float nearClipPlane = 0.1f, farClipPlane = 100f, fieldOfView = 60f, aspectRatio = 1f, orthographicSize = 10f;
-        public bool orthographic;
-        public int ignoreLayers;
-    }
+    public class Projector : Behaviour { }
 
     public class GUIElement : Behaviour
     {
         public Rect GetScreenRect(Camera camera) { return GetScreenRect(); }
         /// <summary>Where the element sits on the screen (its position in 0..1 viewport units), sized by its content.</summary>
         public virtual Rect GetScreenRect() { return new Rect(transform.position.x * Screen.width, transform.position.y * Screen.height, 0f, 0f); }
-        public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
     }
 
     public class GUIText : GUIElement
@@ -439,9 +349,6 @@ namespace UnityEngine
         public Font font;
         public Material material = new Material((Shader)null);
         public int fontSize;
-        public FontStyle fontStyle;
-        public TextAnchor anchor;
-        public TextAlignment alignment;
         public Vector2 pixelOffset;
         public float lineSpacing = 1f;
 
@@ -457,40 +364,26 @@ namespace UnityEngine
         }
     }
 
-    public class GUITexture : GUIElement
-    {
-        public Texture texture;
-        public Color color = Color.gray;
-        public Rect pixelInset;
-    }
-
     public struct Particle
     {
         public Vector3 position, velocity;
-        public float energy, startEnergy, size, rotation, angularVelocity;
-        public Color color;
+        public float energy, size;
     }
 
     public class ParticleEmitter : Component
     {
-        public bool enabled = true, emit = true, useWorldSpace = true, rndRotation;
-        public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
-        public float emitterVelocityScale = 0.05f, angularVelocity, rndAngularVelocity;
-        public Vector3 worldVelocity, localVelocity, rndVelocity;
+        public bool enabled = true, emit = true, useWorldSpace = true;
+        public float maxSize = 0.1f, maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
+        public Vector3 worldVelocity;
         public Particle[] particles = new Particle[0];
 
         public int particleCount { get { return particles.Length; } }
-        public void Emit() { Emit((int)((minEmission + maxEmission) * 0.5f)); }
         public void Emit(int count)
         {
             Particle[] more = new Particle[count];
             for (int i = 0; i < count; i++)
-                more[i] = new Particle { position = transform.position, velocity = worldVelocity, energy = maxEnergy, startEnergy = maxEnergy, size = maxSize, color = Color.white };
+                more[i] = new Particle { position = transform.position, velocity = worldVelocity, energy = maxEnergy, size = maxSize };
             Emit(more);
-        }
-        public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color)
-        {
-            Emit(new[] { new Particle { position = pos, velocity = velocity, size = size, energy = energy, startEnergy = energy, color = color } });
         }
         void Emit(Particle[] more)
         {
@@ -499,7 +392,6 @@ namespace UnityEngine
             more.CopyTo(all, particles.Length);
             particles = all;
         }
-        public void ClearParticles() { particles = new Particle[0]; }
 
         [NonSerialized] float toEmit;
         [NonSerialized] internal bool hadParticles;
@@ -534,80 +426,49 @@ namespace UnityEngine
             if (autodestruct && e != null && e.hadParticles && !e.emit && e.particles.Length == 0) Destroy(gameObject);
         }
 
-        public bool autodestruct, doesAnimateColor = true;
-        public Color[] colorAnimation = new Color[5];
-        public Vector3 force, rndForce, worldRotationAxis, localRotationAxis;
-        public float sizeGrow, damping = 1f;
+        public bool autodestruct;
     }
 
     public class SkinnedCloth : Component
     {
         public bool enabled = true;
-        public float stretchingStiffness = 1f, bendingStiffness = 1f, damping, thickness;
-        public Vector3 externalAcceleration, randomAcceleration;
         public float worldVelocityScale = 0.5f, worldAccelerationScale = 1f;
     }
 
     public class TerrainData : Object
     {
-        public Vector3 size = new Vector3(1000, 600, 1000);
         public float GetInterpolatedHeight(float x, float y) { return 0f; }
     }
 
     public class Terrain : Component
     {
-        public bool enabled = true;
         public TerrainData terrainData = new TerrainData();
-        public float treeDistance = 5000f, detailObjectDistance = 80f, basemapDistance = 1000f, heightmapPixelError = 5f;
-        public static Terrain activeTerrain { get { return (Terrain)FindObjectOfType(typeof(Terrain)); } }
-        public float SampleHeight(Vector3 worldPosition) { return 0f; }
     }
-
-    public class Skybox : Behaviour { public Material material; }
-    public class LensFlare : Behaviour { public float brightness = 1f; public Color color = Color.white; }
 
     public static class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+        public const int QUADS = 7;
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadOrtho() { }
-        public static void LoadIdentity() { }
-        public static void LoadProjectionMatrix(Matrix4x4 m) { }
         public static void MultMatrix(Matrix4x4 m) { }
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
         public static void Color(Color c) { }
         public static void TexCoord(Vector3 v) { }
-        public static void TexCoord2(float x, float y) { }
-        public static void MultiTexCoord(int unit, Vector3 v) { }
-        public static void MultiTexCoord2(int unit, float x, float y) { }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
-        public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
-        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix) { }
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
     }
 
     public static class Gizmos
     {
         public static Color color;
-        public static Matrix4x4 matrix = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
 }
