@@ -57,7 +57,6 @@ public static class Program
         PlayerPrefs.file = prefsFile;
         PlayerPrefs.Load();
         Application.absoluteURL = serverAddress.TrimEnd('/') + "/index.html" + (query.Length > 0 ? "?" + query : "");
-        Application.srcValue = "game.unity3d";
         Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
         Scenes.RegisterAll();
         Engine.LoadScene(Scenes.Boot);

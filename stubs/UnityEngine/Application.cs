@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         /// <summary>The page's address with its query (set by the host).</summary>
         public static string absoluteURL { get; set; }
-        public static string srcValue { get; set; }
         public static string dataPath { get; set; }
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsWebPlayer; } }
         public static bool isEditor { get { return false; } }
@@ -36,7 +35,7 @@ namespace UnityEngine
         /// <summary>Recorded for the host to print; nothing answers it (the host plays the page).</summary>
         public static void ExternalEval(string script) { Engine.Log("ExternalEval: " + script); }
 
-        internal static void Reset() { absoluteURL = "http://localhost/index.html"; srcValue = "game.unity3d"; dataPath = "http://localhost"; }
+        internal static void Reset() { absoluteURL = "http://localhost/index.html"; dataPath = "http://localhost"; }
         static Application() { Reset(); }
     }
 
