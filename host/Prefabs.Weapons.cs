@@ -473,24 +473,35 @@ public static partial class Prefabs
     // ---- hazards placed in a level ----
 
     /// <summary>
+    /// A thing a blow breaks: the box a blow must reach, and a solid obstacle body with a mesh and
+    /// material of the given name.
+    /// </summary>
+    static GameObject Breakable(string name, Vector3 at, string tag, Bounds reach, Bounds solid, string mesh)
+    {
+        GameObject go = Build.Object(name, at, tag);
+        BoxCollider trigger = go.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        trigger.center = reach.center;
+        trigger.size = reach.size;
+        GameObject body = Bone(go, "Body", Vector3.zero).gameObject;
+        body.layer = Obstacle;
+        BoxCollider box = body.AddComponent<BoxCollider>();
+        box.center = solid.center;
+        box.size = solid.size;
+        body.AddComponent<Obstacle>();
+        body.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = mesh };
+        body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = mesh };
+        return go;
+    }
+
+    /// <summary>
     /// A barrel of powder: a lethal blow inside its reach, an arrow or a shot lights the fuse; after
     /// it the barrel blows up (the blast sets off barrels near it at once).
     /// </summary>
     public static ExplodingBarrel Barrel(Vector3 at)
     {
-        GameObject go = Build.Object("ExplodingBarrel", at, "Explodable");
-        BoxCollider reach = go.AddComponent<BoxCollider>();
-        reach.isTrigger = true;
-        reach.center = new Vector3(0f, 0.75f, 0f);
-        reach.size = new Vector3(2.2f, 1.5f, 2.2f);
-        GameObject body = Bone(go, "Body", Vector3.zero).gameObject;
-        body.layer = Obstacle;
-        BoxCollider solid = body.AddComponent<BoxCollider>();
-        solid.center = new Vector3(0f, 0.6f, 0f);
-        solid.size = new Vector3(0.9f, 1.2f, 0.9f);
-        body.AddComponent<Obstacle>();
-        body.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "barrel" };
-        body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "barrel" };
+        GameObject go = Breakable("ExplodingBarrel", at, "Explodable", new Bounds(new Vector3(0f, 0.75f, 0f), new Vector3(2.2f, 1.5f, 2.2f)),
+            new Bounds(new Vector3(0f, 0.6f, 0f), new Vector3(0.9f, 1.2f, 0.9f)), "barrel");
         GameObject center = Bone(go, "Center", new Vector3(0f, 0.6f, 0f)).gameObject;
         GameObject spark = Bone(go, "Spark", new Vector3(0f, 1.25f, 0f)).gameObject;
         spark.AddComponent<ParticleEmitter>();
@@ -509,18 +520,8 @@ public static partial class Prefabs
     /// <summary>A crate the hero smashes: its pieces fly apart and it leaves a cherry.</summary>
     public static DestructableObject Crate(Vector3 at)
     {
-        GameObject go = Build.Object("Crate", at, "Destructable");
-        BoxCollider reach = go.AddComponent<BoxCollider>();
-        reach.isTrigger = true;
-        reach.center = new Vector3(0f, 0.6f, 0f);
-        reach.size = new Vector3(2f, 1.2f, 2f);
-        GameObject body = Bone(go, "Body", Vector3.zero).gameObject;
-        body.layer = Obstacle;
-        BoxCollider solid = body.AddComponent<BoxCollider>();
-        solid.center = new Vector3(0f, 0.5f, 0f);
-        body.AddComponent<Obstacle>();
-        body.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "crate" };
-        body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "crate" };
+        GameObject go = Breakable("Crate", at, "Destructable", new Bounds(new Vector3(0f, 0.6f, 0f), new Vector3(2f, 1.2f, 2f)),
+            new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one), "crate");
 
         DestructableObject crate = go.AddComponent<DestructableObject>();
         crate.brokenPrefab = BrokenCrate();

@@ -179,11 +179,7 @@ public static partial class Scenes
         box.size = new Vector3(40f, 2f, 4f);
         WaveTrigger trigger = gate.AddComponent<WaveTrigger>();
 
-        Wave first = Wave("Yard", yard, 2);
-        WaveCondition timer = new WaveCondition(WaveConditionType.Timer, first);
-        timer.timer.time = 4f;
-        first.startConditions.Add(timer);
-        first.completeConditions.Add(AllKilled(first));
+        Wave first = TimedWave("Yard", yard, 4f, 2);
 
         Wave second = Wave("Back", back, 0, 1, 1, 1);
         WaveCondition afterFirst = new WaveCondition(WaveConditionType.WavesCompleted, second);
@@ -301,6 +297,17 @@ public static partial class Scenes
         wave.spawnData = new List<WaveManager.WaveSpawnData>();
         for (int i = 0; i < numbers.Length; i++)
             if (numbers[i] > 0) wave.spawnData.Add(new WaveManager.WaveSpawnData { prefabIndex = i, number = numbers[i] });
+        return wave;
+    }
+
+    /// <summary>A wave that starts so many seconds into the level and ends when all its enemies are dead.</summary>
+    static Wave TimedWave(string label, SpawnGroup group, float seconds, params int[] numbers)
+    {
+        Wave wave = Wave(label, group, numbers);
+        WaveCondition timer = new WaveCondition(WaveConditionType.Timer, wave);
+        timer.timer.time = seconds;
+        wave.startConditions.Add(timer);
+        wave.completeConditions.Add(AllKilled(wave));
         return wave;
     }
 

@@ -98,11 +98,7 @@ public static partial class Scenes
         roofGroup.transform.parent = car;
         manager.spawnManager.groups = new List<SpawnGroup> { platform, roofGroup };
         manager.defaultSpawnGroup = platform;
-        Wave first = Wave("Platform", platform, 2);
-        WaveCondition timer = new WaveCondition(WaveConditionType.Timer, first);
-        timer.timer.time = 4f;
-        first.startConditions.Add(timer);
-        first.completeConditions.Add(AllKilled(first));
+        Wave first = TimedWave("Platform", platform, 4f, 2);
         // The roof wave comes when the train has run one lap (the boarding takes the first 12
         // seconds of it): 4 seconds for the lap's start at 6 / 3 of top speed, then the rest at
         // top speed, less the 4.4 seconds the wave's popup holds it before its samurai come
@@ -241,11 +237,7 @@ public static partial class Scenes
         SpawnGroup ahead = SpawnGroup("SpawnGroup NextCarriage", new Vector3(-1f, 0f, 20f), new Vector3(1f, 0f, 21f), new Vector3(0f, 0f, 23f));
         manager.spawnManager.groups = new List<SpawnGroup> { inside, ahead };
         manager.defaultSpawnGroup = inside;
-        Wave first = Wave("Carriage", inside, 2);
-        WaveCondition timer = new WaveCondition(WaveConditionType.Timer, first);
-        timer.timer.time = 4f;
-        first.startConditions.Add(timer);
-        first.completeConditions.Add(AllKilled(first));
+        Wave first = TimedWave("Carriage", inside, 4f, 2);
         Wave second = Wave("NextCarriage", ahead, 3);
         WaveCondition afterFirst = new WaveCondition(WaveConditionType.WavesCompleted, second);
         afterFirst.wavesCompleted.waves[0] = first;
