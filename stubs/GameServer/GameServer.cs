@@ -48,16 +48,8 @@ public class GameServer
 			}
 			defaultUser = doc.RootElement.GetProperty("user").GetString();
 			foreach (JsonElement s in doc.RootElement.GetProperty("games").EnumerateArray())
-			{
-				Game g = new Game();
-				g.id = games.Count + 1;
-				g.owner = s.GetProperty("owner").GetString();
-				g.score = s.GetProperty("score").GetInt32();
-				g.character = s.GetProperty("character").GetInt32();
-				g.stats = s.GetProperty("stats").GetString();
-				g.level = s.GetProperty("level").GetInt32();
-				games.Add(g);
-			}
+				Keep(s.GetProperty("owner").GetString(), s.GetProperty("score").GetInt32(), s.GetProperty("character").GetInt32(),
+					s.GetProperty("stats").GetString(), s.GetProperty("level").GetInt32());
 			foreach (JsonElement s in doc.RootElement.GetProperty("challenges").EnumerateArray())
 				Open(FindGame(s.GetProperty("game").GetInt32().ToString()), Find(s.GetProperty("challenged").GetString()), s.GetProperty("date").GetString());
 		}
@@ -179,6 +171,20 @@ public class GameServer
 		return Error("unknown action");
 	}
 
+	/// <summary>Stores a game under the next id.</summary>
+	Game Keep(string owner, int score, int character, string stats, int level)
+	{
+		Game g = new Game();
+		g.id = games.Count + 1;
+		g.owner = owner;
+		g.score = score;
+		g.character = character;
+		g.stats = stats;
+		g.level = level;
+		games.Add(g);
+		return g;
+	}
+
 	/// <summary>The friend is challenged to beat the game.</summary>
 	void Open(Game g, Member friend, string date)
 	{
@@ -196,14 +202,7 @@ public class GameServer
 		string uid = Get(q, "uid");
 		if (Get(q, "signature") != Hash(Get(q, "score") + Get(q, "character") + Get(q, "stats") + Get(q, "level") + uid)) return Error("bad signature");
 		if (uid != "" && (user == null || user.id != uid)) return Error("no session");
-		Game g = new Game();
-		g.id = games.Count + 1;
-		g.owner = uid == "" ? null : uid;
-		g.score = int.Parse(Get(q, "score"));
-		g.character = int.Parse(Get(q, "character"));
-		g.stats = Get(q, "stats");
-		g.level = int.Parse(Get(q, "level"));
-		games.Add(g);
+		Game g = Keep(uid == "" ? null : uid, int.Parse(Get(q, "score")), int.Parse(Get(q, "character")), Get(q, "stats"), int.Parse(Get(q, "level")));
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply["game"] = g.id;
 		return JsonSerializer.Serialize(reply);

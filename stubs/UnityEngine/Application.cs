@@ -48,12 +48,14 @@ namespace UnityEngine
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
+        // The page's size, which the player has when it is not full screen.
+        const int pageWidth = 800, pageHeight = 600;
         static bool full;
         /// <summary>Leaving full screen gives the page's size back, as the web player does.</summary>
         public static bool fullScreen
         {
             get { return full; }
-            set { if (full && !value) { width = 800; height = 600; } full = value; }
+            set { if (full && !value) { width = pageWidth; height = pageHeight; } full = value; }
         }
         public static Resolution[] resolutions
         {
@@ -64,7 +66,7 @@ namespace UnityEngine
             }
         }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        internal static void Reset() { width = 800; height = 600; fullScreen = false; }
+        internal static void Reset() { width = pageWidth; height = pageHeight; fullScreen = false; }
         static Screen() { Reset(); }
     }
 
