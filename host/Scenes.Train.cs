@@ -60,6 +60,7 @@ public static partial class Scenes
             GameObject rail = Build.Object("Rail", c + new Vector3(x, 3.6f, -15f), null, car);
             rail.layer = Prefabs.Obstacle;
             rail.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.2f, 30f);
+            rail.AddComponent<Obstacle>();
         }
         Build.Object("RearLimit", c + new Vector3(0f, 3f, -29f), null, car).AddComponent<LockPlayerPosition>();
         GameObject navigation = Build.Object("NavigationMesh");
