@@ -54,14 +54,16 @@ public static partial class Scenes
         Vector3 c = car.position;
         TrainFloor("Roof", "Floor_Wood", car, c + new Vector3(0f, 3f, -15f), new Vector3(5f, 1f, 30f));
         // The hero stays on the roof: rails along its sides, and not past its rear end while he
-        // rides it.
+        // rides it. The rails come in short lengths: the stand-in's contacts take a turned box's
+        // upright bounds, which for one long rail would cover the roof on the loop's bends.
         foreach (float x in new[] { -2.6f, 2.6f })
-        {
-            GameObject rail = Build.Object("Rail", c + new Vector3(x, 3.6f, -15f), null, car);
-            rail.layer = Prefabs.Obstacle;
-            rail.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.2f, 30f);
-            rail.AddComponent<Obstacle>();
-        }
+            for (float z = -29f; z < 0f; z += 2f)
+            {
+                GameObject rail = Build.Object("Rail", c + new Vector3(x, 3.6f, z), null, car);
+                rail.layer = Prefabs.Obstacle;
+                rail.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1.2f, 2f);
+                rail.AddComponent<Obstacle>();
+            }
         Build.Object("RearLimit", c + new Vector3(0f, 3f, -29f), null, car).AddComponent<LockPlayerPosition>();
         GameObject navigation = Build.Object("NavigationMesh");
         navigation.AddComponent<NavigationMesh>().polygons = new[]
@@ -127,6 +129,7 @@ public static partial class Scenes
             crate.AddComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 2f);
             crate.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "crate" };
             crate.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "crate" };
+            crate.AddComponent<Obstacle>();
             blocking.Add(crate);
         }
         ExplodeObstacles blast = Build.Object("ExplodeCrates", c + new Vector3(0f, 4f, -7f), null, car).AddComponent<ExplodeObstacles>();
@@ -444,6 +447,7 @@ public static partial class Scenes
         panel.AddComponent<BoxCollider>().size = new Vector3(0.1f, 2f, 2.5f);
         panel.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "train_door" };
         panel.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "train_door" };
+        panel.AddComponent<Obstacle>();
         return go.transform;
     }
 }

@@ -58,6 +58,13 @@ public abstract class ScreenTest : GameTest
         Assert.True(condition(), "still in " + Application.loadedLevelName + " at frame " + Time.frameCount);
     }
 
+    /// <summary>Every collider on the Obstacle layer carries the Obstacle that enemies' avoidance reads.</summary>
+    protected static void ObstaclesMarked()
+    {
+        foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
+            if (c.gameObject.layer == Prefabs.Obstacle) Assert.True(c.GetComponent<Obstacle>() != null, c.name + " has no Obstacle");
+    }
+
     /// <summary>Clicks the centre of a layout element and lets the click land.</summary>
     protected static void Click(string element)
     {

@@ -228,9 +228,11 @@ public class TrainTests : ScreenTest
         BootInto("facebook=1&language=us", "_Menu_Main");
         Application.LoadLevel(Scenes.Train);
         Until(() => Application.loadedLevelName == Scenes.Train);
+        ObstaclesMarked();
         Application.LoadLevel(Scenes.TrainInterior);
         Until(() => Application.loadedLevelName == Scenes.TrainInterior);
         Frames(5);
+        ObstaclesMarked();
         TrainDoors doors = Find<TrainDoors>();
         Collider a = doors.doorA.GetComponentInChildren<Collider>(), b = doors.doorB.GetComponentInChildren<Collider>();
         Vector3 shutA = doors.doorA.position, shutB = doors.doorB.position;
