@@ -473,8 +473,9 @@ public static partial class Prefabs
     // ---- hazards placed in a level ----
 
     /// <summary>
-    /// A thing a blow breaks: the box a blow must reach, and a solid obstacle body with a mesh and
-    /// material of the given name.
+    /// A thing a blow breaks: the box a blow must reach, and a solid body with a mesh and material
+    /// of the given name. The body stays on the default layer: on the walls' layer the hero's wall
+    /// test would cut short the swing meant to break it.
     /// </summary>
     static GameObject Breakable(string name, Vector3 at, string tag, Bounds reach, Bounds solid, string mesh)
     {
@@ -484,11 +485,9 @@ public static partial class Prefabs
         trigger.center = reach.center;
         trigger.size = reach.size;
         GameObject body = Bone(go, "Body", Vector3.zero).gameObject;
-        body.layer = Obstacle;
         BoxCollider box = body.AddComponent<BoxCollider>();
         box.center = solid.center;
         box.size = solid.size;
-        body.AddComponent<Obstacle>();
         body.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = mesh };
         body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = mesh };
         return go;

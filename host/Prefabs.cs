@@ -100,13 +100,17 @@ public static partial class Prefabs
 
             HitBox(go, "BodyCollider", CharacterAttackState.ColliderType.body, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
             HitBox(go, "WeaponCollider", CharacterAttackState.ColliderType.weapon, new Vector3(0f, 1f, 1.75f), new Vector3(1.2f, 1.2f, 2.5f));
-            // The wall test: a trigger ahead of the hero, on only while an attack swings.
+            // The wall test: a trigger ahead of the hero, on only while an attack swings; a
+            // kinematic body makes it report the walls it meets.
             GameObject wallTest = Build.Object("WallTest", null, go.transform);
             wallTest.layer = PlayerWallsOnly;
             wallTest.transform.localPosition = new Vector3(0f, 1f, 0.9f);
             BoxCollider wall = wallTest.AddComponent<BoxCollider>();
             wall.isTrigger = true;
             wall.size = new Vector3(0.4f, 1f, 0.4f);
+            Rigidbody wallBody = wallTest.AddComponent<Rigidbody>();
+            wallBody.isKinematic = true;
+            wallBody.useGravity = false;
             wallTest.AddComponent<WallTestTrigger>();
             wallTest.active = false;
 

@@ -173,6 +173,38 @@ public class HazardTests : InLevelTest
     }
 
     [Fact]
+    public void AnAttackIntoTheLeftWallIsCutShortByTheWallTestAndOneInTheOpenRunsItsLength()
+    {
+        StartLevel(0);
+        ObstaclesMarked();
+        Animation anim = player.GetComponent<Animation>();
+        PlayerControl control = player.GetComponent<PlayerControl>();
+        foreach (bool wall in new[] { false, true })
+        {
+            if (wall)
+            {
+                Place(new Vector3(-15f, 0f, 0f), Vector3.left);
+                Engine.SetAxis("Horizontal", -1f);
+                Frames(60);
+                Engine.SetAxis("Horizontal", 0f);
+                Frames(2);
+            }
+            Tap("Attack");
+            float swung = 0f;
+            bool staggered = false;
+            while (!control.allowMovement)
+            {
+                swung = Mathf.Max(swung, anim["attack1"].normalizedTime);
+                staggered |= anim.IsPlaying("gethit1");
+                Frames(1);
+            }
+            Assert.Equal(wall, staggered);
+            Assert.Equal(wall, swung < 0.9f);
+        }
+        Assert.InRange(player.transform.position.x, -19.6f, -19f);
+    }
+
+    [Fact]
     public void TheCatapultLobsAFireballOntoTheHeroInTheCornerThatHarmsHimAndBursts()
     {
         StartLevel(0);
