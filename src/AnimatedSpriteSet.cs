@@ -120,11 +120,9 @@ public class AnimatedSpriteSet : MonoBehaviour {
             // destroyed stay in the dictionary.
             if (!sprites.ContainsKey(trans)) {
                 sprites.Add(trans, new Sprite(trans.transform, baseScale, this));
+                sortedSprites.Add(sprites[trans]);
             }
         }
-
-        sortedSprites.Clear();
-        sortedSprites.AddRange(sprites.Values);
     }
     
     void LateUpdate() {

@@ -133,7 +133,7 @@ public class EffectsTests : GameTest
     [Fact]
     public void SpriteSetsFlipTheirCellsSortNearestFirstAndFlipbooksAndSmokeScrollAndCull()
     {
-        AnimatedSpriteSet set = null;
+        AnimatedSpriteSet set = null, every = null;
         TextureAnimation book = null;
         Renderer smoke = null;
         Load("sprites", () =>
@@ -145,6 +145,9 @@ public class EffectsTests : GameTest
             set.verticalCount = 2;
             set.playMode = AnimatedSpriteSet.MovieType.autoPlay;
             set.material = new Material((Shader)null);
+            // A set that looks for its sprites every frame keeps the frames of those it knows.
+            every = (AnimatedSpriteSet)Object.Instantiate(set);
+            every.searchMode = AnimatedSpriteSet.SearchMode.everyFrame;
             foreach (float z in new[] { 5f, 0f })
             {
                 GameObject spark = new GameObject("Spark");
@@ -171,6 +174,7 @@ public class EffectsTests : GameTest
             if (sprites[0].frameCount != last) { flips++; last = sprites[0].frameCount; }
         }
         Assert.Equal(1, last);
+        Assert.Equal(1, Field<List<AnimatedSpriteSet.Sprite>>(every, "sortedSprites")[0].frameCount);
         Assert.Equal(new Rect(0.25f, 0.5f, 0.25f, 0.5f), sprites[0].frame);
         Assert.Equal(0f, sprites[0].position.z);
         Assert.Equal(2f, sprites[1].size, 3);
