@@ -41,7 +41,7 @@ public class CameraSingleAngleSideways : CameraSingleAngle
         
         //casual direction checking
         int mod = 0;
-        float dotf = player.TransformDirection(player.forward).z;
+        float dotf = player.forward.z;
         // Outside the dead band of ±0.2 the sign flips the look-ahead; inside it mod stays 0 and
         // the look offset's z eases back to zero.
         if(dotf > 0.2f)

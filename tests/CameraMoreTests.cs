@@ -92,12 +92,20 @@ public class CameraMoreTests : GameTest
     {
         CameraSingleAngleSideways side = Rig<CameraSingleAngleSideways>();
         side.offsetClose = side.offsetFar = new Vector3(-10, 2, 0);
+        side.lookOffset = new Vector3(0, 0, 2);
         Engine.Step(3);
         Near(new Vector3(-10, 2, 0), cam.position, 1e-3f);
         Walk(new Vector3(0, 0, 0.001f), 240);
         Near(hero.position + new Vector3(-10, 2, 2), cam.position);
+        // The look-ahead's depth flips with the hero's facing along z, and is 0 while he faces across.
+        Assert.Equal(-2f, side.lookOffset.z, 1);
+        hero.forward = Vector3.back;
         Walk(new Vector3(0, 0, -0.001f), 240);
         Near(hero.position + new Vector3(-10, 2, -2), cam.position);
+        Assert.Equal(2f, side.lookOffset.z, 1);
+        hero.forward = Vector3.right;
+        Walk(new Vector3(0, 0, -0.001f), 120);
+        Assert.Equal(0f, side.lookOffset.z, 1);
         Walk(Vector3.zero, 300);
         Near(hero.position + new Vector3(-10, 2, 0), cam.position);
     }
