@@ -108,9 +108,7 @@ public static partial class Prefabs
             BoxCollider wall = wallTest.AddComponent<BoxCollider>();
             wall.isTrigger = true;
             wall.size = new Vector3(0.4f, 1f, 0.4f);
-            Rigidbody wallBody = wallTest.AddComponent<Rigidbody>();
-            wallBody.isKinematic = true;
-            wallBody.useGravity = false;
+            wallTest.AddComponent<Rigidbody>().isKinematic = true;
             wallTest.AddComponent<WallTestTrigger>();
             wallTest.active = false;
 
