@@ -148,8 +148,8 @@ public class ButtonManager : MonoBehaviour
 		if(GUI.enabled)
 			RolloverSound(identifier, ButtonType.regular);
 		bool pressed = Master2D.Button(identifier, content, instance.scaleOver, instance.rolloverTime); 
-		// A highlighted button also counts as pressed when a selection key is held during Repaint.
-		pressed |= Master2D.highlight && Event.current.type == EventType.repaint && SelectionKey();
+		// A highlighted button also counts as pressed when a selection key goes down.
+		pressed |= Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey();
 		// Cleared straight after drawing so the highlight flag never leaks into the next control.
 		Master2D.highlight = false;
 		if(GUI.enabled)
@@ -169,7 +169,7 @@ public class ButtonManager : MonoBehaviour
 		if(GUI.enabled)
 			RolloverSound(identifier, ButtonType.arrow);
 		bool pressed = Master2D.Button(identifier, scale, instance.arrowRolloverTime); 
-		pressed |= Master2D.highlight && Event.current.type == EventType.repaint && SelectionKey();
+		pressed |= Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey();
 		Master2D.highlight = false;
 		if(GUI.enabled)
 			ClickSound(pressed, false, ButtonType.arrow);
@@ -240,7 +240,7 @@ public class ButtonManager : MonoBehaviour
 		// the font.
 		style.fontSize = fontSize;
 		bool pressed = Master2D.ButtonWithStyle(rect, style, content); 
-		pressed |= Master2D.highlight && Event.current.type == EventType.repaint && SelectionKey();
+		pressed |= Master2D.highlight && GUI.enabled && Event.current.type == EventType.KeyDown && SelectionKey();
 		Master2D.highlight = false;
 		
 		if(GUI.enabled)
@@ -260,7 +260,7 @@ public class ButtonManager : MonoBehaviour
 			RolloverSound(r, keyboardSelectionIdentifier, ButtonType.regular);
 		GUI.DrawTexture(r, image);
 		bool pressed = (((r.Contains(Event.current.mousePosition) && !Master2D.disableMouse && Event.current.type == EventType.mouseDown) || 
-		               (Master2D.highlight && Event.current.type == EventType.Repaint && SelectionKey())));
+		               (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey())));
 		Master2D.highlight = false;
 		if(GUI.enabled)
 				ClickSound(pressed, false, ButtonType.regular);
@@ -289,7 +289,7 @@ public class ButtonManager : MonoBehaviour
 		GUI.DrawTexture(r, image);
 		GUI.matrix = Matrix4x4.identity;
 		bool pressed = (((r.Contains(Event.current.mousePosition) && !Master2D.disableMouse && Event.current.type == EventType.mouseDown ) || 
-		               (Master2D.highlight && Event.current.type == EventType.Repaint && SelectionKey())) && 
+		               (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey())) && 
 		               GUI.enabled);
 		Master2D.highlight = false;
 		if(GUI.enabled)
@@ -315,7 +315,7 @@ public class ButtonManager : MonoBehaviour
 		barRect.height = 1;
 		GUI.DrawTexture(barRect, barTexture);
 		bool mouseInput = ((r.Contains(Event.current.mousePosition) && !Master2D.disableMouse && Event.current.type == EventType.mouseDown));
-		bool keyInput = (Master2D.highlight && Event.current.type == EventType.Repaint && SelectionKey());
+		bool keyInput = (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey());
 		bool pressed = (mouseInput ||
 		               (keyInput && GUI.enabled)); 
 		Master2D.highlight = false;
@@ -338,8 +338,8 @@ public class ButtonManager : MonoBehaviour
 		               thumbSelRect.width + 2*borderThickness, thumbSelRect.height + 2*borderThickness);
 		Rect nameSelRect = new Rect(refRect.x + nameOffset.x, refRect.y + nameOffset.y, nmRect.width, nmRect.height);
 		
-		// The invisible GUI.Button supplies mouse clicks; this button, unlike the others, checks
-		// the selection key on KeyDown.
+		// The invisible GUI.Button supplies mouse clicks; the selection key is checked on KeyDown,
+		// as in the other buttons.
 		bool pressed = GUI.Button(refRect, string.Empty, GUIStyle.none);
 		pressed |= (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey());
 

@@ -126,5 +126,40 @@ public class MenuTests : ScreenTest
         Engine.Key(KeyCode.Return);
         Frames(60);
         Assert.Contains("Close", Shown());
+        // Behind the open help the menu's buttons are locked: the key presses none under the pointer.
+        Click("BUTTON_PLAY");
+        Engine.Key(KeyCode.Return);
+        Frames(90);
+        Assert.Equal("_Menu_Main", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheSelectionKeyPressesAPortraitAndAStatArrow()
+    {
+        BootInto("facebook=0&language=us", "_Menu_Main");
+        Click("BUTTON_PLAY");
+        Until(() => Application.loadedLevelName == "_Menu_LevelSelection");
+        Frames(60);
+        // The first press selects Start; left of it is the last portrait, which the selection key picks.
+        Engine.SetAxis("Vertical", 1);
+        Frames(2);
+        Engine.SetAxis("Horizontal", -1);
+        Frames(2);
+        Engine.Key(KeyCode.Return);
+        Frames(2);
+        Assert.Equal("blondie", PlayerCharSettings.characterName);
+        Engine.SetAxis("Horizontal", 0);
+        Engine.SetAxis("Vertical", 0);
+
+        // At the end of a match the first press selects the first stat's plus arrow.
+        PlayerCharSettings.AddLevelPoints(1);
+        EndMatch.initializationSet = new EndMatch.InitializationSet(100, new string[0]);
+        Application.LoadLevel("_Menu_EndMatch");
+        Frames(90);
+        Engine.SetAxis("Vertical", 1);
+        Frames(2);
+        Engine.Key(KeyCode.Return);
+        Frames(2);
+        Assert.Equal(new[] { 1, 0 }, new[] { PlayerCharSettings.GetAttackFor("blondie"), PlayerCharSettings.GetLevelPoints() });
     }
 }

@@ -53,9 +53,7 @@ namespace UnityEngine
             List<Event> events = new List<Event>();
             events.Add(new Event { type = EventType.Layout, screenPosition = Input.guiMouse });
             events.AddRange(Input.events);
-            KeyCode lastKey = KeyCode.None;
-            foreach (Event e in Input.events) if (e.type == EventType.KeyDown) lastKey = e.keyCode;
-            events.Add(new Event { type = EventType.Repaint, keyCode = lastKey, screenPosition = Input.guiMouse });
+            events.Add(new Event { type = EventType.Repaint, screenPosition = Input.guiMouse });
             drawing = new List<GUIRecord>();
             foreach (Event e in events)
             {
