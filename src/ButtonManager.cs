@@ -260,7 +260,7 @@ public class ButtonManager : MonoBehaviour
 			RolloverSound(r, keyboardSelectionIdentifier, ButtonType.regular);
 		GUI.DrawTexture(r, image);
 		bool pressed = (((r.Contains(Event.current.mousePosition) && !Master2D.disableMouse && Event.current.type == EventType.mouseDown) || 
-		               (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey())));
+		               (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey())) && GUI.enabled);
 		Master2D.highlight = false;
 		if(GUI.enabled)
 				ClickSound(pressed, false, ButtonType.regular);
@@ -316,8 +316,8 @@ public class ButtonManager : MonoBehaviour
 		GUI.DrawTexture(barRect, barTexture);
 		bool mouseInput = ((r.Contains(Event.current.mousePosition) && !Master2D.disableMouse && Event.current.type == EventType.mouseDown));
 		bool keyInput = (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey());
-		bool pressed = (mouseInput ||
-		               (keyInput && GUI.enabled)); 
+		bool pressed = ((mouseInput ||
+		               keyInput) && GUI.enabled); 
 		Master2D.highlight = false;
 		if(GUI.enabled)
 				ClickSound(pressed, false, ButtonType.regular);
@@ -341,7 +341,7 @@ public class ButtonManager : MonoBehaviour
 		// The invisible GUI.Button supplies mouse clicks; the selection key is checked on KeyDown,
 		// as in the other buttons.
 		bool pressed = GUI.Button(refRect, string.Empty, GUIStyle.none);
-		pressed |= (Master2D.highlight && Event.current.type == EventType.KeyDown && SelectionKey());
+		pressed |= (Master2D.highlight && GUI.enabled && Event.current.type == EventType.KeyDown && SelectionKey());
 
 		// Non-highlighted names use a dim tint, with each channel divided by 256.
 		GUI.contentColor = forceHighlight || Master2D.highlight ? UnityEngine.Color.white : new UnityEngine.Color(204f/256f, 200f/256f, 152f/256f, 1);

@@ -162,4 +162,25 @@ public class MenuTests : ScreenTest
         Frames(2);
         Assert.Equal(new[] { 1, 0 }, new[] { PlayerCharSettings.GetAttackFor("blondie"), PlayerCharSettings.GetLevelPoints() });
     }
+
+    [Fact]
+    public void BehindTheHelpALevelTakesNoClickAndAFriendNoKey()
+    {
+        BootInto("facebook=0&language=us", "_Menu_Main");
+        Click("BUTTON_PLAY");
+        Until(() => Application.loadedLevelName == "_Menu_LevelSelection");
+        Frames(60);
+        // The open help locks the screen's buttons: a level bar takes no click, a friend under the pointer no key.
+        Click("HELP_ICON");
+        Click("LEVEL_SELECTION_TRAIN");
+        Assert.Null(LevelLoading.levelInfo);
+
+        Reload("facebook=1&language=us&mode=redirect&game=1&score=100&ach=none&signature=" + GameServer.Hash("1100none"));
+        Until(() => Shown().Contains("Eli Carter"));
+        Click("HELP_ICON");
+        Click("FriendSelector_Tile");
+        Engine.Key(KeyCode.Return);
+        Frames(2);
+        Assert.DoesNotContain(Engine.screen, g => g.texture == "thumb_border_selected");
+    }
 }
