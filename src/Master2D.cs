@@ -184,6 +184,7 @@ public class Master2D : MonoBehaviour
                 if (e2d == null)
                 {
                     Debug.LogWarning(go.name + " has Element2D tag but no Element2D script");
+                    continue;
                 }
 
                 // Every element checks its persistence before any identifier is registered, so the
@@ -193,6 +194,10 @@ public class Master2D : MonoBehaviour
             foreach (GameObject go in elements)
             {
                 Element2D e2d = go.GetComponent<Element2D>();
+                if (e2d == null)
+                {
+                    continue;
+                }
 
                 // A repeated identifier on a persistent element destroys that copy and keeps the
                 // one registered first. On a non-persistent element it throws and aborts Awake.

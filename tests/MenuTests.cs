@@ -183,4 +183,18 @@ public class MenuTests : ScreenTest
         Frames(2);
         Assert.DoesNotContain(Engine.screen, g => g.texture == "thumb_border_selected");
     }
+
+    [Fact]
+    public void AnObjectTaggedAsAnElementWithoutTheScriptIsPassedOver()
+    {
+        Load("layout", () =>
+        {
+            new GameObject("Stray").tag = "Element2D";
+            Element2D e = new GameObject("Box") { tag = "Element2D" }.AddComponent<Element2D>();
+            e.identifier = "BOX";
+            e.rect = new Rect(10, 20, 30, 40);
+            new GameObject("Master2D").AddComponent<Master2D>();
+        });
+        Assert.Equal(new Rect(10, 20, 30, 40), Master2D.Rectangle("BOX"));
+    }
 }
