@@ -120,8 +120,8 @@ public class TableSettings
     }
 
     /// <summary>
-    /// Stop clamps, while other modes repeat by modulo. With max 3, pos 4 gives 2 under stop and 1
-    /// under repeat. Negative positions give 0 either way.
+    /// Clamp holds pos in range, while repeat wraps it by modulo. With max 3, pos 4 gives 2 under
+    /// clamp and 1 under repeat. Negative positions give 0 either way.
     /// </summary>
     private int Wrap(int pos, int max, StyleWrap wrap)
     {
