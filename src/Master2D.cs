@@ -756,7 +756,7 @@ public class Master2D : MonoBehaviour
         {
             Element2D e2d = go.GetComponent<Element2D>();
             // Only elements without a parent tagged Element2D are notified here.
-            if (e2d.transform.parent == null || e2d.transform.parent.tag != "Element2D")
+            if (e2d != null && (e2d.transform.parent == null || e2d.transform.parent.tag != "Element2D"))
             {
                 // Receives the size stored before this change, because the current size is
                 // recorded only after notifying.

@@ -195,6 +195,8 @@ public class MenuTests : ScreenTest
             e.rect = new Rect(10, 20, 30, 40);
             new GameObject("Master2D").AddComponent<Master2D>();
         });
-        Assert.Equal(new Rect(10, 20, 30, 40), Master2D.Rectangle("BOX"));
+        Screen.SetResolution(1600, 1200, false);
+        Engine.Step(2);
+        Assert.Equal(new Rect(20, 40, 60, 80), Master2D.Rectangle("BOX"));
     }
 }
