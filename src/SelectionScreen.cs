@@ -100,10 +100,12 @@ public class SelectionScreen : MonoBehaviour{
 	}
 	
 	void CreateSingleTurntable() {
+		// A saved name that matches no prefab (a removed character) falls back to the first one.
+		if (System.Array.Find(players, p => p.info.nameKey == PlayerCharSettings.characterName) == null)
+			PlayerCharSettings.characterName = players[0].info.nameKey;
 		foreach (PlayerSelect ps in players)
 		{
-			// Every prefab whose nameKey matches gets its own turntable, and currentPlayer stays
-			// null if none matches, which ShowCharacterSelection then dereferences.
+			// Every prefab whose nameKey matches gets its own turntable.
 			if (PlayerCharSettings.characterName == ps.info.nameKey)
 			{
 				LevelLoading.playerPrefab = ps.prefab;

@@ -48,6 +48,18 @@ public class SelectionTests : ScreenTest
     }
 
     [Fact]
+    public void ASavedCharacterThatIsNoLongerThereGivesWayToTheFirst()
+    {
+        BootInto("facebook=0&language=us", "_Menu_Main");
+        PlayerCharSettings.characterName = "removed";
+        Click("BUTTON_PLAY");
+        Until(() => Application.loadedLevelName == "_Menu_LevelSelection");
+        Frames(60);
+        Assert.Contains("Babydoll", Shown());
+        Assert.Same(Prefabs.Characters()[0], LevelLoading.playerPrefab);
+    }
+
+    [Fact]
     public void AnUnavailableLevelCannotBeChosen()
     {
         OpenSelection("facebook=0&language=us");
