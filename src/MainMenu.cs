@@ -26,7 +26,8 @@ public class MainMenu : MonoBehaviour
 
     IEnumerator Start()
     {
-        this.helpScreen = GameObject.FindWithTag("HelpScreen").GetComponent<HelpScreen>();
+        GameObject helpObject = GameObject.FindWithTag("HelpScreen");
+        this.helpScreen = helpObject ? helpObject.GetComponent<HelpScreen>() : null;
         // The game session is reset whenever the main menu starts.
         GameSession.Reset();
         enabled = false;

@@ -56,6 +56,13 @@ public class MenuTests : ScreenTest
         Click("HELP_BUTTON_CLOSE");
         Frames(60);
         Assert.DoesNotContain("Close", Shown());
+
+        // A menu without the help overlay works; its help button does nothing.
+        Engine.LoadScene("_Menu_Main");
+        GameObject.FindWithTag("HelpScreen").active = false;
+        Frames(90);
+        Click("BUTTON_HELP");
+        Assert.Contains("Play", Shown());
     }
 
     [Fact]
