@@ -281,7 +281,8 @@ public class SelectionScreen : MonoBehaviour{
 			}
 			GUI.color = Color.white;
 			
-			if(ButtonManager.Button("START_BUTTON", new GUIContent(translator.Translate("Start")), translator.font)){
+			if(ButtonManager.Button("START_BUTTON", new GUIContent(translator.Translate("Start")), translator.font) && !navigating){
+				navigating = true;
 				StartCoroutine("FadeOutGotoLoading");
 			}
 			if(ButtonManager.Button("MENU_BUTTON", new GUIContent(translator.Translate("Menu")), translator.font) && !navigating){

@@ -85,10 +85,15 @@ public class SelectionTests : ScreenTest
         Frames(60);
         Assert.DoesNotContain("Choose a level", Shown());
 
+        // Start pressed again while the turntable fades starts the loading only once.
+        Rect start = Master2D.Rectangle("START_BUTTON");
+        Engine.Click(start.center.x, start.center.y);
+        Frames(10);
         Click("START_BUTTON");
         Frames(30);
         foreach (string text in new[] { "VS", "Bea", "1234", "Amber", "Alex", "???", "Babydoll" })
             Assert.Contains(text, Shown());
+        Assert.Equal(2, Object.FindObjectsOfType(typeof(Turntable)).Length);
         Until(() => Application.loadedLevelName == Scenes.Train);
     }
 
