@@ -113,15 +113,14 @@ public class TextGenerator : MonoBehaviour {
 		newText.wrapMode = TextureWrapMode.Clamp;
 		
 		// On OSX only the text's own area is read, anchored to the bottom of the render texture;
-		// elsewhere the whole render texture is read into the smaller texture starting at its
-		// corner.
+		// elsewhere the text's own area is read starting at its corner.
 		if (Application.platform == RuntimePlatform.OSXDashboardPlayer ||
 			Application.platform == RuntimePlatform.OSXEditor ||
 			Application.platform == RuntimePlatform.OSXPlayer ||
 			Application.platform == RuntimePlatform.OSXWebPlayer)
 			rect.y = (RenderTexture.active.height - rect.height);
 		else
-			rect = new Rect(0, 0, RenderTexture.active.width, RenderTexture.active.height);
+			rect = new Rect(0, 0, rect.width, rect.height);
 		
 		newText.ReadPixels(rect, 0, 0, false);
 		newText.Apply(false);

@@ -193,6 +193,8 @@ public class EffectsMoreTests : GameTest
         Engine.Step(1);
         Assert.False(gen.GetComponent<Camera>().enabled);
         Texture2D wave = gen.GetText("Wave 1", 20, new Vector2(2, -2), new Vector2(-2, -2));
+        // Only the text's area of the render texture is read into it.
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Error:"));
         // The text itself, then three shadows on the text layer: two offset in black, one left clear.
         GUIText[] texts = gen.GetComponentsInChildren<GUIText>();
         Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.clear }, texts.Select(t => t.material.color));

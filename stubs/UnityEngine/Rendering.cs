@@ -70,7 +70,11 @@ namespace UnityEngine
             return c;
         }
         public int mipmapCount { get { return 1; } }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        /// <summary>The engine reads no pixel past this texture's edge; it logs an error instead.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            if (destX + (int)source.width > width || destY + (int)source.height > height) Debug.LogError("Trying to read pixel out of bounds");
+        }
         public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
