@@ -50,7 +50,8 @@ public class Highscores : MonoBehaviour
 
         StartCoroutine(DownloadHighscores());
         
-        // this.font is still unset here, because it is assigned only after WaitForTranslator.
+        // this.font is still unset here, because it is assigned only after WaitForTranslator; the
+        // styles take it then.
         titleStyle = GUIStyles.GetStyle("screen_title", this.font);
 
         headerStyle = new GUIStyle(GUIStyles.GetStyle("cent_white_16", this.font));
@@ -77,6 +78,7 @@ public class Highscores : MonoBehaviour
 
         yield return Languages.WaitForTranslator();
         this.font = this.translator.font;
+        titleStyle.font = headerStyle.font = detailStyle.font = nameStyle.font = this.font;
 
         yield return ExternalImages.WaitUntilReady();
 
