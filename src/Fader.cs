@@ -73,6 +73,7 @@ public class Fader : MonoBehaviour
     private void OnDisable()
     {
         Fader._instance = null;
+        UnityEngine.Object.Destroy(base.gameObject);
         Fader._fading = false;
         Fader.fadeColor.a = 0f;
     }

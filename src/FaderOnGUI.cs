@@ -67,6 +67,7 @@ public class FaderOnGUI : MonoBehaviour
     private void OnDisable()
     {
         FaderOnGUI._instance = null;
+        UnityEngine.Object.Destroy(base.gameObject);
         FaderOnGUI._fading = false;
         FaderOnGUI.fadeColor.a = 0f;
         base.useGUILayout = false;

@@ -44,11 +44,11 @@ public class EffectsTests : GameTest
         Assert.Contains(Engine.screen, g => g.rect.width == Screen.width + 20);
         Assert.True(FaderOnGUI.instance.enabled && !FaderOnGUI.fading);
         Assert.Equal(0f, Fader.color.a);
-        Assert.False(((Fader)Object.FindObjectOfType(typeof(Fader))).enabled);
+        Assert.Null(Object.FindObjectOfType(typeof(Fader)));
 
         FaderOnGUI.FadeIn(0.5f);
         Engine.Step(40);
-        Assert.False(((FaderOnGUI)Object.FindObjectOfType(typeof(FaderOnGUI))).enabled);
+        Assert.Null(Object.FindObjectOfType(typeof(FaderOnGUI)));
         Assert.DoesNotContain(Engine.screen, g => g.rect.width == Screen.width + 20);
     }
 
