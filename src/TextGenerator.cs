@@ -66,12 +66,12 @@ public class TextGenerator : MonoBehaviour {
 	}
 	
 	public Texture2D GetText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
-		// The cache is keyed on the text alone, so a later call with the same text but a different
-		// font, size, colours or offsets returns the first texture.
-		if (!textures.ContainsKey(text)) {
-			textures.Add(text, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
+		// The cache is keyed on the text with its font, size, colours and offsets.
+		string key = text + font + fontSize + foregroundColor + backgroundColor + string.Join(",", System.Array.ConvertAll(offsets, o => o.ToString()));
+		if (!textures.ContainsKey(key)) {
+			textures.Add(key, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
 		}
-		return textures[text];
+		return textures[key];
 	}
 
 	

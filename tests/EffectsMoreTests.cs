@@ -200,7 +200,7 @@ public class EffectsMoreTests : GameTest
         Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.clear }, texts.Select(t => t.material.color));
         Assert.Equal(new Vector2(-2, -2), texts[2].pixelOffset);
         Assert.All(texts.Skip(1), t => Assert.Equal(Prefabs.TextGeneratorLayer, t.gameObject.layer));
-        Assert.Same(wave, gen.GetText("Wave 1", 40));
+        Assert.Same(wave, gen.GetText("Wave 1", 20, new Vector2(2, -2), new Vector2(-2, -2)));
         Assert.NotSame(wave, gen.GetText("Wave 2"));
     }
 }
