@@ -100,10 +100,12 @@ public class SelectionScreen : MonoBehaviour{
 	}
 	
 	void CreateSingleTurntable() {
+		// A saved name that matches no prefab (a removed character) falls back to the first one.
+		if (System.Array.Find(players, p => p.info.nameKey == PlayerCharSettings.characterName) == null)
+			PlayerCharSettings.characterName = players[0].info.nameKey;
 		foreach (PlayerSelect ps in players)
 		{
-			// Every prefab whose nameKey matches gets its own turntable, and currentPlayer stays
-			// null if none matches, which ShowCharacterSelection then dereferences.
+			// Every prefab whose nameKey matches gets its own turntable.
 			if (PlayerCharSettings.characterName == ps.info.nameKey)
 			{
 				LevelLoading.playerPrefab = ps.prefab;
@@ -279,7 +281,8 @@ public class SelectionScreen : MonoBehaviour{
 			}
 			GUI.color = Color.white;
 			
-			if(ButtonManager.Button("START_BUTTON", new GUIContent(translator.Translate("Start")), translator.font)){
+			if(ButtonManager.Button("START_BUTTON", new GUIContent(translator.Translate("Start")), translator.font) && !navigating){
+				navigating = true;
 				StartCoroutine("FadeOutGotoLoading");
 			}
 			if(ButtonManager.Button("MENU_BUTTON", new GUIContent(translator.Translate("Menu")), translator.font) && !navigating){

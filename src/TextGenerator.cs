@@ -66,12 +66,12 @@ public class TextGenerator : MonoBehaviour {
 	}
 	
 	public Texture2D GetText(string text, Font font, int fontSize, Color foregroundColor, Color backgroundColor, params Vector2[] offsets) {
-		// The cache is keyed on the text alone, so a later call with the same text but a different
-		// font, size, colours or offsets returns the first texture.
-		if (!textures.ContainsKey(text)) {
-			textures.Add(text, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
+		// The cache is keyed on the text with its font, size, colours and offsets.
+		string key = text + font + fontSize + foregroundColor + backgroundColor + string.Join(",", System.Array.ConvertAll(offsets, o => o.ToString()));
+		if (!textures.ContainsKey(key)) {
+			textures.Add(key, CreateText(text, font, fontSize, foregroundColor, backgroundColor, offsets));
 		}
-		return textures[text];
+		return textures[key];
 	}
 
 	
@@ -113,15 +113,14 @@ public class TextGenerator : MonoBehaviour {
 		newText.wrapMode = TextureWrapMode.Clamp;
 		
 		// On OSX only the text's own area is read, anchored to the bottom of the render texture;
-		// elsewhere the whole render texture is read into the smaller texture starting at its
-		// corner.
+		// elsewhere the text's own area is read starting at its corner.
 		if (Application.platform == RuntimePlatform.OSXDashboardPlayer ||
 			Application.platform == RuntimePlatform.OSXEditor ||
 			Application.platform == RuntimePlatform.OSXPlayer ||
 			Application.platform == RuntimePlatform.OSXWebPlayer)
 			rect.y = (RenderTexture.active.height - rect.height);
 		else
-			rect = new Rect(0, 0, RenderTexture.active.width, RenderTexture.active.height);
+			rect = new Rect(0, 0, rect.width, rect.height);
 		
 		newText.ReadPixels(rect, 0, 0, false);
 		newText.Apply(false);

@@ -193,12 +193,14 @@ public class EffectsMoreTests : GameTest
         Engine.Step(1);
         Assert.False(gen.GetComponent<Camera>().enabled);
         Texture2D wave = gen.GetText("Wave 1", 20, new Vector2(2, -2), new Vector2(-2, -2));
+        // Only the text's area of the render texture is read into it.
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Error:"));
         // The text itself, then three shadows on the text layer: two offset in black, one left clear.
         GUIText[] texts = gen.GetComponentsInChildren<GUIText>();
         Assert.Equal(new[] { Color.white, Color.black, Color.black, Color.clear }, texts.Select(t => t.material.color));
         Assert.Equal(new Vector2(-2, -2), texts[2].pixelOffset);
         Assert.All(texts.Skip(1), t => Assert.Equal(Prefabs.TextGeneratorLayer, t.gameObject.layer));
-        Assert.Same(wave, gen.GetText("Wave 1", 40));
+        Assert.Same(wave, gen.GetText("Wave 1", 20, new Vector2(2, -2), new Vector2(-2, -2)));
         Assert.NotSame(wave, gen.GetText("Wave 2"));
     }
 }
