@@ -1,6 +1,7 @@
 /*
  * Holds the values of one signed-in social-network session as read-only properties, which are set
- * once through the constructor, and renders them as a labelled multi-line text for logging.
+ * once through the constructor, and renders them as a labelled multi-line text for logging (the
+ * secret and the access token read "(hidden)").
  */
 using UnityEngine;
 using System.Text;
@@ -42,10 +43,10 @@ public class FacebookSession
 		sb = sb.Append(">> FACEBOOK SESSION:");
 		sb = sb.Append("\n- uid: ").Append(uid);
 		sb = sb.Append("\n- sessionKey: ").Append(sessionKey);
-		sb = sb.Append("\n- secret: ").Append(secret);
+		sb = sb.Append("\n- secret: ").Append("(hidden)");
 		sb = sb.Append("\n- expires: ").Append(expires);
 		sb = sb.Append("\n- baseDomain: ").Append(baseDomain);
-		sb = sb.Append("\n- accessToken: ").Append(accessToken);
+		sb = sb.Append("\n- accessToken: ").Append("(hidden)");
 		sb = sb.Append("\n- signature: ").Append(signature);
 		
 		return sb.ToString();
