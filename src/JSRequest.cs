@@ -20,7 +20,7 @@ public abstract class JSRequest<T> : Request<T> {
     protected override IEnumerator DoHandle() {
         waiting = true;
 
-        string name = "JSReceiver_" + Support.GetHash((DateTime.Now.ToString()));
+        string name = "JSReceiver_" + Support.GetHash((Guid.NewGuid().ToString()));
         gameObject = new GameObject(name);
         GameObject.DontDestroyOnLoad(gameObject);
         receiver = gameObject.AddComponent<JSReceiver>();

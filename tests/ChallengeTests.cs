@@ -132,17 +132,22 @@ public class ChallengeTests : ScreenTest
     public void APageRequestGetsWhatThePageSendsBack()
     {
         Boot("language=us");
-        CookieRequest request = new CookieRequest("language");
+        // Two requests started at once each have their own receiver.
+        CookieRequest request = new CookieRequest("language"), other = new CookieRequest("name");
         request.Start();
+        other.Start();
         Frames(1);
         string script = Engine.log.FindLast(l => l.StartsWith("ExternalEval: unityPlayer.sendMessage('"));
-        Assert.Contains("getCookie('language')", script);
-        string receiver = script.Split('\'')[1];
+        Assert.Contains("getCookie('name')", script);
+        string receiver = Engine.log.FindLast(l => l.Contains("getCookie('language')")).Split('\'')[1], second = script.Split('\'')[1];
 
         // The page answers through the player: the host's send command.
         Assert.Equal("sent", Program.Run("send " + receiver + " OnJSResponse fr"));
+        Assert.Equal("sent", Program.Run("send " + second + " OnJSResponse Alex"));
         Frames(2);
         Assert.Equal("fr", request.result);
+        Assert.Equal("Alex", other.result);
         Assert.Null(GameObject.Find(receiver));
+        Assert.Null(GameObject.Find(second));
     }
 }
