@@ -20,6 +20,7 @@ public class SaveRequest : WWWRequest<int> {
         _charStats += "," + characterDefence.ToString();
         _levelId = levelId.ToString();
         _fbId = facebookId;
+        _result = -1; // no game, should the request fail
     }
 
     protected override WWW CreateRequest() {

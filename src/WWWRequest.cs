@@ -14,6 +14,9 @@ public abstract class WWWRequest<T> : Request<T> {
         WWW www = CreateRequest();
         yield return www;
         Debug.Log("WWW ("+www.url+"):\n" + www.text);
-        _result = ParseResponse(www.text);
+        // A failed request is not parsed, so the result keeps its value from before the request.
+        if(www.error == null) {
+            _result = ParseResponse(www.text);
+        }
     }
 }

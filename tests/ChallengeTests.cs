@@ -74,6 +74,12 @@ public class ChallengeTests : ScreenTest
         Until(() => Shown().Contains("Sam Whitfield"));
         Assert.Contains("Quinn Walsh", Shown());
         Assert.DoesNotContain("Priya Nair", Shown());
+
+        // A page the server cannot send leaves the friends shown.
+        server.Stop();
+        Click("FriendSelector_Prev");
+        Frames(30);
+        Assert.Contains("Quinn Walsh", Shown());
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class HighscoresTests : ScreenTest
         Assert.Null(new WWW(server.address + "scripts/login.php?user=" + facebookId).error);
         SaveRequest save = new SaveRequest(score, 0, 1, 1, 1, level, facebookId);
         save.Start();
-        Until(() => save.result != 0);
+        Until(() => save.result != -1);
         Assert.True(save.result > 0);
     }
 
@@ -46,7 +46,7 @@ public class HighscoresTests : ScreenTest
         Until(() => Application.loadedLevelName == "_Menu_Highscores");
         Frames(90);
 
-        Assert.Contains(Engine.log, l => l.Contains("Invalid Highscore format"));
+        Assert.DoesNotContain("Bea", Shown());
         Assert.Contains("Feudal Japan", Shown());
         Assert.Contains("Train", Shown());
         Assert.DoesNotContain("Loading...", Shown());
