@@ -71,20 +71,23 @@ public class GameMusic : MonoBehaviour
         Timer timer = new Timer(fadeTime);
 
         // Fades start from each clip's current volume, so a crossfade started mid-fade carries on
-        // smoothly.
+        // smoothly. Once a newer crossfade has made a track current, or taken this one's target
+        // away, this one leaves that track to the newer one: it neither fades nor stops it.
         float targetTsrcVol = clips[targetT].desiredVolume;
         float currentTsrcVol = clips[currentT].desiredVolume;
 
         while (timer) {
-            clips[targetT].desiredVolume = Mathf.Lerp(targetTsrcVol, 1, timer.progress);
+            if (targetT == currentTune) {
+                clips[targetT].desiredVolume = Mathf.Lerp(targetTsrcVol, 1, timer.progress);
+            }
 
-            if (!sameTrack) {
+            if (!sameTrack && currentT != currentTune) {
                 clips[currentT].desiredVolume = Mathf.Lerp(currentTsrcVol, 0, timer.progress);
             }
             yield return null;
         }
 
-        if (!sameTrack) {
+        if (!sameTrack && currentT != currentTune) {
             tracks[currentT].Stop();
         }
 

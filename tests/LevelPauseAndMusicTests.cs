@@ -185,6 +185,15 @@ public class LevelPauseAndMusicTests : ScreenTest
         Frames(40);
         Assert.False(level.isPlaying);
         Assert.Equal(1f, battle.volume);
+
+        // Switched back and again within the fade, the battle music plays on and the level's stops.
+        GameMusic.PlayMusic("music_level");
+        Frames(30);
+        GameMusic.PlayMusic("music_battle");
+        Frames(70);
+        Assert.True(battle.isPlaying);
+        Assert.InRange(battle.volume, 0.95f, 1f);
+        Assert.False(level.isPlaying);
     }
 
     [Fact]
