@@ -14,6 +14,7 @@ public class FaceCamera : MonoBehaviour
 
     private Transform trans;
     private Transform cam;		
+    private bool updatesCamera;
 
     void Start()
     {
@@ -23,12 +24,18 @@ public class FaceCamera : MonoBehaviour
         if (!hasCameraUpdateRoutine)
         {
             // The shared routine belongs to the first instance; if that object is destroyed, the
-            // rotation stops updating for all of them.
-            hasCameraUpdateRoutine = true;
+            // next instance to rotate starts it again.
+            hasCameraUpdateRoutine = updatesCamera = true;
             StartCoroutine("UpdateCamera");
         }
 
         StartCoroutine("RotateToCamera");
+    }
+
+    void OnDestroy()
+    {
+        if (updatesCamera)
+            hasCameraUpdateRoutine = false;
     }
 
     IEnumerator UpdateCamera()
@@ -44,6 +51,11 @@ public class FaceCamera : MonoBehaviour
     {
         while (true)
         {
+            if (!hasCameraUpdateRoutine)
+            {
+                hasCameraUpdateRoutine = updatesCamera = true;
+                StartCoroutine("UpdateCamera");
+            }
             trans.rotation = rotation;
             yield return null;
         }

@@ -222,5 +222,15 @@ public class CameraMoreTests : GameTest
         Near(new Vector3(0, 0, -1), flat.transform.forward, 1e-3f);
         Near(Vector3.right, aligned.transform.forward, 1e-3f);
         Near(new Vector3(0, 1, -1).normalized, aligned.transform.up, 1e-3f);
+
+        // With the first flat sprite gone, the others still turn with the camera.
+        FaceCamera other = new GameObject("Other").AddComponent<FaceCamera>();
+        Engine.Step(2);
+        Object.Destroy(flat.gameObject);
+        Engine.Step(1);
+        cam.position = new Vector3(10, 10, 0);
+        cam.LookAt(Vector3.zero);
+        Engine.Step(2);
+        Near(Vector3.right, other.transform.forward, 1e-3f);
     }
 }
