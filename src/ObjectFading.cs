@@ -2,9 +2,9 @@
  * Fades out renderers of CameraOccluder-layer colliders that block the line from the camera to a
  * target, and fades them back in once they stop blocking. Each DoOcclusion call raycasts, swaps
  * newly hit colliders' renderers to the transparent material and fades them to alpha 0.2.
- * Colliders no longer hit fade to 1 before their original shared material returns. occluders holds
- * the colliders currently faded; materials keeps each renderer's original shared material for
- * good.
+ * Colliders no longer hit fade to 1 before their original shared material returns, unless they are
+ * hit again meanwhile. occluders holds the colliders currently faded; materials keeps each
+ * renderer's original shared material for good.
  */
 using UnityEngine;
 using System.Collections;
@@ -17,6 +17,8 @@ public class ObjectFading : MonoBehaviour
     private List<Collider> del = new List<Collider>(4);
     private Dictionary<Collider, bool> occluders = new Dictionary<Collider, bool>();
     private Dictionary<Renderer, Material> materials = new Dictionary<Renderer, Material>();
+    // The timer of each renderer's latest fade: an older fade stops once a newer one has begun.
+    private Dictionary<Renderer, Timer> fades = new Dictionary<Renderer, Timer>();
 
     public void DoOcclusion(Vector3 pos, Vector3 to)
     {
@@ -98,21 +100,25 @@ public class ObjectFading : MonoBehaviour
     IEnumerator Exit(Renderer r, float to, float duration)
     {
         yield return StartCoroutine(FadeTo(r, to, duration));
-        r.sharedMaterial = materials[r];
+        // A fade still running here is a newer one, begun as the collider blocks again.
+        if (!fades[r])
+            r.sharedMaterial = materials[r];
     }
 
 
     IEnumerator FadeTo(Renderer r, float t, float duration)
     {
-        Timer timer = new Timer(duration);
+        Timer timer = fades[r] = new Timer(duration);
         Color col = r.material.color;
         float startVal = col.a;
-        while (timer)
+        while (timer && fades[r] == timer)
         {
             col.a = Mathf.Lerp(startVal, t, timer.progress);
             r.material.color = col;
             yield return null;
         }
+        if (fades[r] != timer)
+            yield break;
         col.a = t;
         r.material.color = col;
     }

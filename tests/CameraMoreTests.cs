@@ -85,6 +85,15 @@ public class CameraMoreTests : GameTest
         wall.transform.position += new Vector3(10, 0, 0);
         Engine.Step(20);
         Assert.Same(stone, look.sharedMaterial);
+        // Back in the way during its fade back, it stays see-through.
+        wall.transform.position -= new Vector3(10, 0, 0);
+        Engine.Step(20);
+        wall.transform.position += new Vector3(10, 0, 0);
+        Engine.Step(5);
+        wall.transform.position -= new Vector3(10, 0, 0);
+        Engine.Step(20);
+        Assert.Equal("Transparent/Diffuse", look.sharedMaterial.shader.name);
+        Assert.Equal(0.2f, look.material.color.a);
     }
 
     [Fact]
