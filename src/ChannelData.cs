@@ -50,13 +50,15 @@ public class ChannelData : Channel {
 
     
     /// <summary>
-    /// Starts from the source's current volume; returns null without fading if the source is gone.
+    /// Starts from the source's current volume, taken back to a fade factor; returns null without
+    /// fading if the source is gone.
     /// </summary>
     public Coroutine FadeSingleSource(ManagedAudioSet mas, AudioSource aus, float tgt, float duration) {
         float src = 0;
         if (aus)
         {
-            src = aus.volume;
+            float factors = Channels.globalVolume * masterVolume * mas.desiredVolume;
+            src = factors > 0 ? aus.volume / factors : 0;
         }
         else
         {

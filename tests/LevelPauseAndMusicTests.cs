@@ -240,9 +240,11 @@ public class LevelPauseAndMusicTests : ScreenTest
         Assert.Single((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)));
         Assert.True(track.isPlaying);
 
+        // At half the music channel's volume, the fade starts from the track's half volume.
+        Channels.SetVolumeForChannel("music", 0.5f);
         MenuMusic.FadeOut(1f);
         Frames(30);
-        Assert.InRange(track.volume, 0.4f, 0.6f);
+        Assert.InRange(track.volume, 0.2f, 0.3f);
         Frames(40);
         Assert.False(track);
         Assert.False(MenuMusic.instance);
