@@ -47,7 +47,7 @@ public class CombineChildrenByMaterial : MonoBehaviour {
             // Identity world transform, because the combined vertices are baked in world space.
             go.transform.position = Vector3.zero;
             go.transform.rotation = Quaternion.identity;
-            go.transform.localScale = Vector3.one;
+            go.transform.localScale = new Vector3(1 / transform.lossyScale.x, 1 / transform.lossyScale.y, 1 / transform.lossyScale.z);
 
             MeshFilter mesh = go.AddComponent<MeshFilter>();
             Renderer mr = go.AddComponent<MeshRenderer>();

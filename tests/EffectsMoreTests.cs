@@ -179,6 +179,27 @@ public class EffectsMoreTests : GameTest
     }
 
     [Fact]
+    public void ChildMeshesCombineByMaterialWhereTheyStandUnderAScaledParent()
+    {
+        MeshFilter crate = null;
+        Load("props", () =>
+        {
+            GameObject props = new GameObject("Props");
+            props.transform.localScale = Vector3.one * 2;
+            props.AddComponent<CombineChildrenByMaterial>();
+            crate = new GameObject("Crate").AddComponent<MeshFilter>();
+            crate.transform.parent = props.transform;
+            crate.transform.localPosition = Vector3.right;
+            crate.sharedMesh = new Mesh { vertices = new[] { Vector3.right } };
+            crate.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "wood" };
+        });
+        Engine.Step(1);
+        Transform combined = GameObject.Find("combine_for_wood").transform;
+        Assert.False(crate.renderer.enabled);
+        Assert.Equal(crate.transform.TransformPoint(Vector3.right), combined.TransformPoint(combined.GetComponent<MeshFilter>().sharedMesh.vertices[0]));
+    }
+
+    [Fact]
     public void TheTextGeneratorRendersEachTextOnceWithItsShadowsOnTheTextLayer()
     {
         TextGenerator gen = null;
