@@ -16,6 +16,10 @@ public class CombineChildrenByMaterial : MonoBehaviour {
     }
 
     private void AddToList(CombineItem ci) {
+        // Meshes without a renderer show nothing, so they are left out.
+        if (ci.renderer == null) {
+            return;
+        }
         // Renderers with more than one material are skipped and stay visible.
         if (ci.renderer.sharedMaterials.Length > 1) {
             Debug.LogWarning("ignoring " + ci.transform.name + ", as it has multiple materials...");
@@ -58,8 +62,6 @@ public class CombineChildrenByMaterial : MonoBehaviour {
 
             for (int i = 0; i < pair.Value.Count; i++) {
                 list[i].mesh = pair.Value[i].mesh;
-                // A child without a MeshRenderer makes this fail, since the renderer reference is
-                // null.
                 list[i].transform = pair.Value[i].transform.localToWorldMatrix;
                 pair.Value[i].renderer.enabled = false;
             }
