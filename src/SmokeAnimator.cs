@@ -17,6 +17,6 @@ public class SmokeAnimator : MonoBehaviour {
 		m.mainTextureOffset = offset;
 		// Offsets below 0 are pushed back near 1 so the scroll keeps wrapping.
 		if (offset.x < 0.0f)
-			offset.x = 1.0f - offset.x;
+			offset.x = 1.0f + offset.x;
 	}
 }
