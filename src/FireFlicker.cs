@@ -34,7 +34,8 @@ public class FireFlicker : MonoBehaviour
         if (fireLight == null)
             yield break;
 
-        float sourceInt = fireLight.intensity;
+        // The light holds the swing's intensity times intensityFactor; the swing runs unscaled.
+        float sourceInt = intensityFactor > 0 ? fireLight.intensity / intensityFactor : 0;
         float destInt = intensityMin;
 
         if (goingUp)
