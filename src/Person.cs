@@ -109,6 +109,10 @@ public class Person
 		WWW www = new WWW(_pictureUrl);
 		yield return www;
 		
+		// A failed download keeps the picture as it was, and a later load tries again.
+		if(www.error != null)
+			yield break;
+		
 		www.LoadImageIntoTexture(_picture);
 		_picLoaded = true;
 	}
