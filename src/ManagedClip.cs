@@ -350,10 +350,13 @@ public class ManagedClip: EnableCallbacks, ManagedAudioSet {
 	
 	public void CleanUp( AudioSource aus ) {
 		// Null or destroyed sources are skipped; only the component is destroyed, not its object.
+		// A source no longer tracked (OnDisable dropped it) is destroyed all the same.
 		if( aus ) {
 			int pos = sources.IndexOf( aus );
-			sources.RemoveAt( pos );
-			continuous.RemoveAt( pos );
+			if( pos >= 0 ) {
+				sources.RemoveAt( pos );
+				continuous.RemoveAt( pos );
+			}
 			GameObject.Destroy( aus );
 		}
 	}
