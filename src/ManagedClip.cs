@@ -258,21 +258,25 @@ public class ManagedClip: EnableCallbacks, ManagedAudioSet {
 	}
 	
 	IEnumerator CleanupAfterPlay( AudioSource src ) {
-		// Polls each frame until playback has stopped, then untracks the source and destroys the
-		// component.
-		while( src == false || src.isPlaying ) {
+		// Polls each frame until playback has stopped or the source is gone, then untracks the
+		// source (and any destroyed one) and destroys the component.
+		while( src && src.isPlaying ) {
 			yield return null;
 		}
+		CleanSources();
 		CleanUp( src );
 	}
 
 	IEnumerator CleanupObjectAfterPlay( AudioSource src ) {
-		while( src == false || src.isPlaying ) {
+		while( src && src.isPlaying ) {
 			yield return null;
 		}
+		CleanSources();
 		CleanUp( src );
 		// Also destroys the host, which is used for the temporary positional objects.
-		GameObject.Destroy( src.gameObject );
+		if( src ) {
+			GameObject.Destroy( src.gameObject );
+		}
 	}
 
 	public void SetLimit( int limit ) {
