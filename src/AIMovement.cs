@@ -521,9 +521,9 @@ public class AIMovement : MonoBehaviour
     {
         Timer timer = new Timer(duration);
 
-        // The trailing "|| stuck" binds loosest: while stuck the wait never ends, regardless of
-        // timer or interrupt.
-        while (CheckRangedWait() && (duration == 0f || timer) && !interrupt || stuck)
+        // While stuck the wait also holds inside the lower band; the timer and an interrupt still
+        // end it.
+        while ((CheckRangedWait() || stuck) && (duration == 0f || timer) && !interrupt)
         {
             yield return new WaitForSeconds(0.1f);
         }
@@ -543,8 +543,8 @@ public class AIMovement : MonoBehaviour
         Timer timer = new Timer(duration);
 
         // Also ends once the target is within breakDist; squared distances avoid a square root.
-        while (CheckRangedWait() && (duration == 0f || timer) && !interrupt 
-            && Vector3.SqrMagnitude(transform.position - target.position) > breakDist*breakDist || stuck)
+        while ((CheckRangedWait() || stuck) && (duration == 0f || timer) && !interrupt 
+            && Vector3.SqrMagnitude(transform.position - target.position) > breakDist*breakDist)
         {
             yield return new WaitForSeconds(0.1f);
         }

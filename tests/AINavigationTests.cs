@@ -137,6 +137,19 @@ public class AINavigationTests : GameTest
         // Cut from 10 to about 5, under the 60 percent AIMovement needs.
         enemy.motion.SetRangedTarget(player, 10f, AIMoveType.run);
         Assert.True(enemy.motion.isStuck);
+
+        // Stuck, it waits where it stands; stopping its motion ends the wait with the time left.
+        enemy.motion.WhileAtRange(player, 5f);
+        Engine.Step(30);
+        enemy.motion.StopAllMotion();
+        Engine.Step(10);
+        Assert.InRange(enemy.motion.remaining, 4f, 4.6f);
+        enemy.motion.SetRangedTarget(player, 10f, AIMoveType.run);
+        enemy.motion.WhileAtRangeScanning(player, 1f, 5f);
+        Engine.Step(30);
+        enemy.motion.StopAllMotion();
+        Engine.Step(10);
+        Assert.InRange(enemy.motion.remaining, 4f, 4.6f);
     }
 
     [Fact]
