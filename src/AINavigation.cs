@@ -293,7 +293,7 @@ public class AINavigation : NavigatorBase, FlockMember
                 }
                 catch (System.Exception exc)
                 {
-                    Debug.Log("obstacle error: " + hit.transform.gameObject.name + "\n" + exc, obstacle.gameObject);
+                    Debug.Log("obstacle error: " + hit.transform.gameObject.name + "\n" + exc, hit.transform.gameObject);
 
                     dirWaypoint = prevWaypoint;
                     belWaypoint = prevWaypoint;

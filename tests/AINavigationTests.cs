@@ -167,6 +167,13 @@ public class AINavigationTests : GameTest
 
         Assert.True(RunToPlayer(900, p =>
             Assert.False(Mathf.Abs(p.x - 15f) < 1f && Mathf.Abs(p.z - 5f) < 2f, "walked into the rock at " + p)));
+
+        // A thing on the obstacle layer that is no Obstacle is logged, and navigation goes on.
+        Object.DestroyImmediate(rock.GetComponent<Obstacle>());
+        enemy.transform.position = new Vector3(2f, 0f, 5f);
+        RunToPlayer(60, p => { });
+        Assert.Contains(Engine.log, l => l.StartsWith("obstacle error: Rock"));
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Exception"));
     }
 
     [Fact]
