@@ -94,6 +94,12 @@ public class AICombatNaginataSamurai : MonoBehaviour, AIStateScript
 	{
 		meta.Unregister(gameObject);
 		StopAllCoroutines();
+		// A stopped attack, hit reaction or toss cannot clear what it set, so it is cleared here.
+		attacking = false;
+		takingHit = false;
+		tossing = false;
+		ai.navigation.blockRotation = false;
+		ai.navigation.blockForces = false;
 		ai.navigation.FocusOff();
 	}
 
@@ -413,7 +419,7 @@ public class AICombatNaginataSamurai : MonoBehaviour, AIStateScript
 			yield break;
 		
 		// takingHit blocks new attacks and hit reactions for the whole toss. These flags are
-		// restored only when the sequence runs to its end.
+		// restored when the sequence runs to its end, or by Exit.
 		takingHit = true;
 		tossing = true;
 		

@@ -79,6 +79,12 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 	public void Exit()
 	{
 		StopAllCoroutines();
+		// A stopped attack, hit reaction or toss cannot clear what it set, so it is cleared here.
+		attacking = false;
+		takingHit = false;
+		tossing = false;
+		ai.navigation.blockRotation = false;
+		ai.navigation.blockForces = false;
 		ai.navigation.FocusOff();
 		enabled = false;
 		meta.Unregister(gameObject);

@@ -92,6 +92,12 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 	public void Exit() {
 		Debug.Log("Exit Hostile mode");
 		StopAllCoroutines();
+		// A stopped strike, hit reaction or toss cannot clear what it set, so it is cleared here.
+		attacking = false;
+		takingHit = false;
+		tossing = false;
+		ai.navigation.blockRotation = false;
+		ai.navigation.blockForces = false;
 		ai.navigation.FocusOff();
 		enabled = false;
 		meta.Unregister(gameObject);

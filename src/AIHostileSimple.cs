@@ -55,6 +55,11 @@ public abstract class AIHostileSimple : MonoBehaviour, AIStateScript {
 		enabled = false;
 		meta.Unregister(gameObject);
 		StopAllCoroutines();
+		// A stopped toss or hit reaction cannot clear what it set, so it is cleared here.
+		takingHit = false;
+		tossing = false;
+		ai.navigation.blockRotation = false;
+		ai.navigation.blockForces = false;
 		ai.navigation.FocusOff();
 		// Stops every animation so the next state starts from a neutral pose.
 		character.animation.Stop();

@@ -84,4 +84,30 @@ public class EnemyTests : InLevelTest
         Frames(2);
         Assert.All(parts.GetComponentsInChildren<Rigidbody>(), r => Assert.True(r.velocity.sqrMagnitude > 0f));
     }
+
+    [Fact]
+    public void ARobotTossedAsTheHeroGoesFarSleepsAndStrikesAgainWhenHeComesBack()
+    {
+        StartLevel(0);
+        Place(new Vector3(0f, 0f, 0f), Vector3.forward);
+        GameObject robot = Spawn(Prefabs.Robot(), new Vector3(0f, 0f, 4f), Vector3.back);
+        AIObject ai = robot.GetComponent<AIObject>();
+        Animation anim = robot.GetComponent<Animation>();
+        Until(() => ai.state == AIState.hostile);
+        CharacterAttackState.AttackType blow = new CharacterAttackState.AttackType(1f, Scoring.MoveType.melee);
+        blow.source = player;
+        for (int i = 0; i < 4; i++)
+        {
+            robot.GetComponentsInChildren<CharacterAttackStateCollider>().First(c => c.type == CharacterAttackState.ColliderType.body).DoHarm(blow);
+            Frames(2);
+        }
+        Assert.True(anim.IsPlaying("fallup"));
+
+        // The hero goes far while it flies: it sleeps, and when he comes back it strikes again.
+        Place(new Vector3(0f, 0f, -200f), Vector3.forward);
+        Until(() => ai.state == AIState.asleep);
+        Place(new Vector3(0f, 0f, 0f), Vector3.forward);
+        Until(() => ai.state == AIState.hostile);
+        Until(() => anim.IsPlaying("attack1") || anim.IsPlaying("attack2"));
+    }
 }
