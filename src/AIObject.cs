@@ -144,10 +144,15 @@ public class AIObject : RangeBase, Targeter {
 
 		AIObject[] all_ai_objects = (AIObject[])FindObjectsOfType (typeof(AIObject));
 
+		// Set before the loop: the leash switches go through either way, and the idle switches
+		// only once the flag is cleared.
+		forceLeashed = leash;
+
 		foreach( AIObject the_ai_object in all_ai_objects ) {
 			// Stops BackToHostile loops so they cannot switch an object to hostile against the
-			// forced state.
+			// forced state; a later unreachable target starts a new one.
 			the_ai_object.StopAllCoroutines();
+			the_ai_object.checkingHostile = false;
 
 			if( leash ) {
 				the_ai_object.AttemptStateSwitch( AIState.leash );
@@ -155,10 +160,6 @@ public class AIObject : RangeBase, Targeter {
 				the_ai_object.AttemptStateSwitch( AIState.idle );
 			}
 		}
-
-		// Set only after the loop: while leashing, the flag is still false, so the leash switches
-		// go through.
-		forceLeashed = leash;
 	}
 	
 	void Die() {

@@ -197,4 +197,26 @@ public class AINavigationTests : GameTest
         Engine.Step(3);
         Assert.Equal(AIState.asleep, enemy.state);
     }
+
+    [Fact]
+    public void AForcedLeashLetsGoIntoIdleAndAnEnemyThenWaitsAgainForAnUnreachableHero()
+    {
+        // The hero stands off the mesh, where no enemy can reach him.
+        BuildLevel(new Vector3(35f, 0f, 5f), 100f, new Vector3(5f, 0f, 15f), AIState.idle);
+        enemy.gameObject.AddComponent<AICombatNaginataSamurai>();
+        Engine.Step(3);
+        Assert.Equal(AIState.idle, enemy.state);
+
+        // Let go, it sights him again, waits, and turns on him once he steps onto the mesh.
+        AIObject.ForceAllLeashed(true);
+        AIObject.ForceAllLeashed(false);
+        enemy.OnTargetAcquired(player.GetComponent<PlayerEyesAndRange>());
+        player.position = new Vector3(25f, 0f, 15f);
+        Engine.Step(3);
+        Assert.Equal(AIState.hostile, enemy.state);
+
+        AIObject.ForceAllLeashed(true);
+        AIObject.ForceAllLeashed(false);
+        Assert.Equal(AIState.idle, enemy.state);
+    }
 }
