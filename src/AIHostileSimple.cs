@@ -114,6 +114,8 @@ public abstract class AIHostileSimple : MonoBehaviour, AIStateScript {
 	}
 	
 	public void Block(CharacterAttackState.AttackType damageType) {
+		if(ai.state != implementsState)
+			return;
 		TakeHit(damageType.source, true);
 	}
 	

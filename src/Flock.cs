@@ -98,9 +98,10 @@ public class FlockManager : MonoBehaviour {
 		Flock f = new Flock();
 		impl.Add(f);
 		foreach(GameObject ob in obs) {
-			// A child with no FlockMember adds null, which Flock.DoUpdate would then dereference.
+			// A child with no FlockMember is left out, as Flock.DoUpdate would dereference a null.
 			FlockMember fm = (FlockMember)ob.GetComponentInChildren(typeof(FlockMember));
-			f.AddMember(fm);
+			if(fm != null)
+				f.AddMember(fm);
 		}
 		return f;
 	}
