@@ -137,6 +137,19 @@ public class AINavigationTests : GameTest
         // Cut from 10 to about 5, under the 60 percent AIMovement needs.
         enemy.motion.SetRangedTarget(player, 10f, AIMoveType.run);
         Assert.True(enemy.motion.isStuck);
+
+        // Stuck, it waits where it stands; stopping its motion ends the wait with the time left.
+        enemy.motion.WhileAtRange(player, 5f);
+        Engine.Step(30);
+        enemy.motion.StopAllMotion();
+        Engine.Step(10);
+        Assert.InRange(enemy.motion.remaining, 4f, 4.6f);
+        enemy.motion.SetRangedTarget(player, 10f, AIMoveType.run);
+        enemy.motion.WhileAtRangeScanning(player, 1f, 5f);
+        Engine.Step(30);
+        enemy.motion.StopAllMotion();
+        Engine.Step(10);
+        Assert.InRange(enemy.motion.remaining, 4f, 4.6f);
     }
 
     [Fact]
@@ -154,6 +167,13 @@ public class AINavigationTests : GameTest
 
         Assert.True(RunToPlayer(900, p =>
             Assert.False(Mathf.Abs(p.x - 15f) < 1f && Mathf.Abs(p.z - 5f) < 2f, "walked into the rock at " + p)));
+
+        // A thing on the obstacle layer that is no Obstacle is logged, and navigation goes on.
+        Object.DestroyImmediate(rock.GetComponent<Obstacle>());
+        enemy.transform.position = new Vector3(2f, 0f, 5f);
+        RunToPlayer(60, p => { });
+        Assert.Contains(Engine.log, l => l.StartsWith("obstacle error: Rock"));
+        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -176,5 +196,27 @@ public class AINavigationTests : GameTest
         player.position = new Vector3(5f, 0f, 5f);
         Engine.Step(3);
         Assert.Equal(AIState.asleep, enemy.state);
+    }
+
+    [Fact]
+    public void AForcedLeashLetsGoIntoIdleAndAnEnemyThenWaitsAgainForAnUnreachableHero()
+    {
+        // The hero stands off the mesh, where no enemy can reach him.
+        BuildLevel(new Vector3(35f, 0f, 5f), 100f, new Vector3(5f, 0f, 15f), AIState.idle);
+        enemy.gameObject.AddComponent<AICombatNaginataSamurai>();
+        Engine.Step(3);
+        Assert.Equal(AIState.idle, enemy.state);
+
+        // Let go, it sights him again, waits, and turns on him once he steps onto the mesh.
+        AIObject.ForceAllLeashed(true);
+        AIObject.ForceAllLeashed(false);
+        enemy.OnTargetAcquired(player.GetComponent<PlayerEyesAndRange>());
+        player.position = new Vector3(25f, 0f, 15f);
+        Engine.Step(3);
+        Assert.Equal(AIState.hostile, enemy.state);
+
+        AIObject.ForceAllLeashed(true);
+        AIObject.ForceAllLeashed(false);
+        Assert.Equal(AIState.idle, enemy.state);
     }
 }
