@@ -29,6 +29,7 @@ public class Wave : ScriptableObject
 	
 	protected List<AIObject> combatants;
 	protected int totalCombatants;
+	private bool starting;
 	
 	public SpawnGroup spawnGroup;
 
@@ -227,10 +228,14 @@ public class Wave : ScriptableObject
 	}
 	
 	/// <summary>
-	/// Running starts a frame later inside the coroutine, so state stays unchanged until then.
+	/// Running starts a frame later inside the coroutine, so state stays unchanged until then; a
+	/// wave whose coroutine is still waiting is not started again.
 	/// </summary>
 	protected void BeginRunning(WaveManager wm)
 	{
+		if(starting)
+			return;
+		starting = true;
 		wm.StartCoroutine(RunImpl(wm));
 	}
 	
@@ -249,6 +254,7 @@ public class Wave : ScriptableObject
 		
 		// Clears the last run's combatants and count so progress measures only this run.
 		Reset();
+		starting = false;
 		state = State.Running;
 		
 		// Spawn things!
@@ -335,8 +341,8 @@ public class Wave : ScriptableObject
 		}
 
 		
-		// Only one transition per frame; because BeginRunning defers, a wave can be asked to start
-		// again on the next frame while its coroutine is still waiting.
+		// Only one transition per frame; BeginRunning defers, and a wave whose coroutine is still
+		// waiting is not started again.
 		switch(state)
 		{
 			case State.WaitingToStart:

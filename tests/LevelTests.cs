@@ -291,6 +291,19 @@ public class LevelTests : ScreenTest
         player.transform.position = gate.transform.position;
         Until(() => w[2].state == Wave.State.Running);
         Assert.False(gate.gameObject.active);
+
+        // A start condition that stays met through the wave popup, which holds the waves, starts
+        // its wave once.
+        Wave again = ScriptableObject.CreateInstance<Wave>();
+        again.spawnData = w[0].spawnData;
+        WaveCondition met = new WaveCondition(WaveConditionType.Always, again);
+        met.always = new AlwaysConditionLogic(met);
+        again.startConditions.Add(met);
+        Waves.waves.Add(again);
+        int before = Enemies.Length;
+        Until(() => again.state == Wave.State.Running);
+        Frames(60);
+        Assert.Equal(before + 2, Enemies.Length);
     }
 
     [Fact]
