@@ -1020,6 +1020,8 @@ public class PlayerControl : MonoBehaviour {
 	}
 	
 	private IEnumerator ImmuneImpl() {
+		// A shield already up runs on alone: a second run would share its renderer and immunity.
+		if (shieldRenderer) yield break;
 		// Clears any hit penalty left over from an earlier shield.
 		subtractShieldTime = 0f;
 		immune = true;

@@ -394,6 +394,9 @@ public class LevelTests : ScreenTest
         PickupItem cherry = ((PickupItem[])Object.FindObjectsOfType(typeof(PickupItem))).First(p => p.type == PickupItem.Type.cherry);
         player.transform.position = cherry.transform.position;
         Until(() => stats.health == 100);
+        // A second shield while one is up does not outlast it.
+        control.Immunity();
+        Until(() => !control.immune);
     }
 
     [Fact]
