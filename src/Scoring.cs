@@ -195,10 +195,10 @@ public class Scoring : MonoBehaviour
 		}
 
 		if (t.bonusType == Classification.victory) {
-			// With min 80 and max 120, a 100 s mission gives half of maxTimeBonus; Lerp clamps
-			// outside that range.
+			// With min 80 and max 120, a mission of 80 s or less gives all of maxTimeBonus, 100 s
+			// half and 120 s or more none; Lerp clamps outside that range.
 			float interp = (mission.time - minMissionTime) / (maxMissionTime - minMissionTime);
-			score = Mathf.Lerp(0, maxTimeBonus, interp);
+			score = Mathf.Lerp(maxTimeBonus, 0, interp);
 			CharacterStats stats = GameObject.FindWithTag("Player").GetComponent<CharacterStats>();
 
 

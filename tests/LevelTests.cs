@@ -361,6 +361,9 @@ public class LevelTests : ScreenTest
         Assert.Equal(125, score(Scoring.Classification.kill, naginata, Scoring.MoveType.melee, Time.time - 30f));
         Assert.Equal(500, score(Scoring.Classification.kill, Scoring.EnemyType.samuraiKatana, Scoring.MoveType.toss, Time.time - 5f));
         Assert.Equal(750, score(Scoring.Classification.kill, Scoring.EnemyType.samuraiMinigun, Scoring.MoveType.special, Time.time));
+        // A victory within 80 s of the start at full health takes the whole time and health
+        // bonuses, 2000 and 4000, and finishing completes a 1000-point achievement.
+        Assert.Equal(7000, score(Scoring.Classification.victory, Scoring.EnemyType.player, Scoring.MoveType.melee, 0f));
     }
 
     [Fact]
