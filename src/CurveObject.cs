@@ -78,10 +78,10 @@ public class CurveObject : MonoBehaviour {
 
     // Get point at index, optionally wrapped if circle.
     private CurveControlPoint GetPointAtIndex(int index) {
-        // Out-of-range indices give null on an open curve. On a loop they are passed through
-        // Utils.Cycle with the point count.
+        // Out-of-range indices give null on an open curve or one with no points. On a loop they
+        // are passed through Utils.Cycle with the point count.
         if (index < 0 || index >= points.Count) {
-            if (!circle) { return null; }
+            if (!circle || points.Count == 0) { return null; }
         }
         index = Utils.Cycle(index, points.Count);
         return points[index];

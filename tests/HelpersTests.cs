@@ -81,6 +81,9 @@ public class HelpersTests : GameTest
         track.circle = true;
         track.MarkDirty();
         Assert.Equal(Vector3.zero, track.curve.Evaluate(1));
+        // The loop's points can all be deleted, the last one too.
+        foreach (CurveControlPoint p in track.points.ToArray()) track.Delete(p);
+        Assert.Null(track.curve);
     }
 
     // ---- helpers ----
