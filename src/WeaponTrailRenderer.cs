@@ -2,7 +2,7 @@
  * Draws a ribbon between two weapon points as the weapon moves. Each StartAttack opens a new
  * TrailMesh. LateUpdate appends the points' positions, relative to reference, as Bezier-smoothed
  * vertex pairs, and OnRenderObject draws every mesh as GL quads translated back by reference.
- * StopAttack fades the newest mesh's alpha and then drops the oldest mesh from the list.
+ * StopAttack fades the newest mesh's alpha and then drops that mesh from the list.
  */
 using System.Collections;
 using System.Linq;
@@ -131,9 +131,7 @@ public class WeaponTrailRenderer : MonoBehaviour {
 			t.fadeColor.a = 1f - timer.progress;
 			yield return null;
 		}
-		// This removes the oldest mesh rather than t. The two match because fades of equal
-		// fadeTime finish in the order they start.
-		trail.RemoveFirst();
+		trail.Remove(t);
 	}
 	
 	void OnRenderObject(){

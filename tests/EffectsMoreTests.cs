@@ -54,6 +54,13 @@ public class EffectsMoreTests : GameTest
         control.StopTrailRender();
         Engine.Step(62);
         Assert.Empty(meshes.Cast<object>());
+        // A stop called twice fades its own ribbon, not the one of the next swing.
+        control.StartTrailRender();
+        control.StopTrailRender();
+        control.StopTrailRender();
+        control.StartTrailRender();
+        Engine.Step(62);
+        Assert.Single(meshes.Cast<object>());
 
         // A slash sparks a unit towards the camera and strikes; another in the same tenth does nothing.
         slash.Flash();
