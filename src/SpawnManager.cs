@@ -113,11 +113,11 @@ public class SpawnManager : MonoBehaviour
 			pos = group.GetFreePosition();
 		}
 		
-		// Snaps the spawn height to the terrain surface. GetInterpolatedHeight takes normalized
-		// coordinates, so x and z are passed straight through as given.
+		// Snaps the spawn height to the terrain surface. SampleHeight takes the world position and
+		// gives the height above the terrain's own position.
 		if(terrain != null && terrain.gameObject.active)
 		{
-			pos.position.y = terrain.terrainData.GetInterpolatedHeight(pos.position.x, pos.position.z);
+			pos.position.y = terrain.SampleHeight(pos.position) + terrain.transform.position.y;
 		}
 		
 		GameObject clone = (GameObject)Instantiate(prefab, pos.position, pos.rotation);

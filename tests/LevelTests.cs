@@ -304,6 +304,12 @@ public class LevelTests : ScreenTest
         Until(() => again.state == Wave.State.Running);
         Frames(60);
         Assert.Equal(before + 2, Enemies.Length);
+
+        // Spawns stand on the terrain, here a flat one laid 2 units up and off the origin.
+        Terrain ground = new GameObject("Terrain").AddComponent<Terrain>();
+        ground.transform.position = new Vector3(-50f, 2f, -50f);
+        Waves.spawnManager.terrain = ground;
+        Assert.Equal(2f, Waves.spawnManager.Spawn(Prefabs.NaginataSamurai(), Waves.defaultSpawnGroup).transform.position.y);
     }
 
     [Fact]

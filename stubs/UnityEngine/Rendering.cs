@@ -435,14 +435,10 @@ namespace UnityEngine
         public float worldVelocityScale = 0.5f, worldAccelerationScale = 1f;
     }
 
-    public class TerrainData : Object
-    {
-        public float GetInterpolatedHeight(float x, float y) { return 0f; }
-    }
-
     public class Terrain : Component
     {
-        public TerrainData terrainData = new TerrainData();
+        // A flat terrain: its surface is at its own position's height.
+        public float SampleHeight(Vector3 worldPosition) { return 0f; }
     }
 
     public static class GL
