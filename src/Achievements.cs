@@ -132,11 +132,11 @@ public class Achievements : MonoBehaviour
 			speedKills++;
 		}
 
-		// reset speedKills counter after this amount of time
+		// reset speedKills counter after this amount of time; the kill that opens the window counts
 		if( !speedKillTimer )
 		{
 			speedKillTimer = new Timer( speedKillDuration );
-			speedKills = 0;
+			speedKills = t.moveType == Scoring.MoveType.special ? 0 : 1;
 		}
 	}
 
