@@ -25,6 +25,7 @@ public class PlayerGetSurfaceTag : SurfaceTagGetter
     {
         if (!player.grounded) {
             _currentSurfaceTag = "notgrounded";
+            return;
         }
 
         string collideTag = hit.gameObject.tag;
