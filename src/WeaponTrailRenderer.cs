@@ -52,11 +52,10 @@ public class WeaponTrailRenderer : MonoBehaviour {
 		private int quadsPerFrame;
 		
 		public TrailMesh(int maxTrailQuads, int quads){
-			// With length 20, max becomes 21. Because counts are always even, the list settles at
-			// 22 vertices, which is 11 cross-sections or 10 quads.
+			// With length 20, max becomes 42 vertices, which is 21 cross-sections or 20 quads.
 			maxTrailQuads++;
 			vertices = new LinkedList<Vector3>();
-			max = maxTrailQuads;
+			max = maxTrailQuads * 2;
 			quadsPerFrame = quads;
 		}
 		

@@ -45,12 +45,12 @@ public class EffectsMoreTests : GameTest
         Engine.Step(1);
         Assert.True(trail.reference == back && slash.reference == back && hit.reference == back);
 
-        // Each frame of a swing adds ten cross-sections; the ribbon keeps the last eleven.
+        // Each frame of a swing adds ten cross-sections; the ribbon keeps the last twenty-one.
         control.StartTrailRender();
         IEnumerable meshes = (IEnumerable)typeof(WeaponTrailRenderer).GetField("trail", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(trail);
-        for (int i = 0; i < 3; i++, Engine.Step(1)) tip.parent.Rotate(0, 30, 0);
+        for (int i = 0; i < 4; i++, Engine.Step(1)) tip.parent.Rotate(0, 30, 0);
         object mesh = meshes.Cast<object>().Single();
-        Assert.Equal(22, ((ICollection)mesh.GetType().GetField("vertices").GetValue(mesh)).Count);
+        Assert.Equal(42, ((ICollection)mesh.GetType().GetField("vertices").GetValue(mesh)).Count);
         control.StopTrailRender();
         Engine.Step(62);
         Assert.Empty(meshes.Cast<object>());
