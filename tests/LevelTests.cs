@@ -291,6 +291,25 @@ public class LevelTests : ScreenTest
         player.transform.position = gate.transform.position;
         Until(() => w[2].state == Wave.State.Running);
         Assert.False(gate.gameObject.active);
+
+        // A start condition that stays met through the wave popup, which holds the waves, starts
+        // its wave once.
+        Wave again = ScriptableObject.CreateInstance<Wave>();
+        again.spawnData = w[0].spawnData;
+        WaveCondition met = new WaveCondition(WaveConditionType.Always, again);
+        met.always = new AlwaysConditionLogic(met);
+        again.startConditions.Add(met);
+        Waves.waves.Add(again);
+        int before = Enemies.Length;
+        Until(() => again.state == Wave.State.Running);
+        Frames(60);
+        Assert.Equal(before + 2, Enemies.Length);
+
+        // Spawns stand on the terrain, here a flat one laid 2 units up and off the origin.
+        Terrain ground = new GameObject("Terrain").AddComponent<Terrain>();
+        ground.transform.position = new Vector3(-50f, 2f, -50f);
+        Waves.spawnManager.terrain = ground;
+        Assert.Equal(2f, Waves.spawnManager.Spawn(Prefabs.NaginataSamurai(), Waves.defaultSpawnGroup).transform.position.y);
     }
 
     [Fact]
@@ -348,6 +367,9 @@ public class LevelTests : ScreenTest
         Assert.Equal(125, score(Scoring.Classification.kill, naginata, Scoring.MoveType.melee, Time.time - 30f));
         Assert.Equal(500, score(Scoring.Classification.kill, Scoring.EnemyType.samuraiKatana, Scoring.MoveType.toss, Time.time - 5f));
         Assert.Equal(750, score(Scoring.Classification.kill, Scoring.EnemyType.samuraiMinigun, Scoring.MoveType.special, Time.time));
+        // A victory within 80 s of the start at full health takes the whole time and health
+        // bonuses, 2000 and 4000, and finishing completes a 1000-point achievement.
+        Assert.Equal(7000, score(Scoring.Classification.victory, Scoring.EnemyType.player, Scoring.MoveType.melee, 0f));
     }
 
     [Fact]
@@ -381,6 +403,9 @@ public class LevelTests : ScreenTest
         PickupItem cherry = ((PickupItem[])Object.FindObjectsOfType(typeof(PickupItem))).First(p => p.type == PickupItem.Type.cherry);
         player.transform.position = cherry.transform.position;
         Until(() => stats.health == 100);
+        // A second shield while one is up does not outlast it.
+        control.Immunity();
+        Until(() => !control.immune);
     }
 
     [Fact]
