@@ -120,6 +120,7 @@ public class Minigun : MonoBehaviour {
 
 	public void Kill()
 	{
+		this.StopCoroutine("Fire");
 		muzzleFlashLight.enabled = false;
 		muzzleFlash.enabled = false;
 		Destroy(muzzleFlash);

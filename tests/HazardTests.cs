@@ -216,6 +216,21 @@ public class HazardTests : InLevelTest
     }
 
     [Fact]
+    public void AMinigunSamuraiKilledMidBurstStopsFiringAsHeDies()
+    {
+        StartLevel(0);
+        Place(Vector3.zero, Vector3.back);
+        GameObject gunner = Spawn(Prefabs.MinigunSamurai(), new Vector3(0f, 0f, 16f), Vector3.back);
+        Light flash = gunner.GetComponentInChildren<Minigun>().muzzleFlashLight;
+        HitLog hits = player.AddComponent<HitLog>();
+        Until(() => hits.hits.Count > 0);
+        gunner.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
+        int count = hits.hits.Count;
+        for (int i = 0; i < 50; i++, Frames(1)) Assert.False(flash.enabled);
+        Assert.Equal(count, hits.hits.Count);
+    }
+
+    [Fact]
     public void RocketsShockwaveStrikesTheEnemiesWithinEightPacesOfItAsACrash()
     {
         StartLevel(2);
