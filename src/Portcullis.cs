@@ -113,8 +113,13 @@ public class Portcullis : TriggeredEvent
 
 	void OpenGate ()
 	{
-		// Either flag blocks, so an open is not started while the gate is still moving.
-		if (closing || opening) return;
+		// Repeated opens are ignored; an open interrupts a closing drop.
+		if (opening) return;
+
+		if (closing) {
+			StopCoroutine("DoCloseGate");
+			closing = false;
+		}
 		
 		StartCoroutine ("DoOpenGate");
 	}

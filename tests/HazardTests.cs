@@ -170,6 +170,14 @@ public class HazardTests : InLevelTest
         Until(() => !gate.graphic.GetComponent<Renderer>().enabled);
         Assert.Equal(14f, bars.position.y, 3);
         Assert.True(gate.collider.isTrigger);
+
+        // Deactivated while it still drops, it is hoisted again all the same.
+        gate.Activate();
+        Frames(30);
+        gate.Deactivate();
+        Until(() => !gate.graphic.GetComponent<Renderer>().enabled);
+        Assert.Equal(14f, bars.position.y, 3);
+        Assert.True(gate.collider.isTrigger);
     }
 
     [Fact]
