@@ -27,8 +27,8 @@ public class LaunchFireball : TriggeredEvent
 	{
 		GameObject go = (GameObject)Instantiate(fireballPrefab, transform.position, Quaternion.identity);
 		Fireball fb = go.GetComponentInChildren<Fireball>();
-		// Leaving the array unassigned keeps the fireball's own events.
-		if (triggerEvents != null)
+		// Leaving the array unassigned or empty keeps the fireball's own events.
+		if (triggerEvents != null && triggerEvents.Length > 0)
 			fb.triggerEvents = triggerEvents;
 		if (fireBlind)
 			fb.FireBlind(transform.forward);

@@ -216,11 +216,16 @@ public class HazardTests : InLevelTest
     public void TheCatapultLobsAFireballOntoTheHeroInTheCornerThatHarmsHimAndBursts()
     {
         StartLevel(0);
+        // The catapult's list empty, as a placed one's is, the ball keeps its own events.
+        All<LaunchFireball>().Single().triggerEvents = new TriggeredEvent[0];
+        Portcullis gate = All<Portcullis>().Single();
+        Prefabs.Fireball().GetComponent<Fireball>().triggerEvents = new TriggeredEvent[] { gate };
         Place(new Vector3(-17.5f, 0f, 29.5f), Vector3.forward);
         Until(() => All<Fireball>().Length == 1);
         Until(() => stats.health < 100);
         Assert.Equal(70, stats.health);
         Assert.Empty(All<Fireball>());
+        Assert.True(gate.graphic.GetComponent<Renderer>().enabled);
     }
 
     [Fact]
