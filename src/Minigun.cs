@@ -259,8 +259,8 @@ public class Minigun : MonoBehaviour {
 		}
 		else
 		{
-			// On a miss the trail is drawn along the barrel's forward axis, not along the ray.
-			MachineGunTrail.Create(shotQuad, from, barrel.position + barrel.forward * maxRange);
+			// On a miss the trail is drawn along the ray to its full range.
+			MachineGunTrail.Create(shotQuad, from, from + forward.normalized * maxRange);
 		}
 	}
 	
