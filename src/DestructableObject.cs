@@ -63,6 +63,9 @@ public class DestructableObject : MonoBehaviour
 	
 	public void Break(GameObject go)
 	{
+		if (broken) {
+			return;
+		}
 		// With onlyPlayerCanDestroy, the striker must have a Character parent tagged "Player";
 		// other callers are ignored.
 		if (onlyPlayerCanDestroy) {
