@@ -42,10 +42,10 @@ public class TrainDoors : TriggeredEvent
 	
 	public override void Activate ()
 	{
-		// The targets are computed from the current positions, so repeated Activate calls push the
-		// doors further.
-		Vector3 targetA = doorA.position + doorA.forward * shiftDistance;
-		Vector3 targetB = doorB.position + doorB.forward * shiftDistance;
+		// The targets are computed from the shut positions, so repeated Activate calls open the
+		// doors no further.
+		Vector3 targetA = origPosA + doorA.forward * shiftDistance;
+		Vector3 targetB = origPosB + doorB.forward * shiftDistance;
 		// Stopping all coroutines cancels a slide that is under way; the new one starts from
 		// wherever the doors stopped.
 		StopAllCoroutines();
