@@ -91,7 +91,7 @@ public class Rifle : ProjectileWeapon {
 
 	IEnumerator MuzzleLightImpl()
 	{
-		
+		flaring = true;
 		muzzleLight.enabled = true;
 		if(muzzleFlash != null)
 		{
@@ -105,5 +105,6 @@ public class Rifle : ProjectileWeapon {
 		}
 	
 		muzzleLight.enabled = false;
+		flaring = false;
 	}
 }
