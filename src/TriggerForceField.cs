@@ -67,9 +67,8 @@ public class TriggerForceField : TriggeredEvent {
 		}
 		mattie.color = endColor;
 		if( fadeIn ) {
-			// The flash's first leg starts from the color held before the fade, not from the field
-			// color just reached.
-			yield return StartCoroutine( FlashWhite( mattie, startColor, endColor ) );
+			// The flash's first leg starts from the field color just reached.
+			yield return StartCoroutine( FlashWhite( mattie, endColor, endColor ) );
 		}
 		
 		fading = false;
