@@ -114,6 +114,7 @@ public class WeaponSlashEffect : MonoBehaviour {
             }
 
             if(closeEnemies.Count == 0) {
+                spawn.transform.forward = newArrow.direction;
                 return;
             }
 
