@@ -14,7 +14,7 @@ public class BulletImpactEnvironment : MonoBehaviour {
 	
 	void Start () {
 		currentSurfaceTag = "Floor_Stone";
-		currentImpactSet = impactSets[0];
+		GetImpactSet(currentSurfaceTag);
 	}
 	
 	public void Impact(string tag, Vector3 position)
