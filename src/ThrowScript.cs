@@ -223,11 +223,12 @@ public class ThrowScript : MonoBehaviour
     {
         if (curve != null) {
             float numDivs = 30;
+            Vector3 at = transform.parent ? transform.parent.position : Vector3.zero;
 
             for (float i = 0; i < numDivs; ++i) {
                 Gizmos.DrawLine(
-                        transform.parent.position + curve.Evaluate(i / numDivs), 
-                        transform.parent.position + curve.Evaluate((i + 1.0f) / numDivs)
+                        at + curve.Evaluate(i / numDivs), 
+                        at + curve.Evaluate((i + 1.0f) / numDivs)
                 );
             }
         }
