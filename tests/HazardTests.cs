@@ -170,6 +170,14 @@ public class HazardTests : InLevelTest
         Until(() => !gate.graphic.GetComponent<Renderer>().enabled);
         Assert.Equal(14f, bars.position.y, 3);
         Assert.True(gate.collider.isTrigger);
+
+        // Deactivated while it still drops, it is hoisted again all the same.
+        gate.Activate();
+        Frames(30);
+        gate.Deactivate();
+        Until(() => !gate.graphic.GetComponent<Renderer>().enabled);
+        Assert.Equal(14f, bars.position.y, 3);
+        Assert.True(gate.collider.isTrigger);
     }
 
     [Fact]
@@ -208,11 +216,31 @@ public class HazardTests : InLevelTest
     public void TheCatapultLobsAFireballOntoTheHeroInTheCornerThatHarmsHimAndBursts()
     {
         StartLevel(0);
+        // The catapult's list empty, as a placed one's is, the ball keeps its own events.
+        All<LaunchFireball>().Single().triggerEvents = new TriggeredEvent[0];
+        Portcullis gate = All<Portcullis>().Single();
+        Prefabs.Fireball().GetComponent<Fireball>().triggerEvents = new TriggeredEvent[] { gate };
         Place(new Vector3(-17.5f, 0f, 29.5f), Vector3.forward);
         Until(() => All<Fireball>().Length == 1);
         Until(() => stats.health < 100);
         Assert.Equal(70, stats.health);
         Assert.Empty(All<Fireball>());
+        Assert.True(gate.graphic.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact]
+    public void AMinigunSamuraiKilledMidBurstStopsFiringAsHeDies()
+    {
+        StartLevel(0);
+        Place(Vector3.zero, Vector3.back);
+        GameObject gunner = Spawn(Prefabs.MinigunSamurai(), new Vector3(0f, 0f, 16f), Vector3.back);
+        Light flash = gunner.GetComponentInChildren<Minigun>().muzzleFlashLight;
+        HitLog hits = player.AddComponent<HitLog>();
+        Until(() => hits.hits.Count > 0);
+        gunner.GetComponent<CharacterStats>().Kill(Scoring.MoveType.melee);
+        int count = hits.hits.Count;
+        for (int i = 0; i < 50; i++, Frames(1)) Assert.False(flash.enabled);
+        Assert.Equal(count, hits.hits.Count);
     }
 
     [Fact]
