@@ -26,7 +26,8 @@ public class HighscoresTests : ScreenTest
 
         Click("BUTTON_HIGHSCORES");
         Until(() => Application.loadedLevelName == "_Menu_Highscores");
-        Frames(90);
+        // The scores and the four pictures come over HTTP, so the screen is read once they are in.
+        Until(() => Shown().FindAll(s => s.StartsWith("<1000")).Count == 4);
         // Each panel: the level's name, then per row the picture, rank, first name and score.
         List<string> panels = Shown().FindAll(s => s == "Feudal Japan" || s == "Train" || s.StartsWith("<1000") || char.IsDigit(s[0])
             || s == "Alex" || s == "Bea" || s == "Carl" || s == "Dana");
