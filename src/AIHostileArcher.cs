@@ -382,7 +382,7 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 			if(Physics.Linecast(
 				footBone.position - linecastExtraDistance,
 				headBone.position + linecastExtraDistance,
-				(int)tossMask))
+				tossMask))
 			{
 				GetComponent<CharacterStats>().Kill(Scoring.MoveType.toss);
 				GetComponent<AIDead>().dieInstant = true;

@@ -137,7 +137,7 @@ public abstract class AIHostileSimple : MonoBehaviour, AIStateScript {
 		
 		while(true) {
 			Vector3 diff = (headBone.position - footBone.position) * 0.2f;
-			if(Physics.Linecast(footBone.position - diff, headBone.position + diff, (int) tossMask)) {
+			if(Physics.Linecast(footBone.position - diff, headBone.position + diff, tossMask)) {
 				GetComponent<CharacterStats>().Kill(Scoring.MoveType.toss);
 				GetComponent<AIDead>().dieInstant = true;
 				dropDown = true;

@@ -288,7 +288,7 @@ public class AINavigation : NavigatorBase, FlockMember
 
                 try
                 {
-                    Face face = (Face)obstacle.GetFace(hit.normal);
+                    Face face = obstacle.GetFace(hit.normal);
                     face.GetWaypoints(out dirWaypoint, out belWaypoint, influenceRange);
                 }
                 catch (System.Exception exc)
