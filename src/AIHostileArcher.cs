@@ -348,9 +348,7 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 		if(takingHit)
 			return;
 		
-		string[] anims = hitAnims;
-		
-		StartCoroutine(TakeHitImpl(anims));
+		StartCoroutine(TakeHitImpl(hitAnims));
 	}
 	
 	private void TestDead()

@@ -141,9 +141,7 @@ public class AIHostileMinigun : MonoBehaviour, AIStateScript
 		if(takingHit)
 			return;
 		
-		string[] anims = hitAnims;
-		
-		StartCoroutine(TakeHitImpl(anims));
+		StartCoroutine(TakeHitImpl(hitAnims));
 	}
 	
 	/// <summary>

@@ -310,8 +310,7 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 		if(takingHit)
 			return;
 		
-		string[] a = hitAnims;
-		StartCoroutine(TakeHitImpl(a));
+		StartCoroutine(TakeHitImpl(hitAnims));
 	}
 
 	/// <summary>

@@ -422,10 +422,7 @@ public class AIMovement : MonoBehaviour
 
     private bool CheckRangedWait()
     {
-        Vector3 dir = dirToTarget;
-        float dist = dir.magnitude;
-        // No zero guard here, unlike CheckRange.
-        dir = dir / dist;
+        float dist = dirToTarget.magnitude;
 
         // With desiredDistance 10 and rerangeFactor 0.4, waiting holds while the distance is
         // between 4 and 14.

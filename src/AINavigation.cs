@@ -257,8 +257,7 @@ public class AINavigation : NavigatorBase, FlockMember
                 
                 _blocked = false;
                 
-                Vector3 velVector = direction * this.currentSpeed * Time.deltaTime * distanceFactor;
-                return velVector;
+                return direction * this.currentSpeed * Time.deltaTime * distanceFactor;
             }
             // Reached only with a target but no path, so the destination counts as blocked.
             _blocked = true;
@@ -433,7 +432,7 @@ public class AINavigation : NavigatorBase, FlockMember
 
     private Line FindLastStep(NavigationPolygon cur, NavigationPolygon last, bool lookingAtLastNode)
     {
-        Line toLast = null;
+        Line toLast;
         if (lookingAtLastNode)
         {
             toLast = new Line(cachedTransform.position, target.position);
