@@ -175,8 +175,8 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 				// Sampled once per attack, so the loop below does not end when the target walks
 				// inside relocationDistanceThreshold during the volley; only the timer, tossing,
 				// block or the stuck break end it.
-				var inRange = (ai.targetNavigator.position - transform.position).FlattenY().sqrMagnitude > relocationDistanceThreshold*relocationDistanceThreshold;
-				while(t && (inRange || ai.motion.isStuck) && !tossing && !block)
+				var beyondRelocationDistance = (ai.targetNavigator.position - transform.position).FlattenY().sqrMagnitude > relocationDistanceThreshold*relocationDistanceThreshold;
+				while(t && (beyondRelocationDistance || ai.motion.isStuck) && !tossing && !block)
 				{
 					// Loops the shoot animation back to rewindAttackAnimationTo each time it
 					// passes rewindAttackAnimationAfter, until Shoot has counted maxShotsPerAttack
@@ -192,7 +192,7 @@ public class AIHostileArcher : MonoBehaviour, AIStateScript
 					}
 					yield return null;
 				}
-				log.Write("stop attack: " + ((bool)t == x) + " " + (inRange || ai.motion.isStuck) + " " + !tossing + " " + !block);
+				log.Write("stop attack: " + ((bool)t == x) + " " + (beyondRelocationDistance || ai.motion.isStuck) + " " + !tossing + " " + !block);
 				
 				yield return new WaitForSeconds(Random.Range(1.0f,2.5f));
 				log.Write("wait over");

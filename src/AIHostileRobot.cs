@@ -168,12 +168,12 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 				// Aim at the player for at most attackDuration seconds.
 				Timer t = new Timer(attackDuration);
 				ai.navigation.FocusOn(ai.currentTarget);
-				// Despite its name, this is true only when the target is farther than
-				// relocationDistanceThreshold; the aim loop then runs only for such targets or
+				// True only when the target is farther than relocationDistanceThreshold; the aim
+				// loop then runs only for such targets or
 				// while the robot is stuck.
-				bool inRange = (ai.targetNavigator.position - transform.position).FlattenY().sqrMagnitude > relocationDistanceThreshold * relocationDistanceThreshold;
+				bool beyondRelocationDistance = (ai.targetNavigator.position - transform.position).FlattenY().sqrMagnitude > relocationDistanceThreshold * relocationDistanceThreshold;
 
-				while(t && (inRange || ai.motion.isStuck) && !tossing && !block) {
+				while(t && (beyondRelocationDistance || ai.motion.isStuck) && !tossing && !block) {
 					// Each rewind of the attack animation counts as one shot, so at most
 					// maxShotsPerAttack rewinds happen per attack, each after a shotInterval
 					// pause.

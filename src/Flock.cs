@@ -18,27 +18,26 @@ public class Flock {
     {
 		
         Vector3 ba = b.position - a.position;
-        // Despite the name, this is the plain distance, not its square.
-        float distSqr = ba.magnitude;
+        float dist = ba.magnitude;
         // Members on the same spot get an arbitrary forward push instead of dividing by zero.
-        Vector3 dir = distSqr == 0 ? Vector3.forward : ba / distSqr;
+        Vector3 dir = dist == 0 ? Vector3.forward : ba / dist;
         
         // Each member's range is checked on its own, so the push can be one-sided. Example: with
         // range 4, distance 1, and range 0.5, only b is pushed.
-        bool affectA = distSqr < a.influenceRange;
-        bool affectB = distSqr < b.influenceRange;
+        bool affectA = dist < a.influenceRange;
+        bool affectB = dist < b.influenceRange;
  
 		if (affectA)
 		{
 			// Falloff (1 - d/range)^2: d=1, range=4 gives 0.5625, reaching zero at the edge of
 			// range.
-			float repel = Mathf.Pow(1f - distSqr / a.influenceRange, 2f);
+			float repel = Mathf.Pow(1f - dist / a.influenceRange, 2f);
 			b.ApplyRepulseForce(dir * repel);
 		}
 		
 		if (affectB)
 		{
-			float repel = Mathf.Pow(1f - distSqr / b.influenceRange, 2f);
+			float repel = Mathf.Pow(1f - dist / b.influenceRange, 2f);
 			a.ApplyRepulseForce(-dir * repel);
 		}
     }
