@@ -54,7 +54,7 @@ public class AudioVideoButtons : MonoBehaviour
 			Rect bgRect = Master2D.Rectangle("AV_BG");
 			// Background stretches from the log-off button, less the margin, to the right screen
 			// edge.
-			Rect rect = new Rect(logOff.x - (float)this.backgroundMargin, bgRect.y, (float)Screen.width - (logOff.x - (float)this.backgroundMargin), bgRect.height);
+			Rect rect = new Rect(logOff.x - this.backgroundMargin, bgRect.y, Screen.width - (logOff.x - this.backgroundMargin), bgRect.height);
 			GUI.DrawTexture(rect, this.backgroundStroke, ScaleMode.StretchToFill);
 			if (ButtonManager.Button("AV_LOGOFF", this.logOffContent, this.logOffStyle))
 			{

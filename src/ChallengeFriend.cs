@@ -268,7 +268,7 @@ public class ChallengeFriend : MonoBehaviour {
 			_busy--;
 			yield break;
 		}
-		friends = fr.result as List<Person>;
+		friends = fr.result;
 		hasPrevPage = firstOnPage > 0 ? true : false;
 		hasNextPage = false;
 		// if there are more entries than tiles per page, then there is another page. In either case do not show the

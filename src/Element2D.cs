@@ -453,7 +453,7 @@ public class Element2D : MonoBehaviour
 				GUIStyle lineStyle = Master2D.lineStyle;
 				// The line thickness is the width of the line style's background texture, and the
 				// line is centred on the split position.
-				float u = (float) lineStyle.normal.background.width;
+				float u = lineStyle.normal.background.width;
 				Vector2 to = Aspect.TransformFromRect(new Vector2(tableSettings.columnWidths[i], 1), rect);
 				Vector2 from = Aspect.TransformFromRect(new Vector2(tableSettings.columnWidths[i], 0), rect);
 				Rect e1 = new Rect(from.x - u / 2, from.y, u, to.y - from.y);
@@ -464,7 +464,7 @@ public class Element2D : MonoBehaviour
 			for(int i=0; i<tableSettings.rowHeights.Count; i++)
 			{
 				GUIStyle lineStyle = Master2D.lineStyle;
-				float u = (float) lineStyle.normal.background.width;
+				float u = lineStyle.normal.background.width;
 				Vector2 from = Aspect.TransformFromRect(new Vector2( 0, tableSettings.rowHeights[i]), rect);
 				Vector2 to = Aspect.TransformFromRect(new Vector2( 1, tableSettings.rowHeights[i]), rect);
 				Rect e1 = new Rect(from.x, from.y - u / 2, to.x - from.x, u);

@@ -87,7 +87,7 @@ public class FaderOnGUI : MonoBehaviour
         GUI.depth = -1000;
         GUI.color = FaderOnGUI.fadeColor;
         // Rect padded by 10 pixels on each side so no edge line shows at the screen border.
-        GUI.DrawTexture(new Rect(-10f, -10f, (float)(Screen.width + 20), (float)(Screen.height + 20)), FaderOnGUI.black);
+        GUI.DrawTexture(new Rect(-10f, -10f, Screen.width + 20, Screen.height + 20), FaderOnGUI.black);
         GUI.matrix = matrix;
     }
     public static Coroutine FadeIn(float time)

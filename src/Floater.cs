@@ -55,7 +55,7 @@ public class Floater : MonoBehaviour
         float randomOff = UnityEngine.Random.Range(-1.0f, 1.0f) * randomOffset;
 
         // Score specific percentages.
-        float t = (float)(score - scoreRangeMin) / (float)(scoreRangeMax - scoreRangeMin);            
+        float t = (float)(score - scoreRangeMin) / (scoreRangeMax - scoreRangeMin);            
    
         alpha = Mathf.Lerp(alphaRangeMin, alphaRangeMax, t);
         duration = Mathf.Lerp(timeRangeMin, timeRangeMax, t);
