@@ -116,8 +116,7 @@ public class ChallengeFriend : MonoBehaviour {
 	void OnGUI () {
 		GUI.enabled = !working;
 
-			Texture2D table = LevelLoading.levelInfo.background;
-		GUI.DrawTexture(Master2D.Rectangle("Challenge_Backdrop"), table, ScaleMode.ScaleAndCrop);
+		GUI.DrawTexture(Master2D.Rectangle("Challenge_Backdrop"), LevelLoading.levelInfo.background, ScaleMode.ScaleAndCrop);
 			
 		GUI.Label(Master2D.Rectangle("Challenge_Title"), translator.Translate("title"), styleTitle);
 
@@ -126,8 +125,7 @@ public class ChallengeFriend : MonoBehaviour {
 		
 		GUI.Label(Master2D.Rectangle("FriendSelector_FilterLabel"), translator.Translate("filter"), styleSearchLabel);
 		GUI.SetNextControlName("filter");
-		string filter = GUI.TextField(Master2D.Rectangle("FriendSelector_FilterField"), currentFilter, styleSearchField);
-		currentFilter = filter;
+		currentFilter = GUI.TextField(Master2D.Rectangle("FriendSelector_FilterField"), currentFilter, styleSearchField);
 		enterPressed = Event.current.isKey && ((Event.current.keyCode == KeyCode.Return) || (Event.current.keyCode == KeyCode.KeypadEnter)) && GUI.GetNameOfFocusedControl() == "filter";		
 		bool buttonPressed = ButtonManager.Button ("FriendSelector_FilterButton", GUIContent.none, false, ButtonType.regular, GUIStyles.GetStyle("button_blank", translator.font));
 		Texture2D filterArrow = Master2D.Rectangle("FriendSelector_FilterButton").Contains(Event.current.mousePosition) ? rightArrowHover : rightArrowNormal;

@@ -65,23 +65,19 @@ internal class Bez2D {
          approximatedT = Mathf.Clamp(approximatedT, 0, 1);
       }
 		
-      float y = yFromT(approximatedT);
-      return y;
+      return yFromT(approximatedT);
    }
    public float slopeFromT(float t) {
       // A zero derivative gives infinity here, which the caller clamps to ±veryLargeNumber.
-      float dX_dt = 1f / (3f * this.A * t * t + 2f * this.B * t + this.C);
-      return dX_dt;
+      return 1f / (3f * this.A * t * t + 2f * this.B * t + this.C);
    }
 
    public float xFromT(float t) {
-      float x = this.A * (t * t * t) + this.B * (t * t) + this.C * t + this.D;
-      return x;
+      return this.A * (t * t * t) + this.B * (t * t) + this.C * t + this.D;
    }
 
    public float yFromT(float t) {
-      float y = this.E * (t * t * t) + this.F * (t * t) + this.G * t + this.H;
-      return y;
+      return this.E * (t * t * t) + this.F * (t * t) + this.G * t + this.H;
    }
 }
 public class EasingFunction{

@@ -152,8 +152,7 @@ public class Languages : MonoBehaviour {
                 // The bundle's main asset is taken as the font; the cast throws if it is another
                 // type.
                 t.font = (Font)go;
-                string fontname = t.fontName;
-                fonts.Add(fontname, (Font)go);
+                fonts.Add(t.fontName, (Font)go);
                 DontDestroyOnLoad(go);
             } else {
                 Debug.Log("Couldn't load resource");

@@ -321,8 +321,7 @@ public class Master2D : MonoBehaviour
     public static Rect ScaledRectangle(string identifier, Vector2 scale)
     {
         Element2D element = instance.GetElement(identifier);
-        Rect r = element.rect;
-        return element.aspectSettings.ScaleAroundAnchor(r, scale);
+        return element.aspectSettings.ScaleAroundAnchor(element.rect, scale);
     }
     /// <summary>
     /// Grows only, and each axis is at least 1. If content plus borders needs 120 px in a 100 px
@@ -419,7 +418,7 @@ public class Master2D : MonoBehaviour
 
     Element2D GetElement(string identifier)
     {
-        Element2D value = null;
+        Element2D value;
         if (!instance.namesToElement.TryGetValue(identifier, out value))
         {
             throw new Exception("GUI Element '" + identifier + "' not found");

@@ -94,8 +94,7 @@ public class SelectionScreen : MonoBehaviour{
 		int count = lid.playableLevels.Count;
 		levels = new LevelInfo[count];
 		for(int i = 0; i < count; i++){
-			LevelInfo li = lid.GetLevel(i);
-			levels[i] = li;
+			levels[i] = lid.GetLevel(i);
 		}
 	}
 	
