@@ -151,8 +151,8 @@ public class EndMatch : MonoBehaviour {
 			LevelLoading.playerPrefab = charDict.GetPrefab(PlayerCharSettings.characterName);
 			
 			foreach (Achievement achi in achievements) {
-				foreach (string neeid in initializationSet.achievementIDs) {
-					if (achi._nameID == neeid) {
+				foreach (string achievementId in initializationSet.achievementIDs) {
+					if (achi._nameID == achievementId) {
 						achi.completed = true;
 					}
 				}
