@@ -18,7 +18,7 @@ internal class Bez2D {
    /// Both ends fixed at (0,0) and (1,1), the usual easing box.
    /// </summary>
    public Bez2D(Vector2 controlPoint1, Vector2 controlPoint2) {
-      Init(new Vector2(0, 0), new Vector2(1, 1), controlPoint1, controlPoint2);
+      Init(Vector2.zero, Vector2.one, controlPoint1, controlPoint2);
    }
 
    public Bez2D(Vector2 start, Vector2 end, Vector2 controlPoint1, Vector2 controlPoint2) {

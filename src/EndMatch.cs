@@ -14,7 +14,7 @@ public class EndMatch : MonoBehaviour {
 		public int currValue;
 		public bool canDecrease { get { return currValue > startValue; } }
 		public bool canIncrease {
-			get { return currValue < 10 && PlayerCharSettings.GetLevelPoints() > 0; }
+			get { return currValue < PlayerCharSettings.maxValue && PlayerCharSettings.GetLevelPoints() > 0; }
 		}
 
 		public void Decrease () {
@@ -29,7 +29,7 @@ public class EndMatch : MonoBehaviour {
 				return;
 			}
 
-			if (currValue < 10) {
+			if (currValue < PlayerCharSettings.maxValue) {
 				currValue++;
 				Save();
 				PlayerCharSettings.AddLevelPoints(-1);

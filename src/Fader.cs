@@ -9,8 +9,7 @@ public class Fader : MonoBehaviour
 {
     public const int fadeDepth = -1000;
     /// <summary>
-    /// Shader source here matches the string passed to the material; changing one does not change
-    /// the other.
+    /// Shader source of the overlay's material.
     /// </summary>
     public const string shader = "Shader \"Hidden/Fader\"{\tProperties\t{\t}\tCategory\t{\t    Tags { \"Queue\"=\"Overlay\" }\t    Lighting Off\t\tBlend SrcAlpha OneMinusSrcAlpha\t    ZTest Always\t    ColorMask RGB\t    BindChannels \t    {\t        Bind \"Color\", color\t        Bind \"Vertex\", vertex\t    }\t    SubShader\t    {\t        Pass\t        {\t        }\t    }\t}}";
     private static Fader _instance = null;
@@ -37,7 +36,7 @@ public class Fader : MonoBehaviour
         {
             if (_material == null)
             {
-                _material = new Material("Shader \"Hidden/Fader\"{\tProperties\t{\t}\tCategory\t{\t    Tags { \"Queue\"=\"Overlay\" }\t    Lighting Off\t\tBlend SrcAlpha OneMinusSrcAlpha\t    ZTest Always\t    ColorMask RGB\t    BindChannels \t    {\t        Bind \"Color\", color\t        Bind \"Vertex\", vertex\t    }\t    SubShader\t    {\t        Pass\t        {\t        }\t    }\t}}");
+                _material = new Material(Fader.shader);
                 // Kept across scene loads so the static reference does not point at a destroyed
                 // material.
                 UnityEngine.Object.DontDestroyOnLoad(_material);

@@ -84,7 +84,7 @@ public class FaderOnGUI : MonoBehaviour
         // restored afterwards.
         GUI.matrix = Matrix4x4.identity;
         // Very low depth keeps the overlay above other OnGUI drawing.
-        GUI.depth = -1000;
+        GUI.depth = FaderOnGUI.fadeDepth;
         GUI.color = FaderOnGUI.fadeColor;
         // Rect padded by 10 pixels on each side so no edge line shows at the screen border.
         GUI.DrawTexture(new Rect(-10f, -10f, Screen.width + 20, Screen.height + 20), FaderOnGUI.black);

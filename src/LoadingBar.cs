@@ -40,9 +40,9 @@ public class LoadingBar : MonoBehaviour {
         float height = 14;
         // A 1000x600 screen gives a 300x14 bar at x 350, y 439.5.
         Rect pos = new Rect ((Screen.width - width) * 0.5F,( Screen.height - height) * 0.75F,width,height);
-        GUI.color = new Color (0.5F,0.5F,0.5F,1);
+        GUI.color = Color.gray;
         GUI.DrawTexture (pos, texBG);
-        GUI.color = new Color (1,1,1,1);
+        GUI.color = Color.white;
         
         Utils.SimpleStatBar (pos,texFG,Application.GetStreamProgressForLevel (scene),Utils.DrainDirection.left);
         

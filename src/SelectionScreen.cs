@@ -236,7 +236,7 @@ public class SelectionScreen : MonoBehaviour{
 		if(!Master2D.Rectangle("LEVEL_SELECTION_MENU").Contains(Event.current.mousePosition)){
 			OnOver(currentSelection);
 		}
-		GUI.color = new Color(1,1,1,1);
+		GUI.color = Color.white;
 	}
 	
 	/// <summary>

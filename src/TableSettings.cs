@@ -13,7 +13,7 @@ public class TableStyle
     /// </summary>
     public Color textColor = new Color(1, 1, 1, 0);
     public TextAnchor textAlignment = TextAnchor.MiddleLeft;
-    public Vector2 contentOffset = new Vector2(0, 0);
+    public Vector2 contentOffset = Vector2.zero;
 
     /// <summary>
     /// A single shared instance is used whenever a row or column has no style of its own.

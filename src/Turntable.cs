@@ -228,7 +228,7 @@ public class Turntable : MonoBehaviour
 
 		// The character faces the camera (-forward) turned by mainMenuAngle degrees about Y; for
 		// an angle of 0 it looks straight at the camera at z -1.8.
-		character = (GameObject)Instantiate( prefab, new Vector3(0, 0, 0), Quaternion.LookRotation(Quaternion.Euler( 0, -info.mainMenuAngle, 0) * -Vector3.forward));
+		character = (GameObject)Instantiate( prefab, Vector3.zero, Quaternion.LookRotation(Quaternion.Euler( 0, -info.mainMenuAngle, 0) * -Vector3.forward));
 							
 		// create the overlay //
 		Animation anim = character.GetComponentInChildren<Animation>();		
@@ -348,9 +348,9 @@ public class Turntable : MonoBehaviour
 											GUIStyles.GetStyle( "cent_white_22", statsTranslator.font ) );
 
 
-				DrawStatBar( "attack", statsElement, statBarBG, statBarFG, 0, attack, 10, statsTranslator );
-				DrawStatBar( "defence", statsElement, statBarBG, statBarFG, 1, defence, 10, statsTranslator );
-				DrawStatBar( "speed", statsElement, statBarBG, statBarFG, 2, speed, 10, statsTranslator );						
+				DrawStatBar( "attack", statsElement, statBarBG, statBarFG, 0, attack, PlayerCharSettings.maxValue, statsTranslator );
+				DrawStatBar( "defence", statsElement, statBarBG, statBarFG, 1, defence, PlayerCharSettings.maxValue, statsTranslator );
+				DrawStatBar( "speed", statsElement, statBarBG, statBarFG, 2, speed, PlayerCharSettings.maxValue, statsTranslator );						
 			
 				Rect r = Master2D.Rectangle( characterViewElement );
 				Rect backRect = r;
@@ -383,7 +383,7 @@ public class Turntable : MonoBehaviour
 	/// </summary>
 	public static Turntable CreateTurntable( GameObject prefab, GameObject character )
 	{
-		GameObject ttgo = (GameObject)Instantiate( prefab, new Vector3(0, 0, 0), Quaternion.identity );
+		GameObject ttgo = (GameObject)Instantiate( prefab, Vector3.zero, Quaternion.identity );
 		Turntable tt = ttgo.GetComponent<Turntable>();
 		tt.SetActiveCharacter( character );
 		return tt;
@@ -395,7 +395,7 @@ public class Turntable : MonoBehaviour
 	/// </summary>
 	public static Turntable CreateTurntable( GameObject prefab, GameObject character, CharBlueprint blueprint )
 	{
-		GameObject ttgo = (GameObject)Instantiate( prefab, new Vector3(0, 0, 0), Quaternion.identity );
+		GameObject ttgo = (GameObject)Instantiate( prefab, Vector3.zero, Quaternion.identity );
 		Turntable tt = ttgo.GetComponent<Turntable>();
 		tt.SetActiveCharacter( character, blueprint );
 		return tt;

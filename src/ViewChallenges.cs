@@ -186,9 +186,9 @@ public class ViewChallenges : MonoBehaviour {
 			GUI.Label( Master2D.Rectangle( "Challenges_SelectedCharacter" ), charInfo.name, styleSelectedCharacter );
 			
 			// draw stat bars
-			Turntable.DrawStatBar( "attack", "Challenges_SelectedBars", statBarBG, statBarFG, 0, selectedChallenge.character.attack, 10, translator );
-			Turntable.DrawStatBar( "defence", "Challenges_SelectedBars", statBarBG, statBarFG, 1, selectedChallenge.character.defence, 10, translator );
-			Turntable.DrawStatBar( "speed", "Challenges_SelectedBars", statBarBG, statBarFG, 2, selectedChallenge.character.speed, 10, translator );			
+			Turntable.DrawStatBar( "attack", "Challenges_SelectedBars", statBarBG, statBarFG, 0, selectedChallenge.character.attack, PlayerCharSettings.maxValue, translator );
+			Turntable.DrawStatBar( "defence", "Challenges_SelectedBars", statBarBG, statBarFG, 1, selectedChallenge.character.defence, PlayerCharSettings.maxValue, translator );
+			Turntable.DrawStatBar( "speed", "Challenges_SelectedBars", statBarBG, statBarFG, 2, selectedChallenge.character.speed, PlayerCharSettings.maxValue, translator );			
 			
 			// character image
 			GUI.DrawTexture( Master2D.Rectangle( "Challenges_SelectedPortrait" ), charInfo.portrait );
