@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BulletControl : MonoBehaviour
 {
-    public LayerMask layerMask = (LayerMask)int.MaxValue;
+    public LayerMask layerMask = int.MaxValue;
     public float skinWidth = 0.1f;
     public int switchToLayer = -1;
 

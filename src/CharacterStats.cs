@@ -72,8 +72,8 @@ public class CharacterStats : MonoBehaviour {
 	/// <summary>
 	/// For example 50 of 100 health gives 0.5.
 	/// </summary>
-	public float healthPercentage { get{ return (float)health / (float)maxHealth;} }
-	public float ragePercentage { get{ return (float)rage / (float)maxRage;} }
+	public float healthPercentage { get{ return (float)health / maxHealth;} }
+	public float ragePercentage { get{ return (float)rage / maxRage;} }
 	
 	void Start () {
 		

@@ -781,7 +781,7 @@ public class PlayerControl : MonoBehaviour {
 			avg += go.transform.position;
 		}
 		// The throw effect starts at the average position of all weapons.
-		avg /= (float)weapons.Count;
+		avg /= weapons.Count;
 		followUpPrefab = Spawn(throwPrefab, avg, cachedTransform.rotation);
 		ThrowScript ts = followUpPrefab.GetComponent<ThrowScript>();
 		ts.Run(weapons, specialMoveTarget, cachedTransform.forward);

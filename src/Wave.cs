@@ -56,7 +56,7 @@ public class Wave : ScriptableObject
 					// A running wave that spawned nothing counts as fully done, so percentage
 					// conditions can still finish it.
 					if (totalCombatants == 0) return 1f;			// Protect against /0:-O
-					return 1f - Mathf.Clamp01((float)combatants.Count / (float)totalCombatants);
+					return 1f - Mathf.Clamp01((float)combatants.Count / totalCombatants);
 			}
 		}
 	}

@@ -98,7 +98,7 @@ public class WeaponTrailRenderer : MonoBehaviour {
 				//restore value
 				Bezier.bezierLengthPrecision = lnP2;
 				
-				float max = (float)quadsPerFrame;
+				float max = quadsPerFrame;
 				for(float i=0; i<max; i++){
 					// Dividing by max-1 samples both ends, so a quadsPerFrame of 10 gives t values
 					// of 0, 1/9, and so on up to 1.
