@@ -67,7 +67,7 @@ public class BreakStuff : MonoBehaviour {
             // over 0.5 seconds.
             Color start = Utils.GetColor(renderers[0].material);
             Color dest = start * 0;
-            Color col = start;
+            Color col;
 
             while (timer) {
                 col = Color.Lerp(start, dest, timer.progress);

@@ -46,7 +46,7 @@ public class ExplodeObstacles : TriggeredEvent
 		yield return null;
 		
 		foreach (GameObject go in objectsToRemove) {
-			BoxCollider collider = go.AddComponent<BoxCollider>();
+			go.AddComponent<BoxCollider>();
 
 			Rigidbody rb = go.GetComponentInChildren<Rigidbody>();
 			if (rb == null) {

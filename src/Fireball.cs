@@ -102,9 +102,7 @@ public class Fireball : MonoBehaviour
 
     private void PlaySound()
     {
-        ManagedClip clip = ManagedAudio.GetClip(fireSound);
-
-        clip.PlayOnce(trans.position);
+        ManagedAudio.GetClip(fireSound).PlayOnce(trans.position);
     }
 
     void OnCollisionEnter(Collision coll)

@@ -21,8 +21,7 @@ public class Longbow : ProjectileWeapon {
 
 	public override void Shoot()
 	{
-		ManagedClip clip = Utils.PickRandom<ManagedClip>( this.shootSounds );
-		clip.PlayOnce( this.gameObject );
+		Utils.PickRandom<ManagedClip>( this.shootSounds ).PlayOnce( this.gameObject );
 
 		GameObject newArrow = (GameObject)Instantiate( projectilePrefab, projectileOrigin.position, projectileOrigin.rotation );
 		Arrow arrow = newArrow.GetComponent<Arrow>();

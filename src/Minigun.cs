@@ -220,7 +220,7 @@ public class Minigun : MonoBehaviour {
 	{
 		// fire in muzzle direction. Test for collision.
 		Vector3 from = muzzle.position;
-		RaycastHit hit = new RaycastHit();
+		RaycastHit hit;
 		
 		// Compute forward direction adjusting for Y gradient.
 		Vector3 offsetDir = ((player.position + offset) - muzzle.position);
@@ -234,9 +234,7 @@ public class Minigun : MonoBehaviour {
 			forward = (target - muzzle.position).normalized;
 		}
 		
-		bool did = Physics.Raycast(from, forward, out hit, maxRange, ~ignoreLayers.value);
-		
-		if( did ) 
+		if( Physics.Raycast(from, forward, out hit, maxRange, ~ignoreLayers.value) ) 
 		{
 			MachineGunTrail.Create( shotQuad, from, hit.point );
 			bulletImpacts.Impact(hit.collider.tag, hit.point);

@@ -134,7 +134,7 @@ public class PlayerCharSettings : MonoBehaviour
     /// </summary>
     public static int GetStatFor (string statName, string characterID)
     {
-        Dictionary<string, StatType> ds = new Dictionary<string, StatType> ();
+        Dictionary<string, StatType> ds;
         switch (statName) {
         case "speed": ds = speeds; break;
         case "attack": ds = attacks; break;
@@ -148,7 +148,7 @@ public class PlayerCharSettings : MonoBehaviour
 
     public static void SetStatFor (string statName, string characterID, int statValue)
     {
-        Dictionary<string, StatType> ds = new Dictionary<string, StatType> ();
+        Dictionary<string, StatType> ds;
         switch (statName) {
         case "speed": ds = speeds; break;
         case "attack": ds = attacks; break;

@@ -737,11 +737,9 @@ public class PlayerControl : MonoBehaviour {
 			float dist = (velVec - enemyPos).magnitude;
 			float localDist = coords.magnitude;
 			
-			float closeInAngle = coneAngle;
-			
 			// Accepted when the distance is between nearRange and farRange and the sideways offset
 			// is under coneAngle times the distance. The nearest to the forward line wins.
-			bool aligned = dist < farRange && dist > nearRange && localDist < dist * closeInAngle;
+			bool aligned = dist < farRange && dist > nearRange && localDist < dist * coneAngle;
 			if(aligned && localDist < closest) {
 				closest = localDist;
 				found = enemy;
