@@ -192,7 +192,7 @@ public class PlayerCharSettings : MonoBehaviour
         EncryptedPrefs.Set ("_lp_" + characterName, points.ToString ());
     }
 
-    public static int levelPointsValmemex {
+    public static int totalLevelPoints {
         get {
             return EncryptedPrefs.GetInt ("_lpoints", 0);
         }

@@ -612,8 +612,8 @@ public class PlayerControl : MonoBehaviour {
 			propelToDestroy.transform.parent = cachedTransform;
 		}
 		
-		ManagedClip piet = ManagedAudio.GetClip(propelSound);
-		AudioSource aus = piet.PlayOnce();
+		ManagedClip propelClip = ManagedAudio.GetClip(propelSound);
+		AudioSource aus = propelClip.PlayOnce();
 		
 		float bck = gravityFraction;
 		// Gravity is suspended during the dash and restored from bck afterwards.
@@ -648,7 +648,7 @@ public class PlayerControl : MonoBehaviour {
 		Timer t = new Timer(0.3f);
 		while (t) {
 			if (aus) {
-				aus.volume = Channels.VolumeForClip(piet, Mathf.Lerp(1f, 0f, t.progress));
+				aus.volume = Channels.VolumeForClip(propelClip, Mathf.Lerp(1f, 0f, t.progress));
 			}
 			yield return null;
 		}
@@ -716,12 +716,12 @@ public class PlayerControl : MonoBehaviour {
 	
 	private Transform FindTarget(string targetTag, Transform shotSource, Vector3 fwd, Vector3 up, Vector3 right, float nearRange, float farRange, float coneAngle) {
 		GameObject[] enemies = GameObject.FindGameObjectsWithTag(targetTag);
-		Vector3 velVec = shotSource.position;
+		Vector3 sourcePos = shotSource.position;
 		// The planes pass through shotSource along the player's axes. Distances to the up and
 		// right planes give the enemy's offset from the forward line.
-		Plane verticalBox = new Plane(cachedTransform.up, velVec);
-		Plane horizontalBox = new Plane(cachedTransform.right, velVec);
-		Plane inFrontPlane = new Plane(cachedTransform.forward, velVec);
+		Plane verticalBox = new Plane(cachedTransform.up, sourcePos);
+		Plane horizontalBox = new Plane(cachedTransform.right, sourcePos);
+		Plane inFrontPlane = new Plane(cachedTransform.forward, sourcePos);
 		float closest = float.PositiveInfinity;
 		GameObject found = null;
 		foreach(GameObject enemy in enemies) {
@@ -734,7 +734,7 @@ public class PlayerControl : MonoBehaviour {
 				continue;
 			}
 			Vector2 coords = new Vector2(verticalBox.GetDistanceToPoint(enemyPos), horizontalBox.GetDistanceToPoint(enemyPos));
-			float dist = (velVec - enemyPos).magnitude;
+			float dist = (sourcePos - enemyPos).magnitude;
 			float localDist = coords.magnitude;
 			
 			// Accepted when the distance is between nearRange and farRange and the sideways offset

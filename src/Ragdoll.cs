@@ -115,14 +115,14 @@ public class Ragdoll {
         // Renderers stay hidden until the pose has been copied, so the default pose is never
         // shown.
         foreach (Renderer r in rag.GetComponentsInChildren<Renderer>()) { r.enabled = false; }
-        var newGo = rag.AddComponent<RagdollColliderManager>();
+        var colliderManager = rag.AddComponent<RagdollColliderManager>();
         // The character's colliders are gathered so that every ragdoll part can ignore them.
         Collider[] cols = from.GetComponentsInChildren<Collider>();
         foreach (Rigidbody r in rag.GetComponentsInChildren<Rigidbody>()) {
             // Only bodies that have a joint get a collision reporter that is linked to the shared
             // manager.
             if (r.gameObject.GetComponent<Joint>() != null) {
-                r.gameObject.AddComponent<RagdollCollider>().Init(newGo, cols);
+                r.gameObject.AddComponent<RagdollCollider>().Init(colliderManager, cols);
             }
         }
 
