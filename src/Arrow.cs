@@ -136,7 +136,7 @@ public class Arrow : MonoBehaviour {
 		Material mattie = rennie.material;
 		Color col = Utils.GetColor(mattie);
 		Color source = col;
-		Color dest = Color.white * 0f;
+		Color dest = Color.clear;
 		
 		Timer timer = new Timer(5f);
 		while(timer) {

@@ -207,7 +207,7 @@ public class RifleShot : MonoBehaviour {
 		
 		Color source = col;
 		// Fades to fully transparent black over 0.15 s.
-		Color dest = Color.white * 0;
+		Color dest = Color.clear;
 		
 		Timer timer = new Timer(0.15f);
 		while(timer)
