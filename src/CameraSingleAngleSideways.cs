@@ -52,13 +52,11 @@ public class CameraSingleAngleSideways : CameraSingleAngle
         	
         Vector3 look = lookOffsetDefault;
         
-        float tmpf = look.z;
         float diff = 2 * velo.z;
         // Example: a smoothed velo.z of 0.8 gives an offset depth of 1.6, replacing the z taken
         // from offsetClose and offsetFar.
         diff = Mathf.Clamp(diff, -3, 3);
         offset.z = diff;
-        look.z = tmpf;
         
         look.z *= Mathf.Abs(velo.z);
         look.z *= mod;

@@ -54,7 +54,7 @@ public class ChannelData : Channel {
     /// fading if the source is gone.
     /// </summary>
     public Coroutine FadeSingleSource(ManagedAudioSet mas, AudioSource aus, float tgt, float duration) {
-        float src = 0;
+        float src;
         if (aus)
         {
             float factors = Channels.globalVolume * masterVolume * mas.desiredVolume;

@@ -113,7 +113,7 @@ public class CompoundedCurve : Curve {
     public Vector3 ClosestPointOnCurve(Vector3 v, int iterations, out float time) {
         Vector3 result = Vector3.zero;
         float dist = float.PositiveInfinity;
-        float tm = 0f;
+        float tm;
         time = 0f;
         // Every segment is searched, and the point with the smallest squared distance wins.
         // Because the test is strict, an earlier segment keeps a tie, for example at a shared end
@@ -137,7 +137,7 @@ public class CompoundedCurve : Curve {
     public Vector3 ClosestPointOnCurveBinary(Vector3 v, int iterations, out float time) {
         Vector3 result = Vector3.zero;
         float dist = float.PositiveInfinity;
-        float tm = 0f;
+        float tm;
         time = 0f;
         // Same selection as ClosestPointOnCurve, but each segment is searched with its binary
         // variant.

@@ -124,8 +124,7 @@ public class Music : MonoBehaviour {
         Timer t = new Timer(1.0f);
 
         while (t) {
-            float frac = Mathf.Lerp(from, to, t.progress);
-            clip.desiredVolume = frac;
+            clip.desiredVolume = Mathf.Lerp(from, to, t.progress);
             yield return null;
         }
     }
@@ -155,8 +154,7 @@ public class Music : MonoBehaviour {
         while (t) {
 
             foreach (KeyValuePair<string, float> kvp in sources) {
-                float frac = Mathf.Lerp(kvp.Value, to, t.progress);
-                tracks[kvp.Key].desiredVolume = frac;
+                tracks[kvp.Key].desiredVolume = Mathf.Lerp(kvp.Value, to, t.progress);
             }
 
             yield return null;
@@ -372,8 +370,7 @@ public class Music : MonoBehaviour {
         Timer t = new Timer(1.0f);
 
         while (t) {
-            float frac = Mathf.Lerp(from, to, t.progress);
-            streamData[name].clip.desiredVolume = frac;
+            streamData[name].clip.desiredVolume = Mathf.Lerp(from, to, t.progress);
             yield return null;
         }
     }
@@ -402,8 +399,7 @@ public class Music : MonoBehaviour {
         while (t) {
 
             foreach (KeyValuePair<string, float> kvp in sources) {
-                float frac = Mathf.Lerp(kvp.Value, to, t.progress);
-                streamData[kvp.Key].clip.desiredVolume = frac;
+                streamData[kvp.Key].clip.desiredVolume = Mathf.Lerp(kvp.Value, to, t.progress);
             }
 
             yield return null;

@@ -173,8 +173,7 @@ public static class Utils {
         // Retries until the result differs from index. If index lies outside the range, the first
         // draw is always taken.
         do {
-            int r = UnityEngine.Random.Range(a, b);
-            n = r;
+            n = UnityEngine.Random.Range(a, b);
         } while (n == index);
         return n;
     }
