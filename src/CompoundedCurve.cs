@@ -55,8 +55,7 @@ public class CompoundedCurve : Curve {
             b.Encapsulate(c.Evaluate(i/(p-1)));
         }
         cs.center = b.center;
-        // radius holds the squared half-diagonal of the sampled box, not a plain distance.
-        cs.radius = b.extents.sqrMagnitude;
+        cs.sqrRadius = b.extents.sqrMagnitude;
         curves.Add(cs);
         if (c != null) { len += c.length; }
     }
@@ -188,13 +187,13 @@ public class CompoundedCurve : Curve {
     }
 
     /// <summary>
-    /// One link of the chain: the curve, where it starts along the chain, and the center and radius
-    /// of its sampled box.
+    /// One link of the chain: the curve, where it starts along the chain, and the center and squared
+    /// radius (half-diagonal) of its sampled box.
     /// </summary>
     internal class CurveSegment {
         public Curve curve;
         public float startTime;
-        public float radius;
+        public float sqrRadius;
         public Vector3 center;
 
         public CurveSegment(Curve c, float d) {

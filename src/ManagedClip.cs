@@ -79,13 +79,13 @@ public class ManagedClip: EnableCallbacks, ManagedAudioSet {
 	private float pitch = 1;
 	
 	private AudioClip _clip;
-	private Channel _id;
+	private Channel _channel;
 	public Channel channel {
 		get {
-			return _id;
+			return _channel;
 		}
 		set {
-			_id = value;
+			_channel = value;
 		}
 	}
 	public AudioClip clip{
@@ -152,9 +152,9 @@ public class ManagedClip: EnableCallbacks, ManagedAudioSet {
 			return a;
 		}
 		
-		ManagedClip aurky = new ManagedClip( clip, vol, pit );
-		allClips.Add( clip, aurky );
-		return aurky;
+		ManagedClip newClip = new ManagedClip( clip, vol, pit );
+		allClips.Add( clip, newClip );
+		return newClip;
 	}
 	
 	/// <summary>

@@ -94,10 +94,10 @@ public class SmoothFollowMixed : MonoBehaviour {
 
     Vector3 GetPositionWorldUp(Vector3 velo)
     {
-        var up = Quaternion.LookRotation(velo).eulerAngles.y;
-        // up holds the yaw in degrees of the velocity heading; LerpAngle takes the short way
-        // round, so a yaw of 350 moving toward 10 passes through 0.
-        float yangle = Mathf.LerpAngle(trans.eulerAngles.y, up, rotationDamping * Time.deltaTime);
+        var targetYaw = Quaternion.LookRotation(velo).eulerAngles.y;
+        // targetYaw holds the yaw in degrees of the velocity heading; LerpAngle takes the short
+        // way round, so a yaw of 350 moving toward 10 passes through 0.
+        float yangle = Mathf.LerpAngle(trans.eulerAngles.y, targetYaw, rotationDamping * Time.deltaTime);
         var rotation = Quaternion.Euler(0, yangle, 0);
         return target.position - rotation * Vector3.forward * distance + Vector3.up * height;
     }
