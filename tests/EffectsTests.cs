@@ -146,7 +146,7 @@ public class EffectsTests : GameTest
             set.playMode = AnimatedSpriteSet.MovieType.autoPlay;
             set.material = new Material((Shader)null);
             // A set that looks for its sprites every frame keeps the frames of those it knows.
-            every = (AnimatedSpriteSet)Object.Instantiate(set);
+            every = Object.Instantiate(set);
             every.searchMode = AnimatedSpriteSet.SearchMode.everyFrame;
             foreach (float z in new[] { 5f, 0f })
             {

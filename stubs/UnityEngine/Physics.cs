@@ -322,7 +322,7 @@ namespace UnityEngine
             return all.Length > 0;
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return Linecast(start, end, out _, layerMask); }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask)
         {
             return Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);

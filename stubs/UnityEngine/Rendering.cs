@@ -229,7 +229,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!instanced && sharedMesh != null) { sharedMesh = (Mesh)Object.Instantiate(sharedMesh); instanced = true; }
+                if (!instanced && sharedMesh != null) { sharedMesh = Object.Instantiate(sharedMesh); instanced = true; }
                 return sharedMesh;
             }
             set { sharedMesh = value; instanced = true; }
