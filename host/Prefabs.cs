@@ -141,7 +141,6 @@ public static partial class Prefabs
             control.weapons = new List<GameObject> { weapon.gameObject };
             control.dustMask = 1 << Surface;
             control.jumpAttackPrefab = Effect("GroundPunchDust");
-            control.shockWavePrefab = Effect("ShockWave");
             control.shieldPrefab = Shield();
             control.specialMoves = new List<PlayerControl.SpecialMove>
             {
