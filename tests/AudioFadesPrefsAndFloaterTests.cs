@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Timer, Support, SceneLoader, ManagedAudio and HUDIcon through the game code that uses them.</summary>
-public class GeneralGapsTests : GameTest
+public class AudioFadesPrefsAndFloaterTests : GameTest
 {
     [Fact]
     public void ButtonSoundPlaysOnItsChannelAndHoldsOtherButtonSoundsForTheClipLength()

@@ -3,7 +3,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Challenging a friend (J8), viewing and accepting challenges (J9) and the page bridge (J15).</summary>
+/// <summary>Challenging a friend, viewing and accepting challenges, and the page bridge.</summary>
 public class ChallengeTests : ScreenTest
 {
     static readonly HttpClient http = new HttpClient();

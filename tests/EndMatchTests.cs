@@ -3,7 +3,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The end of a match (J7), of a challenge (J10) and the saving of a finished game (J11).</summary>
+/// <summary>The end of a match, of a challenge and the saving of a finished game.</summary>
 public class EndMatchTests : ScreenTest
 {
     /// <summary>Loads the page into the main menu, then opens the end-of-match screen as a match with this score and these achievements ends.</summary>

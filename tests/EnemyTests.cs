@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J18 at range: the archer, the minigun samurai and the robot, as the level fields them.</summary>
+/// <summary>Enemies at range: the archer, the minigun samurai and the robot, as the level fields them.</summary>
 public class EnemyTests : InLevelTest
 {
     /// <summary>
@@ -27,7 +27,7 @@ public class EnemyTests : InLevelTest
     }
 
     [Fact]
-    public void J18_TheSecondWaveBringsAnArcherWhoseArrowsHarmTheHeroFromAfarAndWhoDiesIntoARagdoll()
+    public void TheSecondWaveBringsAnArcherWhoseArrowsHarmTheHeroFromAfarAndWhoDiesIntoARagdoll()
     {
         AIObject archer = SecondWaveLeaves<AIHostileArcher>();
 

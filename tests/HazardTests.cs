@@ -52,11 +52,11 @@ public abstract class InLevelTest : ScreenTest
     protected static T[] All<T>() where T : Object { return (T[])Object.FindObjectsOfType(typeof(T)); }
 }
 
-/// <summary>J21: what stands in the level, and the hero's own shockwave, thrown weapon and air strike.</summary>
+/// <summary>What stands in the level, and the hero's own shockwave, thrown weapon and air strike.</summary>
 public class HazardTests : InLevelTest
 {
     [Fact]
-    public void J21_ALethalBlowLightsABarrelWhoseBlastKillsASamuraiNearAndSetsOffTheOtherBarrel()
+    public void ALethalBlowLightsABarrelWhoseBlastKillsASamuraiNearAndSetsOffTheOtherBarrel()
     {
         StartLevel(0);
         ExplodingBarrel[] barrels = All<ExplodingBarrel>().OrderBy(b => b.transform.position.x).ToArray();

@@ -32,7 +32,7 @@ public class LevelPauseAndMusicTests : ScreenTest
     }
 
     [Fact]
-    public void J3_PauseOrTheHelpIconShowsHelpAndStopsTimeAndAConfirmedQuitEndsTheMatch()
+    public void PauseOrTheHelpIconShowsHelpAndStopsTimeAndAConfirmedQuitEndsTheMatch()
     {
         StartLevel();
         HelpScreen help = GameObject.FindWithTag("HelpScreen").GetComponent<HelpScreen>();
@@ -73,7 +73,7 @@ public class LevelPauseAndMusicTests : ScreenTest
     }
 
     [Fact]
-    public void J14_TheLevelFadesInItsAmbienceBringsInBattleMusicWithTheFirstWaveAndPlaysSoundsAtChannelVolume()
+    public void TheLevelFadesInItsAmbienceBringsInBattleMusicWithTheFirstWaveAndPlaysSoundsAtChannelVolume()
     {
         StartLevel();
         AudioSource music = Source("music_feudaljapan"), ambience = Source("music_ambience"), battle = Source("music_battle");

@@ -80,7 +80,7 @@ public class LevelTests : ScreenTest
     // ---- the jobs ----
 
     [Fact]
-    public void J16_TheChosenHeroSpawnsAtTheGateTheIntroPlaysUntilAKeyAndControlIsGiven()
+    public void TheChosenHeroSpawnsAtTheGateTheIntroPlaysUntilAKeyAndControlIsGiven()
     {
         StartLevel(2);
         float start = Time.time;
@@ -100,7 +100,7 @@ public class LevelTests : ScreenTest
     }
 
     [Fact]
-    public void J17_AxesMoveTheHeroJumpJumpsAttackChainsTheComboBlockBlocksAndSpecialSpendsRage()
+    public void AxesMoveTheHeroJumpJumpsAttackChainsTheComboBlockBlocksAndSpecialSpendsRage()
     {
         StartLevel(0);
         Waves.enabled = false;
@@ -153,7 +153,7 @@ public class LevelTests : ScreenTest
     }
 
     [Fact]
-    public void J18_ASamuraiSleepsOutOfRangeWakesSeesRunsToTheHeroAndStrikes()
+    public void ASamuraiSleepsOutOfRangeWakesSeesRunsToTheHeroAndStrikes()
     {
         StartLevel(0);
         SkipIntro();
@@ -179,7 +179,7 @@ public class LevelTests : ScreenTest
     }
 
     [Fact]
-    public void J19_TheFirstWaveStartsOnItsTimerTheSecondWhenItIsBeatenAndBeatingTheLastWinsAndSaves()
+    public void TheFirstWaveStartsOnItsTimerTheSecondWhenItIsBeatenAndBeatingTheLastWinsAndSaves()
     {
         StartLevel(0);
         SkipIntro();
@@ -205,7 +205,7 @@ public class LevelTests : ScreenTest
     }
 
     [Fact]
-    public void J20_HitsHarmAndScoreTheHudShowsThemAndDeathEndsTheMatch()
+    public void HitsHarmAndScoreTheHudShowsThemAndDeathEndsTheMatch()
     {
         StartLevel(0);
         SkipIntro();

@@ -62,7 +62,7 @@ public class TrainTests : ScreenTest
     // ---- the job ----
 
     [Fact]
-    public void J22_TheTrackLiesAlongTheLoopTheTrainRunsItAndBeatingThePlatformBoardsTheHero()
+    public void TheTrackLiesAlongTheLoopTheTrainRunsItAndBeatingThePlatformBoardsTheHero()
     {
         StartLevel();
         Curve loop = Find<CurveObject>().curve;
@@ -137,7 +137,7 @@ public class TrainTests : ScreenTest
     }
 
     [Fact]
-    public void J22_BeatingTheRoofBlowsTheCratesOpensTheHatchAndDropsTheHeroIntoTheCarriageWhereTheLastWaveWins()
+    public void BeatingTheRoofBlowsTheCratesOpensTheHatchAndDropsTheHeroIntoTheCarriageWhereTheLastWaveWins()
     {
         StartLevel();
         ExplodeObstacles blast = Find<ExplodeObstacles>();
@@ -257,7 +257,7 @@ public class TrainTests : ScreenTest
     // ---- the cameras ----
 
     [Fact]
-    public void J23_TheTrainSwaysTheCameraShakesItOnlyOnceRidingAndTheFollowShotTurnsWithWhatCarriesTheHero()
+    public void TheTrainSwaysTheCameraShakesItOnlyOnceRidingAndTheFollowShotTurnsWithWhatCarriesTheHero()
     {
         StartLevel();
         Waves.enabled = false;
