@@ -59,10 +59,4 @@ public class CoroutineTests : GameTest
         Assert.Equal(new[] { "short", "long" }, done);
         Assert.True(finished);
     }
-
-    static IEnumerator After(Coroutine c, System.Action then)
-    {
-        yield return c;
-        then();
-    }
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Net.Http;
 using UnityEngine;
 using Xunit;
@@ -20,15 +19,9 @@ public class EndMatchTests : ScreenTest
     static T Run<T>(Request<T> request)
     {
         bool done = false;
-        Coroutines.Run(Then(request.Start(), () => done = true));
+        Coroutines.Run(After(request.Start(), () => done = true));
         Until(() => done);
         return request.result;
-    }
-
-    static IEnumerator Then(Coroutine c, System.Action then)
-    {
-        yield return c;
-        then();
     }
 
     /// <summary>What the page's script does: a plain request to the server (log in or out).</summary>

@@ -70,6 +70,13 @@ public abstract class GameTest : IDisposable
         return c;
     }
 
+    /// <summary>Waits for the coroutine, then runs the action.</summary>
+    protected static System.Collections.IEnumerator After(Coroutine c, Action then)
+    {
+        yield return c;
+        then();
+    }
+
     /// <summary>Registers a one-off scene and loads it, as the player loads a level.</summary>
     protected static void Load(string name, Action build)
     {

@@ -41,14 +41,6 @@ public abstract class InLevelTest : ScreenTest
         return (GameObject)Object.Instantiate(prefab, at, Quaternion.LookRotation(facing));
     }
 
-    protected static void Tap(string button)
-    {
-        Engine.PressButton(button);
-        Frames(1);
-        Engine.ReleaseButton(button);
-        Frames(1);
-    }
-
     protected static T[] All<T>() where T : Object { return (T[])Object.FindObjectsOfType(typeof(T)); }
 }
 

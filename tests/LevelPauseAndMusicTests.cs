@@ -23,14 +23,6 @@ public class LevelPauseAndMusicTests : ScreenTest
         Until(() => control.allowMovement);
     }
 
-    static void Tap(string button)
-    {
-        Engine.PressButton(button);
-        Frames(1);
-        Engine.ReleaseButton(button);
-        Frames(1);
-    }
-
     [Fact]
     public void PauseOrTheHelpIconShowsHelpAndStopsTimeAndAConfirmedQuitEndsTheMatch()
     {

@@ -35,18 +35,6 @@ public class LevelTests : ScreenTest
         Until(() => control.allowMovement);
     }
 
-    static WaveManager Waves { get { return GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>(); } }
-
-    static AIObject[] Enemies { get { return ((AIObject[])Object.FindObjectsOfType(typeof(AIObject))).Where(a => a.state != AIState.dead).ToArray(); } }
-
-    static void Tap(string button)
-    {
-        Engine.PressButton(button);
-        Frames(1);
-        Engine.ReleaseButton(button);
-        Frames(1);
-    }
-
     /// <summary>Steers the hero at the nearest enemy with the axes and attacks it in reach, until the condition holds.</summary>
     void Fight(System.Func<bool> until)
     {

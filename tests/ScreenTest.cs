@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -72,6 +73,20 @@ public abstract class ScreenTest : GameTest
         Engine.Click(r.center.x, r.center.y);
         Engine.Step(Engine.ClickFrames + 2);
     }
+
+    /// <summary>Presses a button for one frame and lets it go.</summary>
+    protected static void Tap(string button)
+    {
+        Engine.PressButton(button);
+        Frames(1);
+        Engine.ReleaseButton(button);
+        Frames(1);
+    }
+
+    protected static WaveManager Waves { get { return GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>(); } }
+
+    /// <summary>The enemies in the scene that are not dead.</summary>
+    protected static AIObject[] Enemies { get { return ((AIObject[])Object.FindObjectsOfType(typeof(AIObject))).Where(a => a.state != AIState.dead).ToArray(); } }
 
     /// <summary>The texts and texture names the last frame drew.</summary>
     protected static List<string> Shown()

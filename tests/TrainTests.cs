@@ -37,11 +37,7 @@ public class TrainTests : ScreenTest
 
     static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
 
-    static WaveManager Waves { get { return GameObject.FindWithTag("WaveManager").GetComponent<WaveManager>(); } }
-
     static CameraScript Shot { get { return GameObject.FindWithTag("CameraSystem").GetComponent<CameraControl>().currentScript; } }
-
-    static AIObject[] Enemies { get { return ((AIObject[])Object.FindObjectsOfType(typeof(AIObject))).Where(a => a.state != AIState.dead).ToArray(); } }
 
     /// <summary>The hero walks up to a running wave's samurai (they wake in his range) and they fall.</summary>
     void BeatWave(int index, int samurai)
