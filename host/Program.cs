@@ -19,7 +19,7 @@ public static class Program
         List<string> query = new List<string>();
         foreach (string a in args)
         {
-            if (!a.StartsWith("--") || !a.Contains("=")) { Console.Error.WriteLine("usage: Host [--address=URL] [--PARAMETER=VALUE ...]"); return 2; }
+            if (!a.StartsWith("--") || !a.Contains("=")) { Console.Error.WriteLine("usage: Host [--address=URL] [--prefs=FILE] [--PARAMETER=VALUE ...]"); return 2; }
             string key = a.Substring(2, a.IndexOf('=') - 2), value = a.Substring(a.IndexOf('=') + 1);
             if (key == "address") address = value;
             else if (key == "prefs") prefs = value;

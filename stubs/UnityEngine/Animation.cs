@@ -165,7 +165,7 @@ namespace UnityEngine
             playing = false;
             time = 0f;
         }
-        /// <summary>No sound is made: each start and end of a clip is written to the engine's log instead.</summary>
+        /// <summary>No sound is made: each start of a clip, and each stop of one still playing, is written to the engine's log instead.</summary>
         void Report(string what) { Engine.Log(string.Format("Audio: {0} {1} on {2}, volume {3:0.00}", clip.name, what, gameObject.name, volume)); }
 
         internal override void EngineAwake() { if (playOnAwake && clip != null) Play(); }
