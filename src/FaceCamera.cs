@@ -21,14 +21,6 @@ public class FaceCamera : MonoBehaviour
         trans = transform;
         cam = Camera.main.transform;
 
-        if (!hasCameraUpdateRoutine)
-        {
-            // The shared routine belongs to the first instance; if that object is destroyed, the
-            // next instance to rotate starts it again.
-            hasCameraUpdateRoutine = updatesCamera = true;
-            StartCoroutine("UpdateCamera");
-        }
-
         StartCoroutine("RotateToCamera");
     }
 
@@ -51,6 +43,8 @@ public class FaceCamera : MonoBehaviour
     {
         while (true)
         {
+            // The shared routine belongs to the instance that starts it; if that object is
+            // destroyed, the next instance to rotate starts it again.
             if (!hasCameraUpdateRoutine)
             {
                 hasCameraUpdateRoutine = updatesCamera = true;
