@@ -106,7 +106,7 @@ public class MainLoadingScreen : MonoBehaviour {
 		Texture2D logo = ExternalImages.GetImage("logo_main");
 		
 		if (logo != null) {			
-			GUI.DrawTexture(Master2D.Rectangle("LOGO"), ExternalImages.GetImage("logo_main"));
+			GUI.DrawTexture(Master2D.Rectangle("LOGO"), logo);
 		} 			
 		
 		if (loadingFinished) {
