@@ -169,8 +169,7 @@ public class AIHostileRobot : MonoBehaviour, AIStateScript {
 				Timer t = new Timer(attackDuration);
 				ai.navigation.FocusOn(ai.currentTarget);
 				// True only when the target is farther than relocationDistanceThreshold; the aim
-				// loop then runs only for such targets or
-				// while the robot is stuck.
+				// loop then runs only for such targets or while the robot is stuck.
 				bool beyondRelocationDistance = (ai.targetNavigator.position - transform.position).FlattenY().sqrMagnitude > relocationDistanceThreshold * relocationDistanceThreshold;
 
 				while(t && (beyondRelocationDistance || ai.motion.isStuck) && !tossing && !block) {
